@@ -1,0 +1,19 @@
+namespace CalnoDor.BOF
+{
+	using System;
+
+	/// <summary>
+	/// Current <see cref="IBusinessLogicFramework"/> has not permission to do insert/update Item
+	/// </summary>
+	public class SystemAuthorizationException : System.Exception 
+	{
+		/// <summary>
+		/// Constructor of the Exception
+		/// </summary>
+		public SystemAuthorizationException( string message ) : base( message ) {;}
+		/// <summary>
+		/// Constructor of the Exception
+		/// </summary>
+		public SystemAuthorizationException( string message, Exception innerException ) : base( message, innerException ) {;}
+	}
+}
