@@ -136,8 +136,8 @@ namespace CalnoDor.DMS.GUI
 			}
 			// Releases the COM objects and forces collection so they are freed now rather than at
 			// some later collection.
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(datalink);
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(connection);
+			if (System.Runtime.InteropServices.Marshal.IsComObject(datalink)) System.Runtime.InteropServices.Marshal.ReleaseComObject(datalink);
+			if (System.Runtime.InteropServices.Marshal.IsComObject(connection)) System.Runtime.InteropServices.Marshal.ReleaseComObject(connection);
 			GC.Collect();
 			GC.WaitForPendingFinalizers() ;
 			GC.Collect();
