@@ -1181,7 +1181,7 @@ namespace CalnoDor.BOF
 					fieldMaster.Script = "";
 					fieldMaster.UsesListDialog = true;
 					fieldMaster.EditStyle = FieldEditStyle.NoEdit;
-					fieldMaster.FieldType = FieldType.SimpleType;
+					fieldMaster.FieldType = FieldType.Normal;
 					fieldMaster.OrderNumber = i;
 					fieldMaster.FieldName = table.Columns[i].ColumnName;
 					fieldMaster.DataType = FieldMaster.GetFieldDataType(table.Columns[i].DataType);
@@ -1192,8 +1192,8 @@ namespace CalnoDor.BOF
 					// types use 18.
 					fieldMaster.Length = (
 						fieldMaster.DataType == FieldDataType.String ||
-						fieldMaster.DataType == FieldDataType.Bit ||
-						fieldMaster.DataType == FieldDataType.FormattedString ||
+						fieldMaster.DataType == FieldDataType.Bool ||
+						fieldMaster.DataType == FieldDataType.WideString ||
 						fieldMaster.DataType == FieldDataType.Text ||
 						fieldMaster.DataType == FieldDataType.Image ||
 						fieldMaster.DataType == FieldDataType.Binary

@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using System.Collections;
 using CalnoDor.BOF;
-using Rani.Scripting;
 using CalnoDor;
-using CalnoDor.Logging;
 
 namespace CalnoDor.BOF
 {
@@ -243,7 +241,7 @@ namespace CalnoDor.BOF
 			BusinessObject obj = _BusinessObjectDAL.Load(tableMaster,KeyFields);
 			if(obj!=null)
 			{
-				obj.State = BusinessObjectState.Clean;
+				obj.State = BusinessObjectState.Unchanged;
 				obj.RunEventScript("AfterLoad");
 			}
 			return obj;
@@ -270,7 +268,7 @@ namespace CalnoDor.BOF
             // Only new or modified objects are written. Any other state returns without a
             // transaction, but only after the permission check.
             if(businessObject.State!=BusinessObjectState.Modified&&
-                businessObject.State!=BusinessObjectState.New)
+                businessObject.State!=BusinessObjectState.Created)
                 return;
 
             // Refresh runs before the transaction starts and before BeforeSave.
@@ -317,7 +315,7 @@ namespace CalnoDor.BOF
 
                 // The object is marked Clean before commit. A failure later on leaves that state
                 // set even though the transaction is rolled back.
-                businessObject.State = BusinessObjectState.Clean;
+                businessObject.State = BusinessObjectState.Unchanged;
 				#endregion
 
 				#region //事务提交

@@ -131,10 +131,10 @@ namespace CalnoDor.BOF
 			}
 
 			bool result = false;
-			if (si.AuthorizationType == AuthorizationType.DatabaseSecurity)
+			if (si.AuthorizationType == AuthorizationType.ApplicationServer)
 			{
 				// User is authorized only if his password and type match credentials
-				if (user != null && userPassword != null && userPassword != DBNull.Value && userPassword is string && userEnabled != 0 && type == BOFUserType.Administrator)
+				if (user != null && userPassword != null && userPassword != DBNull.Value && userPassword is string && userEnabled != 0 && type == BOFUserType.ApplicationServerUser)
 				{
 					// Verify the user credentials.
 					string encodedPassword = (string)userPassword;
@@ -154,7 +154,7 @@ namespace CalnoDor.BOF
 			else 
 			if (user == null) 
 			{
-				if (si.AuthorizationType == AuthorizationType.WindowsSecurity) 
+				if (si.AuthorizationType == AuthorizationType.Trusted) 
 				{
 					// Try to determine user type through role membership
 					WindowsPrincipal p = (WindowsPrincipal)Thread.CurrentPrincipal;
@@ -193,8 +193,8 @@ namespace CalnoDor.BOF
 			} else 
 			{
 				si.AnonymousLogon = false;
-				result = (si.AuthorizationType == AuthorizationType.ApplicationSecurity && type == BOFUserType.System) ||
-					(si.AuthorizationType == AuthorizationType.WindowsSecurity && type == BOFUserType.BusinessLogicOnly);
+				result = (si.AuthorizationType == AuthorizationType.DatabaseServer && type == BOFUserType.System) ||
+					(si.AuthorizationType == AuthorizationType.Trusted && type == BOFUserType.BusinessLogicOnly);
 			}
 			result = result && userEnabled != 0;
 			if (!result)

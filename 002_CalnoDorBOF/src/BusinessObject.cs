@@ -123,8 +123,8 @@ namespace CalnoDor.BOF
 				{
 					foreach (DictionaryEntry fieldEntry in Fields)
 					{
-						BusinessObjectField field = (BusinessObjectField) fieldEntry.Value;
-						field.State = BusinessObjectFieldState.Unchanged;
+						BusinessObjectField @field = (BusinessObjectField) fieldEntry.Value;
+						@field.State = BusinessObjectFieldState.Unchanged;
 					}					
 				}
 			}
@@ -843,7 +843,13 @@ namespace CalnoDor.BOF
 		Unchanged,
 		Created,
 		Modified,
-		Deleted
+		Deleted,
+
+		New = Created,
+		Changed = Modified,
+		UnChanged = Unchanged,
+		NotModified = Unchanged,
+		Actual = Unchanged
 	}
 
 	public enum BusinessObjectStatus

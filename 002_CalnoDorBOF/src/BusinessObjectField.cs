@@ -117,9 +117,9 @@ namespace CalnoDor.BOF
                 if (ValueChanging != null)
                     ValueChanging(this, EventArgs.Empty);
 
-				// The OnChanging script runs only while the owner is New, with boxParamArray
+				// The OnChanging script runs only while the owner is in an edit, with boxParamArray
 				// false, and before the new value is stored.
-				if (Owner != null && Owner.Status == BusinessObjectStatus.New)
+				if (Owner != null && Owner.Status == BusinessObjectStatus.Editing)
 					RunEventScript("OnChanging", false, value);
 
 				_Value = value;
@@ -152,7 +152,7 @@ namespace CalnoDor.BOF
 		{
 			// Clears the cache first so handlers and the OnChange script recalculate.
 			_ValueCalculated = false;
-            if (Owner != null && Owner.Status == BusinessObjectStatus.New)
+            if (Owner != null && Owner.Status == BusinessObjectStatus.Editing)
                 RunOnChangeScript();
             if (ValueChanged != null)
                 ValueChanged(this, EventArgs.Empty);

@@ -713,7 +713,7 @@ namespace CalnoDor.BOF
 		{
 			// New objects are removed from the master outright. Objects that already exist are
 			// only marked as deleted, so that the deletion can still be saved.
-			if(this[Index].State == BusinessObjectState.New)
+			if(this[Index].State == BusinessObjectState.Created)
 			{
 				if(_MasterList != null)
 				{
@@ -731,7 +731,7 @@ namespace CalnoDor.BOF
 
 		public virtual new void Remove(BusinessObject businessObject)
 		{
-			if(businessObject.State == BusinessObjectState.New)
+			if(businessObject.State == BusinessObjectState.Created)
 			{
 				if(_MasterList != null) _MasterList.Remove(businessObject);
 			}

@@ -20,6 +20,12 @@ namespace CalnoDor.BOF
 		TableMaster = 0,
 		QueryTag = 1,
 		Subroutine = 2,
-		StoredQuery = 3
+		StoredQuery = 3,
+
+		Regular = TableMaster,
+		Table = TableMaster,
+		Standard = TableMaster,
+		StoredQueryTag = StoredQuery,
+		JoinTable = StoredQuery
 	}
 }
