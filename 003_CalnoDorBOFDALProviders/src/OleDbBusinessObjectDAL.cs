@@ -244,7 +244,7 @@ namespace CalnoDor.BOF.DALProviders
 
 			// SQL Server and Access limit rows with TOP in the select list. Oracle instead adds
 			// ROWNUM to the WHERE clause further down.
-			if(_Provider.DatabaseType == DatabaseType.SqlServer || _Provider.DatabaseType == DatabaseType.Access)
+			if(_Provider.DatabaseType == DatabaseType.MSSQL || _Provider.DatabaseType == DatabaseType.Access)
 			{
 				if(tableMaster.MaxRowsLimit >0)
 					SQLLimit = " top " + tableMaster.MaxRowsLimit.ToString() + " ";
@@ -315,7 +315,7 @@ namespace CalnoDor.BOF.DALProviders
 		{
 			string SQLLimit = string.Empty;
 
-			if(_Provider.DatabaseType == DatabaseType.SqlServer || _Provider.DatabaseType == DatabaseType.Access)
+			if(_Provider.DatabaseType == DatabaseType.MSSQL || _Provider.DatabaseType == DatabaseType.Access)
 			{
 				if(tableMaster.MaxRowsLimit >0)
 					SQLLimit = " top " + tableMaster.MaxRowsLimit.ToString() + " ";
@@ -1186,7 +1186,7 @@ namespace CalnoDor.BOF.DALProviders
 				cmd.ExecuteNonQuery();
 				if( sequenceFieldName != string.Empty)
 				{
-					if(_Provider.DatabaseType == DatabaseType.SqlServer || _Provider.DatabaseType == DatabaseType.Access)
+					if(_Provider.DatabaseType == DatabaseType.MSSQL || _Provider.DatabaseType == DatabaseType.Access)
 					{
 						// Both branches produce the same statement. @@IDENTITY reports the last
 						// identity value on this connection, which is why it runs on the same

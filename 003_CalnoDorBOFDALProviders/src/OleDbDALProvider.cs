@@ -1045,7 +1045,7 @@ namespace CalnoDor.BOF.DALProviders
 
 				// Script paths are resolved against the application's base directory. The script's
 				// success flag is not returned, only its log.
-				repositoryScriptFile = System.AppDomain.CurrentDomain.BaseDirectory + repositoryScriptFile ;
+				repositoryScriptFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, repositoryScriptFile);
 				StringCollection results;
 				this.ExecuteScriptFromFile(repositoryScriptFile, out results);
 				return results;
@@ -1111,7 +1111,7 @@ namespace CalnoDor.BOF.DALProviders
 					}
 
 
-					repositoryScriptFile = System.AppDomain.CurrentDomain.BaseDirectory + repositoryScriptFile ;
+					repositoryScriptFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, repositoryScriptFile);
 					result = this.ExecuteScriptFromFile(repositoryScriptFile, out results);
 				}
 				// The version is read again after the step-2 script, so a repository that was at
@@ -1137,7 +1137,7 @@ namespace CalnoDor.BOF.DALProviders
 							throw ex;
 					}
 
-					repositoryScriptFile = System.AppDomain.CurrentDomain.BaseDirectory + repositoryScriptFile ;
+					repositoryScriptFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, repositoryScriptFile);
 					result = this.ExecuteScriptFromFile(repositoryScriptFile, out results);
 				}
 				// The result and log reflect only the last script run. If no upgrade was needed,
