@@ -12,7 +12,6 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes.Operations;
 using DevExpress.XtraGrid.Registrator;
 using System.Collections.Generic;
-using CalnoDor.BOF.Classes;
 
 namespace CalnoDor.BOF.GUI
 {

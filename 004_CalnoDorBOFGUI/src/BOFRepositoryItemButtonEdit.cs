@@ -167,6 +167,22 @@ namespace CalnoDor.BOF.GUI
 			}
 		}
 
+		private void BOFRepositoryItemButtonEdit_KeyDown(object sender, KeyEventArgs e)
+		{
+			BusinessObjectField field = this.GetField();
+			bool fieldEditableListValue = field != null && (field.FieldMaster.EditableListValue && field.FieldMaster.GetValueType() == typeof(string) && field.FieldMaster.LinkTable == null);
+			// Back and Delete clear the value and its link in one step when the text cannot be
+			// typed; hiding the editor then clears the field's link.
+			if (field != null && !fieldEditableListValue && (e.KeyData == Keys.Back || e.KeyData == Keys.Delete))
+			{
+				_FieldName = field.FieldName;
+				_ValueChanged = true;
+				_LinkObject = null;
+				(sender as BaseEdit).EditValue = null;
+				e.Handled = true;
+			}
+		}
+
 		private void _View_HiddenEditor(object sender, EventArgs e)
 		{
 			try 

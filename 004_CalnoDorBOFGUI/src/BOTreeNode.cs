@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList;
-using CalnoDor.BOF.Classes;
-using CalnoDor.BOF.Classes.Comparator;
 
 namespace CalnoDor.BOF.GUI
 {

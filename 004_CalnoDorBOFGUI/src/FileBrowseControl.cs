@@ -8,7 +8,6 @@ using System.IO;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
 using NineRays.Reporting;
-using CalnoDor.BOF.Classes;
 
 namespace CalnoDor.BOF.GUI
 {
@@ -41,7 +40,7 @@ namespace CalnoDor.BOF.GUI
         private System.Windows.Forms.MenuItem _ClearItem;
         internal System.Windows.Forms.Button _OpenFileButton;
         private System.Windows.Forms.ToolTip _ToolTip;
-        private CalnoDor.BOF.Classes.BusinessObjectInspector _BOInspector;
+        private BusinessObjectInspector _BOInspector;
 
 		public FileBrowseControl()
 		{
@@ -313,7 +312,7 @@ namespace CalnoDor.BOF.GUI
         private bool _ReadOnly = false;
         private bool _FieldTextBoxChanged = false;
 
-        public CalnoDor.BOF.Classes.BusinessObjectInspector BusinessObjectInspector
+        public BusinessObjectInspector BusinessObjectInspector
 		{
 			get
 			{
@@ -325,7 +324,7 @@ namespace CalnoDor.BOF.GUI
                 _BOInspector = value;
 			}
 		}
-		public CalnoDor.BOF.Classes.FieldMaster FieldMaster
+		public FieldMaster FieldMaster
 		{
 			get
 			{

@@ -347,7 +347,7 @@ namespace CalnoDor.BOF.GUI
     {
       try
       {
-        MDManager.FieldMaster		FM = _BO.GetChildrenFK();
+        FieldMaster		FM = _BO.GetChildrenFK();
 
         BusinessObject BO = new BusinessObject(FM.Owner);
         // Links the new child to its master. Only the first key field of the master is copied into

@@ -2,9 +2,6 @@ using System;
 using System.Windows.Forms;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList;
-using CalnoDor.BOF.Classes;
-using CalnoDor.BOF.Classes.Comparator;
-using CalnoDor.BOF.Classes.NetFormatter;
 
 namespace CalnoDor.BOF.GUI
 {

@@ -4,8 +4,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Talvoria.Scintilla;
-using CalnoDor.BOF.Classes;
-using CalnoDor.BOF.BLLayers;
 
 namespace CalnoDor.BOF.GUI {
 	public partial class QueryTagBuilderForm : Form, ISelectListItemDialog {
@@ -58,7 +56,7 @@ namespace CalnoDor.BOF.GUI {
 			selectListControl.TabIndex = 14;
 			this.Controls.Add( selectListControl );
 
-			_Service = service;
+			Service = service;
 
 			GetTableFields( tableName, tmType );
 			this.QueryTag = queryTag;

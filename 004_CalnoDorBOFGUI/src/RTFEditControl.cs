@@ -61,16 +61,6 @@ namespace CalnoDor.BOF.GUI
 			InitializeComponent();
 		}
 
-		/// <summary>
-		/// Clipboard commands are sent as native window messages, so the RichTextBox runs its own
-		/// cut, copy, paste and clear handling.
-		/// </summary>
-		[DllImport("USER32.DLL", CharSet = CharSet.Auto)]
-		private static extern int SendMessage(IntPtr hWnd, 
-			int msg,
-			int wParam,
-			int lParam);
-
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
@@ -349,11 +339,11 @@ namespace CalnoDor.BOF.GUI
 				else if(e.Button == _SaveAsButton)
 					SaveAs();		
 				else if(e.Button == _CutButton)
-					SendMessage(_RTFBox.Handle, WM_CUT, 0, 0);
+					_RTFBox.Cut();
 				else if(e.Button == _CopyButton)
-					SendMessage(_RTFBox.Handle, WM_COPY, 0, 0);				
+					_RTFBox.Copy();				
 				else if(e.Button == _PasteButton)
-					SendMessage(_RTFBox.Handle, WM_PASTE, 0, 0);				
+					_RTFBox.Paste();				
 				else if(e.Button == _WordWrapButton)
 					_RTFBox.WordWrap = _WordWrapButton.Pushed;				
 				else if(e.Button == _BoldButton)
@@ -518,22 +508,22 @@ namespace CalnoDor.BOF.GUI
 
 		private void _CutItem_Click(object sender, System.EventArgs e)
 		{
-			SendMessage(_RTFBox.Handle, WM_CUT, 0, 0);		
+			_RTFBox.Cut();		
 		}
 
 		private void _CopyItem_Click(object sender, System.EventArgs e)
 		{
-			SendMessage(_RTFBox.Handle, WM_COPY, 0, 0);
+			_RTFBox.Copy();
 		}
 
 		private void _PasteItem_Click(object sender, System.EventArgs e)
 		{
-			SendMessage(_RTFBox.Handle, WM_PASTE, 0, 0);
+			_RTFBox.Paste();
 		}
 
 		private void _DeleteItem_Click(object sender, System.EventArgs e)
 		{
-			SendMessage(_RTFBox.Handle, WM_CLEAR, 0, 0);
+			_RTFBox.SelectedText = "";
 		}
 
 		#region IBOInspectorControl Members

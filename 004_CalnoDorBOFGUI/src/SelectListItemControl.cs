@@ -5,8 +5,6 @@ using DevExpress.XtraGrid.Views.Grid;
 using System.ComponentModel;
 using System.Data.SqlClient;
 
-using CalnoDor.BOF.Classes;
-
 namespace CalnoDor.BOF.GUI
 {
 	public class SelectListItemControl : UserControl, IBOInspectorControl

@@ -26,9 +26,18 @@ namespace CalnoDor.BOF.GUI
   /// </summary>
   public class SelectListItemForm : Form
   {
-    // Simulates a key press
-    [DllImport("USER32.DLL",CharSet = CharSet.Ansi,CallingConvention=CallingConvention.StdCall, SetLastError = true)]
-    static extern void keybd_event(byte bVk, byte bScan, long dwFlags, IntPtr dwExtraInfo);
+    // Simulates a key press: sends the key again to the control that has the focus now
+    static void SendKey(KeyEventArgs e)
+    {
+      switch (e.KeyCode)
+      {
+        case Keys.Down: SendKeys.Send("{DOWN}"); break;
+        case Keys.Up: SendKeys.Send("{UP}"); break;
+        case Keys.PageDown: SendKeys.Send("{PGDN}"); break;
+        case Keys.PageUp: SendKeys.Send("{PGUP}"); break;
+        default: SendKeys.Send(e.Shift ? ((char)e.KeyValue).ToString() : ((char)e.KeyValue).ToString().ToLower()); break;
+      }
+    }
     
     #region Fields and Properties
 		private System.Windows.Forms.Button CancelBtn;
@@ -746,25 +755,25 @@ namespace CalnoDor.BOF.GUI
     }
     private void SelectListItemForm_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
     {
-      // Navigation keys pressed elsewhere move focus to the list. keybd_event then sends the key
-      // again as a key-down, so the newly focused control handles it.
+      // Navigation keys pressed elsewhere move focus to the list. SendKey then sends the key
+      // again, so the newly focused control handles it.
       if ((e.KeyCode == Keys.Down || e.KeyCode == Keys.Up || e.KeyCode == Keys.PageUp || e.KeyCode == Keys.PageDown))
       {
         if (grid != null && !grid.Focused)
         {
           grid.Focus();
-          keybd_event(Convert.ToByte(e.KeyValue), 0, 0, IntPtr.Zero);
+          SendKey(e);
         }
         else if (treeView != null && !treeView.Focused)
         {
           treeView.Focus();
-          keybd_event(Convert.ToByte(e.KeyValue), 0, 0, IntPtr.Zero);
+          SendKey(e);
         }
       }
       else if (e.KeyCode >=Keys.D0 && e.KeyCode <=Keys.Z && !SearchTextBox.Focused)
       {
         SearchTextBox.Focus();
-        keybd_event(Convert.ToByte(e.KeyValue), 0, 0, IntPtr.Zero);
+        SendKey(e);
       }
       return;
     }

@@ -5,7 +5,6 @@ namespace CalnoDor.BOF.GUI
 	using System.ComponentModel;
 	using System.Windows.Forms; 
 	using System.Xml.Serialization;
-	using CalnoDor.BOF.Classes;
 	using System.IO;
 
 	/// <summary>

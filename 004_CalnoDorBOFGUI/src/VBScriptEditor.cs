@@ -3,8 +3,6 @@ using System.Windows.Forms;
 
 using Talvoria.Scintilla;
 
-using CalnoDor.BOF.Classes;
-
 namespace CalnoDor.BOF.GUI
 {
 	public partial class VBScriptEditor : ScintillaEditor

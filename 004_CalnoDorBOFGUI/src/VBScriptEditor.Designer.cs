@@ -1,0 +1,16 @@
+namespace CalnoDor.BOF.GUI
+{
+	partial class VBScriptEditor
+	{
+		#region Component Designer generated code
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			components = new System.ComponentModel.Container();
+		}
+		#endregion
+	}
+}
