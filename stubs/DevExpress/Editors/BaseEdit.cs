@@ -121,12 +121,14 @@ namespace DevExpress.XtraEditors
 				_Item.RaiseKeyPress(this, e);
 		}
 
+		internal bool _KeyFromInner;
+
 		/// <summary>Places an inner control in the edit and passes its keys and mouse clicks on.</summary>
 		internal void HostControl(Control inner)
 		{
 			inner.KeyDown += delegate(object sender, KeyEventArgs e) { OnKeyDown(e); };
 			inner.KeyUp += delegate(object sender, KeyEventArgs e) { OnKeyUp(e); };
-			inner.KeyPress += delegate(object sender, KeyPressEventArgs e) { OnKeyPress(e); };
+			inner.KeyPress += delegate(object sender, KeyPressEventArgs e) { _KeyFromInner = true; try { OnKeyPress(e); } finally { _KeyFromInner = false; } };
 			inner.DoubleClick += delegate(object sender, EventArgs e) { OnDoubleClick(e); };
 			Controls.Add(inner);
 		}
@@ -241,6 +243,14 @@ namespace DevExpress.XtraEditors
 		{
 			if (!_Showing && !_TextBox.ReadOnly)
 				EditValue = _TextBox.Text;
+		}
+
+		protected override void OnKeyPress(KeyPressEventArgs e)
+		{
+			base.OnKeyPress(e);
+			// A character sent to the edit itself (a grid starting the edit by typing) goes into the text box.
+			if (!e.Handled && !_KeyFromInner && !char.IsControl(e.KeyChar) && !_TextBox.ReadOnly)
+				_TextBox.SelectedText = e.KeyChar.ToString();
 		}
 
 		protected override void OnGotFocus(EventArgs e)

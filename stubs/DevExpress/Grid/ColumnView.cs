@@ -281,12 +281,6 @@ namespace DevExpress.XtraGrid.Views.Base
 			FocusFromManager();
 		}
 
-		internal void Unbind()
-		{
-			UnhookData();
-			BuildRows();
-		}
-
 		private void UnhookData()
 		{
 			if (_Manager != null)
