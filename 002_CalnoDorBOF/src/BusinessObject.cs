@@ -90,7 +90,7 @@ namespace CalnoDor.BOF
 		{
 			get { return _State; }
 			// Transition rules: Created never becomes Modified and Modified never falls back to
-			// Unchanged; any other state accepts the new value. An unknown current state ignores
+			// Created; any other state accepts the new value. An unknown current state ignores
 			// the assignment.
 			set
 			{
@@ -104,7 +104,7 @@ namespace CalnoDor.BOF
 					    _State = value;
 					    break;
 				    case BusinessObjectState.Modified:
-					    if (value == BusinessObjectState.Unchanged) return;
+					    if (value == BusinessObjectState.Created) return;
 					    _State = value;
 					    break;
 				    case BusinessObjectState.Deleted:
