@@ -157,13 +157,15 @@ namespace CalnoDor.BOF.GUI
 
 		#region Event handlers
 		/// <summary>
-		/// The inspector's pending input is posted first. While a field shows an error the dialog
-		/// stays open with the error marks.
+		/// The inspector's pending input is posted first: taking the focus makes the box being
+		/// typed in give up its text, as a mouse click does (Enter leaves the focus in the box).
+		/// While a field shows an error the dialog stays open with the error marks.
 		/// </summary>
 		private void OKBtn_Click(object sender, System.EventArgs e)
 		{
 			try
 			{
+				OKBtn.Focus();
 				BOInspector.PostChanges();
 				if (BOInspector.ErrorCount > 0)
 					return;

@@ -8,12 +8,13 @@ namespace CalnoDor.BOF.GUI
 {
 	/// <summary>
 	/// Read-only Details view of a BusinessObjectList: one column per visible field, captioned
-	/// with the field's display name, and row i showing ObjectList[i]. Adds and removals on the
-	/// list show at once; an object changed in place is shown again through RedrawItems.
+	/// with the field's display name, and row i showing ObjectList[i], the list's display view
+	/// (a removal there marks an existing object deleted in the list). Adds and removals show at
+	/// once; an object changed in place is shown again through RedrawItems.
 	/// </summary>
 	public class DataListView : System.Windows.Forms.ListView
 	{
-		private BusinessObjectList _ObjectList = null;
+		private BusinessObjectDisplayList _ObjectList = null;
 		private ArrayList _Fields = new ArrayList();
 		private bool _AllowSort = true;
 		private int _SortColumn = -1;
@@ -28,7 +29,7 @@ namespace CalnoDor.BOF.GUI
 		}
 
 		#region Properties
-		public BusinessObjectList ObjectList
+		public BusinessObjectDisplayList ObjectList
 		{
 			get { return _ObjectList; }
 		}
@@ -71,8 +72,16 @@ namespace CalnoDor.BOF.GUI
 		{
 			if (_ObjectList != null)
 				_ObjectList.ListChanged -= new ListChangedEventHandler(ObjectList_ListChanged);
-			_ObjectList = list;
+			_ObjectList = list == null ? null : (BusinessObjectDisplayList)list.GetList();
+			if (_ObjectList != null)
+				_ObjectList.ListChanged += new ListChangedEventHandler(ObjectList_ListChanged);
 			_SortColumn = -1;
+			FillList();
+		}
+
+		private void FillList()
+		{
+			BusinessObjectDisplayList list = _ObjectList;
 			BeginUpdate();
 			try
 			{
@@ -81,7 +90,6 @@ namespace CalnoDor.BOF.GUI
 				_Fields.Clear();
 				if (list == null)
 					return;
-				list.ListChanged += new ListChangedEventHandler(ObjectList_ListChanged);
 				foreach (FieldMaster fm in list.TableMaster.GetFieldList())
 				{
 					if (!fm.Hidden && fm.EditStyle != FieldEditStyle.NotVisible)
@@ -166,7 +174,7 @@ namespace CalnoDor.BOF.GUI
 			else if (e.ListChangedType == ListChangedType.ItemDeleted)
 				Items.RemoveAt(e.NewIndex);
 			else
-				SetObjectList(_ObjectList);
+				FillList();
 		}
 		#endregion
 

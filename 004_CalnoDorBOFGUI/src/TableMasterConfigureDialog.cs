@@ -283,11 +283,12 @@ namespace CalnoDor.BOF.GUI
 		#endregion
 
 		/// <summary>
-		/// The inspector's pending input is posted first; while a field shows an error the
-		/// dialog stays open.
+		/// The inspector's pending input is posted first (taking the focus makes the box being
+		/// typed in give up its text); while a field shows an error the dialog stays open.
 		/// </summary>
 		private void OkBtn_Click(object sender, System.EventArgs e)
 		{
+			OkBtn.Focus();
 			BOInspector.PostChanges();
 			if (BOInspector.ErrorCount == 0)
 				DialogResult = DialogResult.OK;
