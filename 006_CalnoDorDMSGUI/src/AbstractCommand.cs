@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace CalnoDor.DMS.GUI
 {
-	public enum CommandType{Category,Command}
+	public enum CommandType{Category,Command,ClientSideMenu=Category,Reference=Command,Null=Category}
     
 	public abstract class AbstractCommand
 	{

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Reflection;
-using CalnoDor.DMS.DMSServiceInterfaces;
 using CalnoDor.BOF.GUI;
 
 namespace CalnoDor.DMS.GUI

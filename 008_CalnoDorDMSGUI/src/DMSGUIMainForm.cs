@@ -5,11 +5,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Resources;
 using System.Data;
-using CalnoDor.DMS.Localization;
 using CalnoDor.BOF;
-using CalnoDor.BOF.Build;
 using CalnoDor.BOF.GUI;
-using CalnoDor.BOF.Classes;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.LookAndFeel;
@@ -836,9 +833,12 @@ namespace CalnoDor.DMS.GUI
                 CreateCommandArrayGUIMenu(commands, null);
                 for (int i = 0; i < MainMenu.MenuItems.Count; i++)
                     DisableEmptyMenus(MainMenu.MenuItems[i]);
-                // Window should be last and help - too
-                windowMenuItem.Index = mainMenu.MenuItems.Count-1;
-                helpItem.Index = mainMenu.MenuItems.Count - 1;
+                // Window should be last and help - too. Moved by removing and adding again, which
+                // also puts them on a menu that RecreateMenus made new.
+                mainMenu.MenuItems.Remove(windowMenuItem);
+                mainMenu.MenuItems.Add(windowMenuItem);
+                mainMenu.MenuItems.Remove(helpItem);
+                mainMenu.MenuItems.Add(helpItem);
                 // The shortcut toolbar is shown only when some command asked for a toolbar button.
                 ShortcutToolBar.Visible = ShortcutToolBar.Buttons.Count > 0;
             }
@@ -1415,7 +1415,7 @@ namespace CalnoDor.DMS.GUI
 			// While the product is unregistered, the registration dialog opens at the first tick
 			// (interval 2000 ms) and then every 600000 ms (10 minutes). A registered product stops
 			// the timer.
-			if (Service.TrialStatus != TrialStatus.RegisteredProduct)
+			if (Service.TrialStatus != (int)TrialStatus.RegisteredProduct)
 			{
 				// The timer is paused during the modal dialog so a tick in its message loop does
 				// not open a second one.
@@ -1431,6 +1431,7 @@ namespace CalnoDor.DMS.GUI
 		private void DMSGUIMainForm_Load(object sender, System.EventArgs e)
 		{
 			Localize();
+			trialTimer.Enabled = true;
 		}
 
 		private void DMSGUIMainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)

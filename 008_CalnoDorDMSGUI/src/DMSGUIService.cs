@@ -561,11 +561,11 @@ namespace CalnoDor.DMS.GUI
         #endregion
 
 		#region Service properties
-		public IApplicationMainForm ApplicationMainForm
+		public DMSGUIMainForm ApplicationMainForm
 		{
 			get
 			{
-				return _ApplicationMainForm;
+				return (DMSGUIMainForm)_ApplicationMainForm;
 			}
 			set
 			{

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using CalnoDor.BOF;
 using CalnoDor.BOF.GUI;
-using CalnoDor.DMS.DMSServiceInterfaces;
 
 namespace CalnoDor.DMS.GUI
 {

@@ -17,7 +17,7 @@ namespace CalnoDor.DMS.GUI
 		private System.Windows.Forms.Panel panel1;
 		private ListView dsListView;
 		private System.Windows.Forms.Panel panel3;
-		private CalnoDor.DMS.DMSGUIService _Service;
+		private CalnoDor.DMS.GUI.DMSGUIService _Service;
 		private System.Windows.Forms.Button createRepositoryButton;
 		private System.Windows.Forms.Button deleteButton;
 		private System.Windows.Forms.Button editButton;

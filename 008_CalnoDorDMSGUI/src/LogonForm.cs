@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using CalnoDor.BOF;
 using CalnoDor.BOF.GUI;
-using CalnoDor.BOF.Utilities;
 using System.Security.Principal;
 
 namespace CalnoDor.DMS.GUI
@@ -229,6 +228,7 @@ namespace CalnoDor.DMS.GUI
         {
             LogonForm loginForm = new LogonForm();
             loginForm.Service = service;
+            loginForm.Localize();
             string useName = service.DMSService.BOFService.SecurityInformation.UserName;
             // The name is filled in before any radio button is checked. If Trusted is checked
             // below, its handler saves this text as oldUserName, so unchecking Trusted later

@@ -1,10 +1,6 @@
 using System;
 using CalnoDor.DMS;
-using CalnoDor.DMS.SaveExtensions;
 using CalnoDor.DMS.GUI;
-using CalnoDor.BA.BusinessArchitect;
-using CalnoDor.BA.BusinessArchitect.GUI;
-using CalnoDor.BA.ProcessArchitect.GUI;
 
 using NineRays.Reporting;
 
