@@ -86,7 +86,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 		/// it was finished or cancelled. ImportedTables and MenuItems are filled only when the
 		/// result is OK, so after Cancel they stay null.
 		/// </summary>
-		public static ApplicationWizzardForm Execute(DMSGUIService service)
+		public static ApplicationWizzardForm Execute(DMSGUIService service, bool importTablesOnly = false)
 		{
 			ApplicationWizzardForm form = new ApplicationWizzardForm();
 			form.Service = service;
@@ -101,6 +101,18 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 			form.nextButton.Visible = true;
 
 			form.Localize();
+
+			// The import schema wizard opens on the table page and is finished from there.
+			if (importTablesOnly)
+			{
+				form.Text = form.Service.NLSManager["ImportSchemaCommand.Text"];
+				form.firstPanel.Visible = false;
+				form.secondPanel.Visible = true;
+				form.nextButton.Visible = false;
+				form.finishButton.Visible = true;
+				form.GetCatalogs();
+				form.GetSchemaTables();
+			}
 
 			if (form.ShowDialog(form.Service.ApplicationMainForm) == DialogResult.OK)
 			{

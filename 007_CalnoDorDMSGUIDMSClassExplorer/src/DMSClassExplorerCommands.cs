@@ -9,7 +9,6 @@ using CalnoDor;
 using CalnoDor.BOF;
 using CalnoDor.BOF.GUI;
 using CalnoDor.DMS;
-using CalnoDor.DMS.DMSServiceInterfaces;
 using CalnoDor.DMS.GUI;
 
 namespace CalnoDor.DMS.GUI.DMSClassExplorer

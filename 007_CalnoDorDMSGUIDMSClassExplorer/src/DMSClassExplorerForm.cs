@@ -652,7 +652,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer	{
 		/// </summary>
 		private void ImportTables()	{
 			try	{
-				Command commandImportTables = this.Service.FindCommand("ImportTables");
+				AbstractCommand commandImportTables = this.Service.FindCommand("ImportTables");
 				if (((Boolean)commandImportTables.Execute()))	{
 					RefreshCE();
 				}
