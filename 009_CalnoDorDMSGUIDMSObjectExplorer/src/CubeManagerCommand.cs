@@ -1,8 +1,6 @@
 using System;
 using CalnoDor.BOF;
 using CalnoDor.BOF.GUI;
-using CalnoDor.BOF.Classes;
-using CalnoDor.DMS.DMSServiceInterfaces;
 
 namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 {

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Forms;
 using CalnoDor.BOF;
 using CalnoDor.BOF.GUI;
-using CalnoDor.DMS.DMSServiceInterfaces;
 
 namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 {

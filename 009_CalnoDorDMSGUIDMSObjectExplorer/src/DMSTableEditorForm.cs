@@ -47,7 +47,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
         private System.Windows.Forms.ContextMenu ActionsMenu;
         internal System.Windows.Forms.StatusBar statusBar1;
         /// <summary>
-        /// Maps a context menu item's Handle to its SubroutineItemDesc, for the click handlers.
+        /// Maps a context menu item to its SubroutineItemDesc, for the click handlers.
         /// </summary>
         private Hashtable _SubroutineMenuHash;
         private bool _TabChangeEnabled = true;
@@ -734,9 +734,9 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                     SubroutineItemDesc subroutineDesc = new SubroutineItemDesc();
                     subroutineDesc.subroutineName = (string) subroutine["NAME"].Value;
-                    // The click handlers find the subroutine name by the menu item's Handle, so
-                    // every context menu item added here must be registered under its Handle.
-                    _SubroutineMenuHash.Add(menuItem.Handle, subroutineDesc);
+                    // The click handlers find the subroutine name by the menu item itself (Mono
+                    // gives every menu item the same Handle), so each item added here is registered.
+                    _SubroutineMenuHash.Add(menuItem, subroutineDesc);
 
                     DevExpress.XtraBars.BarButtonItem barButtonItem = new DevExpress.XtraBars.BarButtonItem(barManager1, (string) subroutine["DESCRIPTION"].Value);
                     // Bar items carry their SubroutineItemDesc in Tag. ExecuteDefaultItem casts
@@ -795,7 +795,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                     SubroutineItemDesc subroutineDesc = new SubroutineItemDesc();
                     subroutineDesc.subroutineName = (string) subroutine["NAME"];
-                    _SubroutineMenuHash.Add(menuItem.Handle, subroutineDesc);
+                    _SubroutineMenuHash.Add(menuItem, subroutineDesc);
 
                     DevExpress.XtraBars.BarButtonItem barButtonItem = new DevExpress.XtraBars.BarButtonItem(barManager1, (string) subroutine["DESCRIPTION"]);
                     barButtonItem.Tag = subroutineDesc;
@@ -2541,7 +2541,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
         {
 			 try
 			 {
-                string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[((System.Windows.Forms.MenuItem)sender).Handle]).subroutineName;
+                string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[sender]).subroutineName;
                  
 				 ((AbstractGUIService) _Service).DMSService.BOFService.RunSubroutine(moduleName, "Run",
 					 SelectedObject, objectList, _QueryTagObject);
@@ -2571,7 +2571,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
         private void PrintReportItem_Click(object sender, System.EventArgs e)
         {
-            string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[((System.Windows.Forms.MenuItem)sender).Handle]).subroutineName;
+            string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[sender]).subroutineName;
             PrintReport(moduleName);
         }
 
@@ -2678,7 +2678,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
         {
 			 try
 			 {
-                string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[((System.Windows.Forms.MenuItem)sender).Handle]).subroutineName;
+                string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[sender]).subroutineName;
 
 				 ((AbstractGUIService) _Service).DMSService.BOFService.RunSubroutine(moduleName, "Run",
                      SelectedObject, objectList, _QueryTagObject);
@@ -2975,6 +2975,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     UpLevelButton.Visible = true;
                     UpLevelBarButton.Visibility = DevExpress.XtraBars.BarItemVisibility.Always;
                 }
+                // Focus leaves the pages first: Mono moves it to the emptied tab control otherwise.
+                ActiveControl = tabControl;
                 tabControl.TabPages.Clear();
                 _TableViews.Clear();
                 for (int i = 0; i < masterChildren.Length; i++)
@@ -3346,6 +3348,9 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                             // cannot make the reader load external entities or documents.
                             readerSettings.DtdProcessing = DtdProcessing.Prohibit;
                             readerSettings.XmlResolver = null;
+                            // The exported files are indented; BusinessObject.ReadXml expects no
+                            // whitespace nodes between its elements.
+                            readerSettings.IgnoreWhitespace = true;
                             using (XmlReader reader = XmlReader.Create(stream, readerSettings))
                             {
                                 // FilterIndex is 1-based: 1 is the "*.obj" filter, read as a

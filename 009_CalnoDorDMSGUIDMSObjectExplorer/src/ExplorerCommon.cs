@@ -52,7 +52,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 	{
 		ListView=0,
 		DataGrid=1,
-		TreeView=2
+		TreeView=2,
+		Detail=ListView
 	};
 	public delegate BusinessObjectList TERefreshListDelegate(DMSTableEditorForm sender);
 	internal class QueryCondition

@@ -8,7 +8,6 @@ using CalnoDor.DMS ;
 using CalnoDor.DMS.GUI;
 using System.Collections;
 using DevExpress.XtraTreeList;
-using CalnoDor.DMS.DMSServiceInterfaces;
 
 namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 {

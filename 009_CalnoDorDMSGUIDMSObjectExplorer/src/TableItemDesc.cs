@@ -1,6 +1,5 @@
 using CalnoDor.BOF;
 using CalnoDor.BOF.GUI;
-using CalnoDor.BOF.Classes;
 
 namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 {
