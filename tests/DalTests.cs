@@ -53,10 +53,8 @@ namespace CalnoDor.Tests
 
 		public static BOFService NewService(string databaseFile, string password)
 		{
-			string nlsFile = Path.Combine(Path.GetTempPath(), "DalTestsENNLS.xml");
-			File.WriteAllText(nlsFile, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<NLS>\n</NLS>\n");
 			BOFService service = new BOFService();
-			service.Configuration.NLSFileName = nlsFile;
+			service.Configuration.NLSFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ENNLS.xml");
 			service.Configuration.DALProviderFileName = typeof(CalnoDor.BOF.DALProviders.OleDbDALProvider).Assembly.Location;
 			service.Configuration.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + databaseFile;
 			service.Initialize();
@@ -95,7 +93,7 @@ namespace CalnoDor.Tests
 		/// Fields are NAME:DATATYPE[:LINK_TABLE]; the first one is the key. The role of the
 		/// administrator gets every right on the table.
 		/// </summary>
-		void Describe(string table, params string[] fields)
+		public void Describe(string table, params string[] fields)
 		{
 			string key = fields[0].Split(':')[0];
 			BusinessObject master = New("BOF__TABLE_MASTER", "TABLE_NAME", table, "DISPLAY_NAME", table, "KEY_FIELDS", key,
