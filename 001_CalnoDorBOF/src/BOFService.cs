@@ -1071,7 +1071,7 @@ namespace CalnoDor.BOF
 			{
 				// The file is checked before anything changes, so a missing schema file stops the
 				// upgrade before the provider upgrade runs.
-				string fileName = AppDomain.CurrentDomain.BaseDirectory+"Repository\\empty.schema";
+				string fileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Repository\\empty.schema");
 				if(!System.IO.File.Exists(fileName))
 				{
 					Exception ex = new Exception(NLSManager["err_SchemaFileNotExists"]);
