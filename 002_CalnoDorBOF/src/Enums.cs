@@ -173,7 +173,7 @@ namespace CalnoDor.BOF
 		Trusted = 2,
 
 		None = ApplicationServer,
-		User = DatabaseServer,
+		User = ApplicationServer,
 		Windows = Trusted
 	}
 
@@ -196,19 +196,14 @@ namespace CalnoDor.BOF
 	{
 		Left = 0,
 		Center = 1,
-		Right = 2,
-
-		Near = Left
+		Right = 2
 	}
 
 	public enum FormatStyleVAlignment
 	{
 		Top = 0,
 		Middle = 1,
-		Bottom = 2,
-
-		Near = Top,
-		Center = Middle
+		Bottom = 2
 	}
 
 	/// <summary>

@@ -235,6 +235,8 @@ namespace CalnoDor.BOF.GUI
             }
 
             _BO = businessObject;
+            if (_BO.Children == null || _BO.Children.Count == 0)
+                Service.BLLayers[_BO.TableName].LoadChildren(_BO);
 			
 			LocalizeControls();
 

@@ -519,15 +519,15 @@ namespace CalnoDor.BOF.GUI
                         DevExpress.Utils.HorzAlignment hAlignment;
                         if (formatStyle.HAlignment == FormatStyleHAlignment.Center)
                             hAlignment = DevExpress.Utils.HorzAlignment.Center;
-                        else if (formatStyle.HAlignment == FormatStyleHAlignment.Near)
+                        else if (formatStyle.HAlignment == FormatStyleHAlignment.Left)
                             hAlignment = DevExpress.Utils.HorzAlignment.Near;
                         else
                             hAlignment = DevExpress.Utils.HorzAlignment.Far;
 
                         DevExpress.Utils.VertAlignment vAlignment;
-                        if (formatStyle.VAlignment == FormatStyleVAlignment.Center)
+                        if (formatStyle.VAlignment == FormatStyleVAlignment.Middle)
                             vAlignment = DevExpress.Utils.VertAlignment.Center;
-                        else if (formatStyle.VAlignment == FormatStyleVAlignment.Near)
+                        else if (formatStyle.VAlignment == FormatStyleVAlignment.Top)
                             vAlignment = DevExpress.Utils.VertAlignment.Top;
                         else
                             vAlignment = DevExpress.Utils.VertAlignment.Bottom;

@@ -75,6 +75,7 @@ namespace CalnoDor.BOF.GUI
                         form.QueryTag["DISPLAY_NAME"].Value = _MenuItem["OBJECT_NAME"].ToString() + ": " + Service.NLSManager["nls_QueryTagCaption"];
                         
                     }
+                    queryTagBll.Save(form.QueryTag);
                     // The menu item keeps the tag's TABLE_NAME as its key and holds the tag object
                     // itself as the link.
                     _MenuItem["QUERY_TAG"].Value = form.QueryTag["TABLE_NAME"].Value;

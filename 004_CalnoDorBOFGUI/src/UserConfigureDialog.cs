@@ -699,6 +699,7 @@ namespace CalnoDor.BOF.GUI
 			}
 
 			_AssignedRoles.Add( membershipBO );
+			_BO.State = BusinessObjectState.Modified;
 
 			int index = ( availableRolesListBox.DataSource as BusinessObjectDisplayList ).Find( "USER_NAME", role );
 
@@ -716,6 +717,7 @@ namespace CalnoDor.BOF.GUI
 				return;
 
 			( assignedRolesListBox.DataSource as BusinessObjectDisplayList ).Remove( bo );
+			_BO.State = BusinessObjectState.Modified;
 
 			BusinessObject list = Service.BusinessObjectFactories[ "BOF__SYSTEM_USERS" ].CreateBusinessObject(
 				Service.Tables[ "BOF__SYSTEM_USERS" ] );
@@ -825,6 +827,7 @@ namespace CalnoDor.BOF.GUI
 			}
 
 			_AssignedFunctions.Add( membershipBO );
+			_BO.State = BusinessObjectState.Modified;
 
 			if( this._AvailableFunctions.ContainsKey( functionId ) )
 			{
@@ -845,6 +848,7 @@ namespace CalnoDor.BOF.GUI
 				return;
 
 			_AssignedFunctions.Remove( bo );
+			_BO.State = BusinessObjectState.Modified;
 
 			this._AvailableFunctions.Add( functionId, this._Service.PermissionManager.SystemCommands[ functionId ] );
 		}
