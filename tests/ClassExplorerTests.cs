@@ -118,7 +118,11 @@ namespace CalnoDor.Tests
 				done.Set();
 			});
 			if (!done.WaitOne(TimeSpan.FromMinutes(2)))
-				throw new TimeoutException("A dialog stayed open.");
+			{
+				Form[] forms = Application.OpenForms.Cast<Form>().ToArray();
+				throw new TimeoutException("A dialog stayed open: " + string.Join("; ", forms.Where(f => f.Modal).Select(Describe)) +
+					" (open forms: " + string.Join(", ", forms.Select(f => f.GetType().Name)) + ")");
+			}
 			if (error != null)
 				ExceptionDispatchInfo.Capture(error).Throw();
 		}
@@ -181,6 +185,19 @@ namespace CalnoDor.Tests
 		{
 			dialog.Tag = (dialog.Tag == null ? "" : dialog.Tag + ": ") + string.Join("|", Find<TextBox>(dialog).Select(t => t.Text));
 			dialog.DialogResult = DialogResult.Cancel;
+		}
+
+		/// <summary>
+		/// A dialog as a timeout names it: its type, caption and texts (a message box keeps its
+		/// text in a field of its own).
+		/// </summary>
+		static string Describe(Form dialog)
+		{
+			FieldInfo message = dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			IEnumerable<string> texts = Find<Control>(dialog).Where(c => (c is Label || c is TextBoxBase) && c.Text != "").Select(c => c.Text);
+			if (message != null)
+				texts = texts.Concat(new[] { (string)message.GetValue(dialog) });
+			return dialog.GetType().Name + " \"" + dialog.Text + "\" [" + string.Join(" | ", texts) + "]" + (dialog.Tag is string ? " " + dialog.Tag : "");
 		}
 
 		public static IEnumerable<T> Find<T>(Control root) where T : Control
