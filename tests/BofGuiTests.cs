@@ -161,6 +161,22 @@ namespace CalnoDor.Tests
 			});
 		}
 
+		[Fact]
+		public void SelectListItemForm_OpensAgainAtTheSizeItWasLeftAt()
+		{
+			Ui.Run(delegate
+			{
+				int[] widths = new int[2];
+				foreach (int i in new int[] { 0, 1 })
+					Ui.Answering(() => new SelectListItemForm().Execute(_Service.Tables["CUSTOMERS"], null, "Customers", ""), delegate (Form f)
+					{
+						widths[i] = f.Width;
+						Ui.Ok(f);
+					});
+				Assert.Equal(widths[0], widths[1]);
+			});
+		}
+
 		/// <summary>
 		/// The inspector takes a text when its box loses the focus.
 		/// </summary>

@@ -92,9 +92,14 @@ namespace CalnoDor.Tests
 	{
 		static readonly BlockingCollection<Action> _Steps = new BlockingCollection<Action>();
 		static int _Depth;
+		static Exception _Unhandled;
 
 		static Ui()
 		{
+			// Mono, with no user at the screen, ends the application on an exception a window's
+			// message handler leaves: every form is closed and the loop of an outer dialog waits
+			// for ever. Such an exception fails the step instead.
+			Application.ThreadException += delegate (object sender, ThreadExceptionEventArgs e) { _Unhandled = _Unhandled ?? e.Exception; };
 			Thread thread = new Thread(delegate () { foreach (Action step in _Steps.GetConsumingEnumerable()) step(); });
 			thread.IsBackground = true;
 			thread.SetApartmentState(ApartmentState.STA);
@@ -115,6 +120,8 @@ namespace CalnoDor.Tests
 				{
 					error = ex;
 				}
+				error = _Unhandled ?? error;
+				_Unhandled = null;
 				done.Set();
 			});
 			if (!done.WaitOne(TimeSpan.FromMinutes(2)))

@@ -431,7 +431,6 @@ namespace CalnoDor.BOF.GUI
         }
       }
       this.ActiveControl = SearchTextBox;
-      LoadPreferences();
       // Localize
       this.ReturnNullButton.Text = TableMaster.DefaultService.NLSManager["SelectListItemForm.ReturnNullButton.Text"];
  
@@ -744,6 +743,9 @@ namespace CalnoDor.BOF.GUI
 
     private void SelectListItemForm_Load(object sender, EventArgs e)
     {
+      // The saved bounds are applied once the form has scaled itself to its font, so they are
+      // not scaled again.
+      LoadPreferences();
       // Setting Text raises TextChanged, so the initial text positions the list as if typed. The
       // caret is then put at the end so further typing appends.
       if (_InitialText.Length != 0)
