@@ -279,6 +279,28 @@ namespace CalnoDor.Tests
 			});
 		}
 
+		/// <summary>
+		/// The bars of the default style show their items; Print, with no printer on the machine,
+		/// previews the list's pages.
+		/// </summary>
+		[Fact]
+		public void TableEditor_Bars_ShowTheirItemsAndPrintPreviewsTheList()
+		{
+			Ui.Run(delegate
+			{
+				DMSTableEditorForm editor = Open<DMSTableEditorForm>("Customers grid");
+				ToolStripItem[] items = Ui.Find<ToolStrip>(editor).Where(s => s.Visible).SelectMany(s => s.Items.Cast<ToolStripItem>())
+					.Where(i => i.Available && !(i is ToolStripSeparator)).ToArray();
+				Assert.Equal(new[] { "New Object", "Edit object", "Delete object", "Save changes", "Open", "Copy", "Refresh", "Print", "Actions", "Export/Import" },
+					items.Select(i => i.Text.Trim()).ToArray());
+				ToolStripItem print = ((ToolStripSplitButton)items[7]).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Print");
+				int pages = 0;
+				Assert.Equal("GridPreviewForm", Shown(print.PerformClick, f => { pages = Ui.Find<PictureBox>(f).Count(p => p.Image != null); f.Close(); }));
+				Assert.Equal(1, pages);
+				Quiet(editor.Close);
+			});
+		}
+
 		[Fact]
 		public void StoredQuery_ShowsTheRowsOfItsParameter()
 		{

@@ -215,12 +215,16 @@ namespace DevExpress.XtraBars
 		}
 	}
 
+	/// <summary>The manager's dock controls; one added without a Dock takes Top, Bottom, Left, Right in the order added.</summary>
 	public class BarDockControls
 	{
+		private static readonly DockStyle[] _Sides = { DockStyle.Top, DockStyle.Bottom, DockStyle.Left, DockStyle.Right };
 		private readonly List<BarDockControl> _Controls = new List<BarDockControl>();
 
 		public void Add(BarDockControl control)
 		{
+			if (control.Dock == DockStyle.None && _Controls.Count < _Sides.Length)
+				control.Dock = _Sides[_Controls.Count];
 			_Controls.Add(control);
 		}
 

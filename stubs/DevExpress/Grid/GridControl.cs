@@ -181,7 +181,7 @@ namespace DevExpress.XtraGrid
 			Bind();
 		}
 
-		/// <summary>Shows the main view's visible columns and rows in a print preview.</summary>
+		/// <summary>Shows the main view's visible columns and rows in a print preview; it needs no printer.</summary>
 		public void ShowPreview()
 		{
 			ColumnView view = _MainView as ColumnView;
@@ -190,15 +190,14 @@ namespace DevExpress.XtraGrid
 			try
 			{
 				using (PrintDocument document = new PrintDocument())
-				using (PrintPreviewDialog dialog = new PrintPreviewDialog())
 				{
 					GridPrinter printer = new GridPrinter(view);
 					Form form = FindForm();
 					document.DocumentName = form != null ? form.Text : Name;
 					document.BeginPrint += new PrintEventHandler(printer.BeginPrint);
 					document.PrintPage += new PrintPageEventHandler(printer.PrintPage);
-					dialog.Document = document;
-					dialog.ShowDialog(form);
+					using (GridPreviewForm dialog = new GridPreviewForm(document, printer))
+						dialog.ShowDialog(form);
 				}
 			}
 			catch (Exception ex)
@@ -288,6 +287,78 @@ namespace DevExpress.XtraGrid
 				RectangleF inner = new RectangleF(bounds.X + 2, bounds.Y, Math.Max(0, bounds.Width - 4), bounds.Height);
 				graphics.DrawString(text, font, Brushes.Black, inner, format);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The pages of a grid's document drawn on the screen one below the other, on the printer's
+	/// page or, with no printer, on an A4 page with inch margins; Print sends the document to the printer.
+	/// </summary>
+	internal class GridPreviewForm : Form
+	{
+		private readonly FlowLayoutPanel _Pages = new FlowLayoutPanel();
+
+		public GridPreviewForm(PrintDocument document, GridPrinter printer)
+		{
+			Text = "Preview - " + document.DocumentName;
+			ClientSize = new Size(880, 640);
+			StartPosition = FormStartPosition.CenterParent;
+			ShowInTaskbar = false;
+			_Pages.Dock = DockStyle.Fill;
+			_Pages.AutoScroll = true;
+			_Pages.FlowDirection = FlowDirection.TopDown;
+			_Pages.WrapContents = false;
+			_Pages.BackColor = SystemColors.AppWorkspace;
+			ToolStrip tools = new ToolStrip();
+			tools.GripStyle = ToolStripGripStyle.Hidden;
+			tools.Items.Add("Print", null, delegate { Print(document); });
+			tools.Items.Add("Close", null, delegate { Close(); });
+			Controls.Add(_Pages);
+			Controls.Add(tools);
+
+			PageSettings settings = document.PrinterSettings.IsValid ? document.DefaultPageSettings : null;
+			Rectangle bounds = settings != null ? settings.Bounds : new Rectangle(0, 0, 827, 1169);
+			Margins margins = settings != null ? settings.Margins : new Margins(100, 100, 100, 100);
+			Rectangle marginBounds = Rectangle.FromLTRB(margins.Left, margins.Top, bounds.Width - margins.Right, bounds.Height - margins.Bottom);
+			PrintPageEventArgs page;
+			printer.BeginPrint(document, new PrintEventArgs());
+			do
+			{
+				Bitmap image = new Bitmap(bounds.Width, bounds.Height);
+				image.SetResolution(100, 100);
+				using (Graphics graphics = Graphics.FromImage(image))
+				{
+					graphics.Clear(Color.White);
+					page = new PrintPageEventArgs(graphics, marginBounds, new Rectangle(Point.Empty, bounds.Size), settings);
+					printer.PrintPage(document, page);
+				}
+				PictureBox picture = new PictureBox();
+				picture.Image = image;
+				picture.Size = image.Size;
+				picture.Margin = new Padding(20, 20, 20, 0);
+				_Pages.Controls.Add(picture);
+			}
+			while (page.HasMorePages);
+		}
+
+		private void Print(PrintDocument document)
+		{
+			try
+			{
+				document.Print();
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(this, ex.Message, "Print", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				foreach (PictureBox picture in _Pages.Controls)
+					picture.Image.Dispose();
+			base.Dispose(disposing);
 		}
 	}
 
