@@ -291,6 +291,8 @@ namespace CalnoDor.Tests
 						Click(creator, "closeButton");
 					});
 				Assert.Equal(new[] { "DataSourcesForm", "LogonForm", "MessageBoxForm", "RepositoryCreatorForm", "ExceptionForm", "DataSourcesForm" }, Names(shown));
+				// Left to the finalizer, a form lays out its owner's controls from that thread.
+				Assert.True(shown[1].IsDisposed && shown[3].IsDisposed);
 				Dispose(service);
 			});
 			Assert.Contains("Schema was merged", log);

@@ -264,7 +264,9 @@ namespace CalnoDor.DMS.GUI
                 loginForm.appServerCheck.Enabled = false;
             }
 
-		    return (loginForm.ShowDialog() == DialogResult.OK);
+		    bool result = (loginForm.ShowDialog() == DialogResult.OK);
+            loginForm.Dispose();
+            return result;
         }
         #endregion
 

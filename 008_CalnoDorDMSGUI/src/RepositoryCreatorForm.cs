@@ -70,7 +70,7 @@ namespace CalnoDor.DMS.GUI
 
 		/// <summary>
 		/// Create runs the provider's repository script; Upgrade runs the service's upgrade. True
-		/// when the operation succeeded.
+		/// when the operation succeeded. The form is disposed when it closes.
 		/// </summary>
 		internal bool Execute(DMSGUIService service, RepositoryOperation operation)
 		{
@@ -78,6 +78,7 @@ namespace CalnoDor.DMS.GUI
 			_Operation = operation;
 			this.Text = operation == RepositoryOperation.Create ? "Create repository" : "Upgrade repository";
 			ShowDialog();
+			Dispose();
 			return _Result;
 		}
 
