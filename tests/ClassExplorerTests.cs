@@ -417,6 +417,26 @@ namespace CalnoDor.Tests
 		}
 
 		[Fact]
+		public void NewObject_IsDroppedOnNo_AndDeleteAsksNothingMore()
+		{
+			Save("BOF__FORMAT_STYLE", "FORMAT_STYLE_NAME", "CE_Old", "FONT", "Tahoma", "FONT_SIZE", 8, "FORE_COLOR", -16777216, "BACK_COLOR", -1,
+				"VALIGNMENT", "Top", "HALIGNMENT", "Left");
+			Explore(delegate (DMSClassExplorerForm form, TableMasterExplorer explorer)
+			{
+				TreeNode styles = Select(explorer, "Format styles", "CE_Old").Parent;
+				int count = styles.Nodes.Count;
+				form.NewObject();
+				Type(explorer, "FORMAT_STYLE_NAME", "CE_New");
+				Assert.Equal("MessageBoxForm", Names(Ui.Answering(() => Select(explorer, "Tables", null), delegate (Form box) { box.DialogResult = DialogResult.No; })));
+				Assert.Equal(count, styles.Nodes.Count);
+				Select(explorer, "Format styles", "CE_Old");
+				Assert.Equal("MessageBoxForm", Names(Ui.Answering(form.DeleteObject, Ui.Yes)));
+				Assert.Equal(count - 1, styles.Nodes.Count);
+			});
+			Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BOF__FORMAT_STYLE WHERE FORMAT_STYLE_NAME=?", "CE_Old")));
+		}
+
+		[Fact]
 		public void FormatStyle_IsConfigured()
 		{
 			Save("BOF__FORMAT_STYLE", "FORMAT_STYLE_NAME", "CE_Style", "FONT", "Tahoma", "FONT_SIZE", 8, "FORE_COLOR", -16777216, "BACK_COLOR", -1,

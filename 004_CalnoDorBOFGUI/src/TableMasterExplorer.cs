@@ -829,7 +829,7 @@ namespace CalnoDor.BOF.GUI
 							if (mtn != null)
 								mtn.BOList.Remove(bo);
 						}
-						TMTreeView.SelectedNode.Remove();
+						RemoveSelectedNode();
 						_GridUpdateNeeded = true;
 					}
 				}
@@ -854,7 +854,7 @@ namespace CalnoDor.BOF.GUI
 							MenuTMNode.BOList.Remove(bo);
 						}
 						SelNode.BOList.Clear();
-						TMTreeView.SelectedNode.Remove();
+						RemoveSelectedNode();
 						_GridUpdateNeeded = true;
 					}
 				}
@@ -1076,6 +1076,23 @@ namespace CalnoDor.BOF.GUI
 			}
 		}
 
+		/// <summary>
+		/// Removing the selected node selects another one; the object of the removed node is not
+		/// offered for saving on the way.
+		/// </summary>
+		private void RemoveSelectedNode()
+		{
+			try
+			{
+				_DisableSaveFlag = true;
+				TMTreeView.SelectedNode.Remove();
+			}
+			finally
+			{
+				_DisableSaveFlag = false;
+			}
+		}
+
 		public void CancelCurrentEdit()
 		{
 			try
@@ -1100,7 +1117,7 @@ namespace CalnoDor.BOF.GUI
 						if (mtn != null)
 							mtn.BOList.Remove(bo);
 					}
-					TMTreeView.SelectedNode.Remove();
+					RemoveSelectedNode();
 				}
 
 				BOInspector.CancelEdit();
