@@ -397,6 +397,7 @@ namespace CalnoDor.Tests
 				}));
 			});
 			Assert.Equal("NVARCHAR", Scalar("SELECT DATATYPE FROM BOF__FIELD_MASTER WHERE TABLE_NAME=? AND FIELD_NAME=?", "ORDERS", "SHIPPED"));
+			Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT MANDATORY FROM BOF__FIELD_MASTER WHERE TABLE_NAME=? AND FIELD_NAME=?", "ORDERS", "SHIPPED")));
 		}
 
 		[Fact]

@@ -394,7 +394,7 @@ namespace CalnoDor.BOF.GUI
                 // Linked-table fields are always read-only; the main table's fields follow the
                 // column's IsReadOnly flag.
                 NewFieldMaster["FIELD_TYPE"].Value = UseTableNamePrefix ? (int)FIELD_TYPEEnum.eReadOnly : (bool)Row["IsReadOnly"] ? (int)FIELD_TYPEEnum.eReadOnly : (int)FIELD_TYPEEnum.eNormal;
-                NewFieldMaster["MANDATORY"].Value = UseTableNamePrefix ? false : (bool)Row["AllowDBNull"];
+                NewFieldMaster["MANDATORY"].Value = UseTableNamePrefix ? false : !(bool)Row["AllowDBNull"];
                 NewFieldMaster["DISPLAY_NAME"].Value = Row["ColumnName"].ToString();
                 // Taken before the Add below, so new fields are numbered on from the existing ones
                 // in selection order, e.g. with 5 fields the first added gets 5 and the next 6.
