@@ -79,6 +79,54 @@ namespace CalnoDor.Tests
             }
         }
 
+        [Fact]
+        public void WrappedLineKeepsItsNumberInTheGutter()
+        {
+            using(Form form = new Form())
+            {
+                ScintillaEditor editor = new ScintillaEditor();
+                editor.Dock = DockStyle.Fill;
+                form.ClientSize = new Size(300, 300);
+                form.Controls.Add(editor);
+                editor.LineNumberWidth = 3;
+                editor.WrapLines = true;
+                editor.Text = "Dim a\n" + String.Join(" ", Enumerable.Repeat("word", 30).ToArray()) + "\nDim b";
+                form.Show();
+
+                RichTextBox box = editor.Controls.OfType<RichTextBox>().Single();
+                Panel gutter = editor.Controls.OfType<Panel>().Single();
+                using(Bitmap drawn = new Bitmap(gutter.Width, gutter.Height))
+                {
+                    gutter.DrawToBitmap(drawn, new Rectangle(Point.Empty, gutter.Size));
+                    // rows 0, 1, 2 and the row of "Dim b" show 1, 2, nothing and 3
+                    Assert.Equal("1", NumberAt(editor, drawn, box.GetPositionFromCharIndex(0).Y));
+                    Assert.Equal("2", NumberAt(editor, drawn, box.GetPositionFromCharIndex(box.GetFirstCharIndexFromLine(1)).Y));
+                    Assert.Equal("", NumberAt(editor, drawn, box.GetPositionFromCharIndex(box.GetFirstCharIndexFromLine(2)).Y));
+                    Assert.Equal("3", NumberAt(editor, drawn, box.GetPositionFromCharIndex(editor.Text.IndexOf("Dim b")).Y));
+                }
+            }
+        }
+
+        // The number among "", "1" .. "4" whose drawing matches the gutter's row at y.
+        private static string NumberAt(ScintillaEditor editor, Bitmap drawn, int y)
+        {
+            foreach(string number in new string[]{"", "1", "2", "3", "4"})
+            {
+                using(Bitmap expected = new Bitmap(drawn.Width, editor.Font.Height))
+                using(Graphics g = Graphics.FromImage(expected))
+                {
+                    g.Clear(drawn.GetPixel(0, y));
+                    TextRenderer.DrawText(g, number, editor.Font, new Rectangle(0, 0, drawn.Width - 2, editor.Font.Height), SystemColors.GrayText, TextFormatFlags.Right);
+                    bool same = true;
+                    for(int x = 0; x < drawn.Width && same; x++)
+                        for(int dy = 0; dy < expected.Height && same; dy++)
+                            same = expected.GetPixel(x, dy).ToArgb() == drawn.GetPixel(x, y + dy).ToArgb();
+                    if(same) return number;
+                }
+            }
+            return "?";
+        }
+
         private static int ColourAt(RichTextBox box, string word)
         {
             box.Select(box.Text.IndexOf(word), word.Length);

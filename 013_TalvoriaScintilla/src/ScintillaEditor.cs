@@ -369,16 +369,23 @@ namespace Talvoria.Scintilla
             _Margin.Invalidate();
         }
 
+        /// <summary>
+        /// The box counts its rows; a wrapped line goes on in rows of its own, which get no number.
+        /// </summary>
         private void _Margin_Paint(object sender, PaintEventArgs e)
         {
-            int line = _Box.GetLineFromCharIndex(_Box.GetCharIndexFromPosition(new Point(1, 1)));
+            string text = _Box.Text;
+            int row = _Box.GetLineFromCharIndex(_Box.GetCharIndexFromPosition(new Point(1, 1)));
+            int line = 0;
 
-            for(int index = _Box.GetFirstCharIndexFromLine(line); index >= 0; index = _Box.GetFirstCharIndexFromLine(++line))
+            for(int index = _Box.GetFirstCharIndexFromLine(row); index >= 0; index = _Box.GetFirstCharIndexFromLine(++row))
             {
                 int y = _Box.GetPositionFromCharIndex(index).Y;
                 if(y > _Margin.Height) break;
+                if(index > 0 && text[index - 1] != '\n') continue;
 
-                TextRenderer.DrawText(e.Graphics, (line + 1).ToString(), this.Font, new Rectangle(0, y, _Margin.Width - 2, this.Font.Height), SystemColors.GrayText, TextFormatFlags.Right);
+                line = line > 0 ? line + 1 : text.Substring(0, index).Split('\n').Length;
+                TextRenderer.DrawText(e.Graphics, line.ToString(), this.Font, new Rectangle(0, y, _Margin.Width - 2, this.Font.Height), SystemColors.GrayText, TextFormatFlags.Right);
             }
         }
 
@@ -444,7 +451,11 @@ namespace Talvoria.Scintilla
         public bool WrapLines
         {
             get {return _Box.WordWrap;}
-            set {_Box.WordWrap = value;}
+            set
+            {
+                _Box.WordWrap = value;
+                _Margin.Invalidate();
+            }
         }
 
         public int CaretPosition
