@@ -454,8 +454,11 @@ namespace CalnoDor.Tests
 			Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT FONT_BOLD FROM BOF__FORMAT_STYLE WHERE FORMAT_STYLE_NAME=?", "CE_Style")));
 		}
 
+		/// <summary>
+		/// A password mismatch keeps the dialog open with what was typed, until it is cancelled.
+		/// </summary>
 		[Fact]
-		public void UserConfigure_GivesAUserARole()
+		public void UserConfigure_GivesAUserARoleAndEveryFunction()
 		{
 			Save("BOF__SYSTEM_USERS", "USER_NAME", "ce_user", "USER_ENABLED", true, "IS_ROLE", 0);
 			Explore(delegate (DMSClassExplorerForm form, TableMasterExplorer explorer)
@@ -465,10 +468,21 @@ namespace CalnoDor.Tests
 				{
 					Ui.Find<ListBox>(dialog).Single(l => l.Name == "availableRolesListBox").SelectedIndex = 0;
 					Click(dialog, "addRoleButton");
+					Ui.Find<TabControl>(dialog).Single().SelectedIndex = 1;
+					Click(dialog, "addAllFunctionsButton");
+					Assert.Empty(Ui.Find<ListBox>(dialog).Single(l => l.Name == "availableFunctionsListBox").Items);
 					Click(dialog, "okButton");
 				}));
+				Assert.Equal("UserConfigureDialog(left open: Secret|secret)", Names(Ui.Answering(Button(explorer, "ConfigureButton").PerformClick, delegate (Form dialog)
+				{
+					Ui.Find<TextBox>(dialog).Single(t => t.Name == "passwordTextBox1").Text = "secret";
+					Ui.Find<TextBox>(dialog).Single(t => t.Name == "passwordTextBox2").Text = "Secret";
+					Assert.Equal("MessageBoxForm", Names(Ui.Answering(() => Click(dialog, "okButton"), Ui.Ok)));
+				})));
 			});
 			Assert.Equal("Administrators", Scalar("SELECT ROLE_NAME FROM BOF__SYSTEM_USER_ROLES WHERE USER_NAME=?", "ce_user"));
+			Assert.Equal(_Service.DMSService.BOFService.PermissionManager.SystemCommands.Count, Convert.ToInt32(Scalar(
+				"SELECT COUNT(*) FROM BOF__OBJECT_PERMISSIONS WHERE USER_NAME=? AND TABLE_NAME=? AND EXECUTE_PERM<>0", "ce_user", "SYSTEM_FUNCTIONS")));
 		}
 
 		[Fact]
@@ -513,9 +527,17 @@ namespace CalnoDor.Tests
 			Assert.Equal("A%", Scalar("SELECT DEFAULT_VALUE FROM BOF__FIELD_MASTER WHERE TABLE_NAME=?", tag));
 		}
 
+		/// <summary>
+		/// A table's rights are kept under its name; a menu entry's under the system function its
+		/// command is checked as, where the dialog shows and changes the row already given.
+		/// </summary>
 		[Fact]
 		public void Permissions_AreGivenToAUser()
 		{
+			Save("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "ORDERS", "OBJECT_TYPE", 0, "MENU_NLS_KEY", "CE_Rights", "ORDER_NUMBER", 1);
+			string command = "BOF__OBJECT_EXPLORER_" + Scalar("SELECT ID FROM BOF__OBJECT_EXPLORER WHERE MENU_NLS_KEY=?", "CE_Rights");
+			Save("BOF__OBJECT_PERMISSIONS", "OBJECT_NAME", command, "TABLE_NAME", "SYSTEM_FUNCTIONS", "USER_NAME", "Administrators",
+				"SELECT_PERM", false, "INSERT_PERM", false, "UPDATE_PERM", false, "EXECUTE_PERM", true, "DELETE_PERM", false);
 			Explore(delegate (DMSClassExplorerForm form, TableMasterExplorer explorer)
 			{
 				Select(explorer, "Tables", "ORDERS");
@@ -526,9 +548,18 @@ namespace CalnoDor.Tests
 					Click(dialog, "AddBtn");
 					Click(dialog, "OKBtn");
 				})));
+				explorer.TMTreeView.SelectedNode = Select(explorer, "Explorer menu", null).Nodes.Cast<TreeNode>().Single(n => n.Text == "CE_Rights").Nodes[0];
+				Assert.Equal("ACLEditorForm", Names(Ui.Answering(Button(explorer, "PermissionButton").PerformClick, delegate (Form dialog)
+				{
+					DataGridView grid = Ui.Find<DataGridView>(dialog).Single();
+					grid.Rows.Cast<DataGridViewRow>().Single(r => "Administrators".Equals(r.Cells[0].Value)).Cells[2].Value = true;
+					Click(dialog, "OKBtn");
+				})));
 			});
 			Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BOF__OBJECT_PERMISSIONS WHERE OBJECT_NAME=? AND TABLE_NAME=? AND USER_NAME=?",
 				"ORDERS", "BOF__TABLE_MASTER", "Administrator")));
+			Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT INSERT_PERM FROM BOF__OBJECT_PERMISSIONS WHERE OBJECT_NAME=? AND TABLE_NAME=? AND EXECUTE_PERM<>0",
+				command, "SYSTEM_FUNCTIONS")));
 		}
 
 		[Fact]

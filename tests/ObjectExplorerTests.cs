@@ -373,6 +373,9 @@ namespace CalnoDor.Tests
 			{
 				DMSTableEditorForm editor = Open<DMSTableEditorForm>("Cubes configuration");
 				Assert.Equal("SALES", editor.objectList.Cast<BusinessObject>().Single()["CUBE_NAME"].Value);
+				// The administrators may add, edit and delete cube definitions.
+				ToolBarButton[] buttons = Ui.Find<ToolBar>(editor).Single().Buttons.Cast<ToolBarButton>().ToArray();
+				Assert.All(new[] { "New Object", "Edit object", "Delete object" }, text => Assert.True(buttons.Single(b => b.Text == text).Visible));
 				Quiet(() => Key(editor, Keys.Enter));
 				Assert.Equal(new object[] { "ORDERS", "SALES_CACHE" }, editor.objectList.Cast<BusinessObject>().Select(b => b["TABLE_NAME"].Value).ToArray());
 				Quiet(editor.Close);

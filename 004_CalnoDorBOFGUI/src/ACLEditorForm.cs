@@ -8,7 +8,8 @@ namespace CalnoDor.BOF.GUI
 	/// <summary>
 	/// Edits the access-control list of one repository object (a table, an explorer item or a
 	/// subroutine): one row per user or role with its select, insert, update, delete and execute
-	/// rights. OK writes the rows of BOF__OBJECT_PERMISSIONS through the business layer.
+	/// rights. OK writes the rows of BOF__OBJECT_PERMISSIONS through the business layer. An
+	/// explorer item's rows are those its menu command is checked under.
 	/// </summary>
 	public class ACLEditorForm : System.Windows.Forms.Form, IConfigureDialog
 	{
@@ -28,6 +29,7 @@ namespace CalnoDor.BOF.GUI
 
 		private IBOFService _Service;
 		private BusinessObject _BO;
+		private string _TableName;
 		private string _ObjectName;
 		private BusinessObjectList _ACL;
 
@@ -149,7 +151,8 @@ namespace CalnoDor.BOF.GUI
 		}
 
 		/// <summary>
-		/// The object is named in the ACL by its table and the value of its first key field.
+		/// The object is named in the ACL by its table and the value of its first key field; an
+		/// explorer item as the system function of its command, BOF__OBJECT_EXPLORER_ and its ID.
 		/// Returns true when the dialog closes with OK after the rows were saved.
 		/// </summary>
 		public bool Execute(BusinessObject businessObject, params object[] Parameters)
@@ -158,9 +161,15 @@ namespace CalnoDor.BOF.GUI
 			try
 			{
 				_BO = businessObject;
+				_TableName = _BO.TableName;
 				_ObjectName = Convert.ToString(_BO[_BO.TableMaster.ParseKeyFields()[0]].Value);
 				Text = _BO.TableMaster.DisplayName + ": " + _ObjectName;
-				_ACL = Service.PermissionManager.GetACL(_BO.TableName, _ObjectName);
+				if (_TableName == "BOF__OBJECT_EXPLORER")
+				{
+					_ObjectName = _TableName + "_" + _ObjectName;
+					_TableName = "SYSTEM_FUNCTIONS";
+				}
+				_ACL = Service.PermissionManager.GetACL(_TableName, _ObjectName);
 				foreach (BusinessObject permission in _ACL)
 					AddRow(permission);
 				// Users and roles that have no row yet can be added.
@@ -204,7 +213,7 @@ namespace CalnoDor.BOF.GUI
 				return;
 			BusinessObject permission = Service.BusinessObjectFactories["BOF__OBJECT_PERMISSIONS"].CreateBusinessObject(Service.Tables["BOF__OBJECT_PERMISSIONS"]);
 			permission["OBJECT_NAME"].Value = _ObjectName;
-			permission["TABLE_NAME"].Value = _BO.TableName;
+			permission["TABLE_NAME"].Value = _TableName;
 			permission["USER_NAME"].Value = UserCombo.SelectedItem;
 			foreach (string field in PermissionFields)
 				permission[field].Value = false;

@@ -145,7 +145,6 @@ namespace CalnoDor.BOF.GUI
 			// okButton
 			// 
 			this.okButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.okButton.Location = new System.Drawing.Point(312, 328);
 			this.okButton.Name = "okButton";
@@ -632,7 +631,9 @@ namespace CalnoDor.BOF.GUI
 		private void RefreshFunctionsLists()
 		{
 			this.availableFunctionsListBox.DataSource = null;
-			this.availableFunctionsListBox.DataSource = this.GetAvailableFunctionsList().GetValueList();
+			// A new list each time: bound again to the same list, the list box keeps its old position,
+			// which is past the end once the list has shrunk.
+			this.availableFunctionsListBox.DataSource = new ArrayList( this.GetAvailableFunctionsList().GetValueList() );
 			_AssignedFunctionsList = this.GetAssignedFunctionsList();
 			this.assignedFunctionsListBox.DataSource = null;
 			this.assignedFunctionsListBox.DataSource = _AssignedFunctionsList.GetValueList();

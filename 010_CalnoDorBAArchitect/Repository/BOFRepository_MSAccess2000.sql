@@ -250,7 +250,8 @@ INSERT INTO BOF__SYSTEM_USERS (USER_NAME, USER_PASSWORD, USER_ENABLED, IS_ROLE) 
 	('Administrator', '1B2M2Y8AsgTpgAmY7PhCfg==', 1, 0),
 	('Administrators', NULL, 1, 1);
 INSERT INTO BOF__SYSTEM_USER_ROLES (USER_NAME, ROLE_NAME) VALUES ('Administrator', 'Administrators');
-/* The role may do everything with the repository tables and run the commands of the configuration and tools menus. */
+/* The role may do everything with the repository tables and run the commands of the configuration and tools menus, */
+/* in Cubes configuration (BOF__OBJECT_EXPLORER_-1) it may also add, edit and delete the cube definitions. */
 INSERT INTO BOF__OBJECT_PERMISSIONS (OBJECT_NAME, TABLE_NAME, USER_NAME, SELECT_PERM, INSERT_PERM, UPDATE_PERM, EXECUTE_PERM, DELETE_PERM)
 	SELECT TABLE_NAME, 'BOF__TABLE_MASTER', 'Administrators', 1, 1, 1, 1, 1 FROM BOF__TABLE_MASTER;
 INSERT INTO BOF__OBJECT_PERMISSIONS (OBJECT_NAME, TABLE_NAME, USER_NAME, SELECT_PERM, INSERT_PERM, UPDATE_PERM, EXECUTE_PERM, DELETE_PERM) VALUES
@@ -262,7 +263,7 @@ INSERT INTO BOF__OBJECT_PERMISSIONS (OBJECT_NAME, TABLE_NAME, USER_NAME, SELECT_
 	('MergeConfiguration', 'SYSTEM_FUNCTIONS', 'Administrators', 0, 0, 0, 1, 0),
 	('QueryBuilder', 'SYSTEM_FUNCTIONS', 'Administrators', 0, 0, 0, 1, 0),
 	('CubeManager', 'SYSTEM_FUNCTIONS', 'Administrators', 0, 0, 0, 1, 0),
-	('BOF__OBJECT_EXPLORER_-1', 'SYSTEM_FUNCTIONS', 'Administrators', 0, 0, 0, 1, 0);
+	('BOF__OBJECT_EXPLORER_-1', 'SYSTEM_FUNCTIONS', 'Administrators', 0, 1, 1, 1, 1);
 
 /* The class explorer lists the fields as a class of their own, so that a field opens its configure dialog. */
 UPDATE BOF__TABLE_MASTER SET USES_EDITOR = 1 WHERE TABLE_NAME = 'BOF__FIELD_MASTER';
