@@ -43,6 +43,9 @@ namespace CalnoDor.Tests
 			Explorer("Folders tree", "FOLDERS", 0, 2, null, false);
 			Explorer("Customers by name", "sq_customers", 2, 1, "qt_customers", false);
 			Explorer("Sales cube", "SALES", 1, 1, null, false);
+			Explorer("Orders grid", "ORDERS", 0, 1, null, false);
+			dal.ExecuteNonQuery("DELETE FROM BOF__OBJECT_PERMISSIONS WHERE OBJECT_NAME=?", "BOF__OBJECT_EXPLORER_-1");
+			Permit("BOF__OBJECT_EXPLORER_-1", "SYSTEM_FUNCTIONS");
 			Save("BOF__STORED_QUERIES", "NAME", "sq_customers", "QUERY_NAME", "Customers by name",
 				"SCRIPT", "SELECT ID, NAME FROM CUSTOMERS WHERE NAME LIKE ? ORDER BY NAME");
 			Subroutine("PRINT_CUSTOMERS", 2, "CUSTOMERS", Script("PRINT_CUSTOMERS", "current As Object, list As Object, tag As Object", "list"));
@@ -54,6 +57,7 @@ namespace CalnoDor.Tests
 			System.IO.MemoryStream stream = new System.IO.MemoryStream();
 			NineRays.Reporting.Parsers.TemplateSerializer.Save(template, stream);
 			Subroutine("CUSTOMERS_REPORT", 1, "CUSTOMERS", Convert.ToBase64String(stream.ToArray()));
+			Subroutine("ORDERS_REPORT", 1, "ORDERS", Convert.ToBase64String(stream.ToArray()));
 
 			Ui.Run(() => Assert.Empty(Ui.Answering(Service.ReloadService)));
 		}
@@ -198,6 +202,7 @@ namespace CalnoDor.Tests
 				editor.listView.SelectedIndex = 2;
 				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.Control | Keys.O), Edit("NAME", "Moe")));
 				Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM CUSTOMERS WHERE NAME=? OR NAME=?", "Mia", "Moe")));
+				Assert.Equal(new[] { "Gamma", "Mia", "Moe" }, Names(editor));
 
 				editor.listView.SelectedIndex = 0;
 				Quiet(() => Key(editor, Keys.Enter));
@@ -205,10 +210,15 @@ namespace CalnoDor.Tests
 				Assert.Equal(100m, editor.objectList[0]["AMOUNT"].Value);
 				Quiet(() => Key(editor, Keys.Back));
 				Assert.Equal("CUSTOMERS", editor.TableMaster.TableName);
+				Quiet(() => Key(editor, Keys.Shift | Keys.Enter));
+				DMSTableEditorForm orders = _Service.ApplicationMainForm.MdiChildren.OfType<DMSTableEditorForm>().Last();
+				Assert.Equal(100m, orders.objectList.Cast<BusinessObject>().Single()["AMOUNT"].Value);
+				Quiet(orders.Close);
 
 				Quiet(editor.CopyList);
 				string html = new System.IO.StreamReader((System.IO.Stream)Clipboard.GetData(DataFormats.Html)).ReadToEnd();
 				Assert.Contains("<TD>Mia</TD>", html);
+				Assert.Contains("<TD>Mia</TD>", Clipboard.GetText());
 				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.F5), Edit("NAME", "Mi%")));
 				Assert.Equal(new[] { "Mia" }, Names(editor));
 				Quiet(editor.Close);
@@ -275,6 +285,10 @@ namespace CalnoDor.Tests
 				Quiet(actions.MenuItems[0].PerformClick);
 				Assert.Equal("Alpha", ((BusinessObject)AppDomain.CurrentDomain.GetData("MARK_CUSTOMER"))["NAME"].Value);
 				Assert.Equal("PreviewForm", Shown(() => print.MenuItems[1].PerformClick(), Ui.Ok));
+				Quiet(editor.Close);
+				editor = Open<DMSTableEditorForm>("Orders grid");
+				print = Ui.Find<ToolBar>(editor).Single().Buttons.Cast<ToolBarButton>().Single(b => b.Text == "Print").DropDownMenu;
+				Assert.Equal("PreviewForm", Shown(() => print.MenuItems[0].PerformClick(), Ui.Ok));
 				Quiet(editor.Close);
 			});
 		}
@@ -378,6 +392,9 @@ namespace CalnoDor.Tests
 				Assert.All(new[] { "New Object", "Edit object", "Delete object" }, text => Assert.True(buttons.Single(b => b.Text == text).Visible));
 				Quiet(() => Key(editor, Keys.Enter));
 				Assert.Equal(new object[] { "ORDERS", "SALES_CACHE" }, editor.objectList.Cast<BusinessObject>().Select(b => b["TABLE_NAME"].Value).ToArray());
+				Quiet(editor.OpenParentObject);
+				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.Control | Keys.N), Edit("CUBE_NAME", "STOCK", "DESCRIPTION", "Stock")));
+				Assert.Equal("Stock", Scalar("SELECT DESCRIPTION FROM BOF__CUBE_MASTER WHERE CUBE_NAME=?", "STOCK"));
 				Quiet(editor.Close);
 			});
 		}

@@ -9,8 +9,8 @@ namespace CalnoDor.BOF.GUI
 	/// <summary>
 	/// Read-only Details view of a BusinessObjectList: one column per visible field, captioned
 	/// with the field's display name, and row i showing ObjectList[i], the list's display view
-	/// (a removal there marks an existing object deleted in the list). Adds and removals show at
-	/// once; an object changed in place is shown again through RedrawItems.
+	/// (a removal there marks an existing object deleted in the list). Adds, removals and changed
+	/// values of the shown fields show at once.
 	/// </summary>
 	public class DataListView : System.Windows.Forms.ListView
 	{
@@ -150,6 +150,8 @@ namespace CalnoDor.BOF.GUI
 			for (int i = 0; i < _Fields.Count; i++)
 			{
 				BusinessObjectField field = bo[((FieldMaster)_Fields[i]).FieldName];
+				field.ValueChanged -= new EventHandler(Field_ValueChanged);
+				field.ValueChanged += new EventHandler(Field_ValueChanged);
 				ListViewItem.ListViewSubItem subItem = i < item.SubItems.Count ? item.SubItems[i] : item.SubItems.Add(string.Empty);
 				subItem.Text = field.ToString();
 				FormatStyle style = field.FormatStyle;
@@ -175,6 +177,13 @@ namespace CalnoDor.BOF.GUI
 				Items.RemoveAt(e.NewIndex);
 			else
 				FillList();
+		}
+
+		private void Field_ValueChanged(object sender, EventArgs e)
+		{
+			int index = _ObjectList == null ? -1 : _ObjectList.IndexOf(((BusinessObjectField)sender).Owner);
+			if (index >= 0 && index < Items.Count)
+				RedrawItems(index, index);
 		}
 		#endregion
 

@@ -2316,6 +2316,9 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             // The payload goes onto the clipboard as a UTF-8 byte stream under the HTML data
             // format, matching the charset declared in the meta tag above.
             dataObj.SetData(DataFormats.Html, new MemoryStream(enc.GetBytes(clipBoardData)));
+            // The document also goes on as text: Mono's X11 clipboard hands other programs only
+            // text, and any other format wrapped in its own serialisation.
+            dataObj.SetData(DataFormats.Text, CFHTMLHeader + html + CFHTMLFooter);
             // Passing true asks the clipboard to keep the data after this application exits.
             Clipboard.SetDataObject(dataObj, true);
         }
@@ -2644,7 +2647,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     {
                         TableMaster[] childrenTables = objectList.TableMaster.GetChildren();
                         IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[objectList.TableMaster.TableName];
-                        if (childrenTables != null && childrenTables[0] != null)
+                        if (childrenTables != null && childrenTables.Length > 0 && childrenTables[0] != null)
                         {
                             for (int i = 0; i < objectList.Count; i++)
                             {
@@ -2976,7 +2979,9 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     UpLevelBarButton.Visibility = DevExpress.XtraBars.BarItemVisibility.Always;
                 }
                 // Focus leaves the pages first: Mono moves it to the emptied tab control otherwise.
-                ActiveControl = tabControl;
+                // A new window has no pages yet, and entering a tab control without pages throws.
+                if (tabControl.TabPages.Count > 0)
+                    ActiveControl = tabControl;
                 tabControl.TabPages.Clear();
                 _TableViews.Clear();
                 for (int i = 0; i < masterChildren.Length; i++)
