@@ -345,6 +345,30 @@ namespace CalnoDor.Tests
 		}
 
 		[Fact]
+		public void StandardControls_ReloadService_KeepsTheFullMenus()
+		{
+			Ui.Run(delegate
+			{
+				DMSGUIService service = NewService(0, _Database.Source("Shell tests", _Database.DatabaseFile));
+				MainWindow.Set(service, "_UseStandardControls", true);
+				Initialize(service, true, Logon("Shell tests"), AsAdministrator);
+				DMSGUIMainForm main = service.ApplicationMainForm;
+				main.Show();
+				int frame = main.Height - main.ClientSize.Height;
+				for (int i = 0; i < 2; i++)
+				{
+					service.ReloadService();
+					Application.DoEvents();
+				}
+				string[] menus = main.MainMenu.MenuItems.Cast<MenuItem>().Select(i => i.Text).ToArray();
+				Assert.Contains("Configuration", menus);
+				Assert.Equal(new[] { "Window", "Help" }, menus.Skip(menus.Length - 2));
+				Assert.Equal(frame, main.Height - main.ClientSize.Height);
+				Dispose(service);
+			});
+		}
+
+		[Fact]
 		public void WindowMenu_TilesAndClosesAll()
 		{
 			Ui.Run(delegate

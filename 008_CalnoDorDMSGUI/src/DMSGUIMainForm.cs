@@ -834,10 +834,11 @@ namespace CalnoDor.DMS.GUI
                 for (int i = 0; i < MainMenu.MenuItems.Count; i++)
                     DisableEmptyMenus(MainMenu.MenuItems[i]);
                 // Window should be last and help - too. Moved by removing and adding again, which
-                // also puts them on a menu that RecreateMenus made new.
-                mainMenu.MenuItems.Remove(windowMenuItem);
+                // also puts them on a menu that RecreateMenus made new. Mono removes by the item's
+                // index, even from a menu that does not hold it, so only a member is removed.
+                if (windowMenuItem.Parent == mainMenu) mainMenu.MenuItems.Remove(windowMenuItem);
                 mainMenu.MenuItems.Add(windowMenuItem);
-                mainMenu.MenuItems.Remove(helpItem);
+                if (helpItem.Parent == mainMenu) mainMenu.MenuItems.Remove(helpItem);
                 mainMenu.MenuItems.Add(helpItem);
                 // The shortcut toolbar is shown only when some command asked for a toolbar button.
                 ShortcutToolBar.Visible = ShortcutToolBar.Buttons.Count > 0;
@@ -885,8 +886,9 @@ namespace CalnoDor.DMS.GUI
                 // again.
                 ShortcutToolBar.Buttons.Clear();
                 shortcutImageList.Images.Clear();
-                this.Menu = a; // just to trigger repaint                
                 CreateCommandArrayGUI(Service.Commands);
+                // Set once filled: Mono sizes the menu bar when the menu is set.
+                this.Menu = a; // just to trigger repaint                
             }
             else
             {
