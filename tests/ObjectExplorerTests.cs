@@ -44,8 +44,6 @@ namespace CalnoDor.Tests
 			Explorer("Customers by name", "sq_customers", 2, 1, "qt_customers", false);
 			Explorer("Sales cube", "SALES", 1, 1, null, false);
 			Explorer("Orders grid", "ORDERS", 0, 1, null, false);
-			dal.ExecuteNonQuery("DELETE FROM BOF__OBJECT_PERMISSIONS WHERE OBJECT_NAME=?", "BOF__OBJECT_EXPLORER_-1");
-			Permit("BOF__OBJECT_EXPLORER_-1", "SYSTEM_FUNCTIONS");
 			Save("BOF__STORED_QUERIES", "NAME", "sq_customers", "QUERY_NAME", "Customers by name",
 				"SCRIPT", "SELECT ID, NAME FROM CUSTOMERS WHERE NAME LIKE ? ORDER BY NAME");
 			Subroutine("PRINT_CUSTOMERS", 2, "CUSTOMERS", Script("PRINT_CUSTOMERS", "current As Object, list As Object, tag As Object", "list"));
@@ -232,6 +230,10 @@ namespace CalnoDor.Tests
 			Ui.Run(delegate
 			{
 				DMSTableEditorForm editor = Open<DMSTableEditorForm>("Customers grid");
+				// A click on a row's header makes the row the one the commands act on.
+				DataGridView grid = Ui.Find<DataGridView>(editor.xtragrid).Single();
+				MainWindow.Call(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 2, grid.GetRowDisplayRectangle(1, false).Y + 2, 0));
+				Assert.Equal(1, editor.xtragrid.BindingContext[editor.xtragrid.DataSource].Position);
 				Quiet(() => Key(editor.xtragrid, Keys.Control | Keys.N));
 				editor.SelectedObject["NAME"].Value = "Hal";
 				Quiet(() => Key(editor, Keys.Control | Keys.S));

@@ -455,6 +455,15 @@ namespace DevExpress.XtraGrid
 				View.HostMouseUp(e);
 		}
 
+		/// <summary>A row header selects its row; Mono's grid leaves the current cell where it was.</summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			HitTestInfo hit = HitTest(e.X, e.Y);
+			if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader && CurrentCellAddress.X >= 0)
+				CurrentCell = Rows[hit.RowIndex].Cells[CurrentCellAddress.X];
+			base.OnMouseDown(e);
+		}
+
 		protected override void OnCellMouseDown(DataGridViewCellMouseEventArgs e)
 		{
 			if (View != null)
