@@ -355,6 +355,7 @@ namespace CalnoDor.Tests
 				DMSGUIMainForm main = service.ApplicationMainForm;
 				main.Show();
 				int frame = main.Height - main.ClientSize.Height;
+				System.Drawing.Size size = main.Size;
 				for (int i = 0; i < 2; i++)
 				{
 					service.ReloadService();
@@ -364,6 +365,7 @@ namespace CalnoDor.Tests
 				Assert.Contains("Configuration", menus);
 				Assert.Equal(new[] { "Window", "Help" }, menus.Skip(menus.Length - 2));
 				Assert.Equal(frame, main.Height - main.ClientSize.Height);
+				Assert.Equal(size, main.Size);
 				Dispose(service);
 			});
 		}

@@ -877,6 +877,7 @@ namespace CalnoDor.DMS.GUI
             if (Service.UseStandardControls)
             {
                 MainMenu a = new MainMenu();
+                Size size = Size;
                 // Window and Help are detached from the old menu before it is replaced.
                 mainMenu.MenuItems.Remove(windowMenuItem);
                 mainMenu.MenuItems.Remove(helpItem);
@@ -889,6 +890,8 @@ namespace CalnoDor.DMS.GUI
                 CreateCommandArrayGUI(Service.Commands);
                 // Set once filled: Mono sizes the menu bar when the menu is set.
                 this.Menu = a; // just to trigger repaint                
+                // Mono gives the form its designed client size again when a menu is set.
+                Size = size;
             }
             else
             {

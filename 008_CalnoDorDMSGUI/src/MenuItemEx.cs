@@ -20,6 +20,8 @@ namespace CalnoDor.DMS.GUI
 			// Owner drawing makes WinForms raise OnMeasureItem and OnDrawItem, which is where the
 			// command icon gets painted.
 			this.OwnerDraw = true;
+			// Mono measures an owner-drawn item only when a MeasureItem handler is attached.
+			this.MeasureItem += delegate { };
 			// State is copied from the command once here; after that, only Changed events keep it
 			// in sync.
 			Update();
