@@ -14,8 +14,9 @@ namespace CalnoDor.Tests
 	/// <summary>
 	/// The main window of the class explorer tests, after the rows the object explorer reads have
 	/// been added and the service reloaded: customers with orders, a self-referencing table, the
-	/// cube SALES with its cache table, menu entries for a list, a grid, a tree, a stored query and
-	/// the cube, and print, action, report and macro subroutines.
+	/// cube SALES with its cache table, menu entries for a list, a grid, a tree, a stored query,
+	/// SALES and the cube TOTALS that a test defines, and print, action, report and macro
+	/// subroutines.
 	/// </summary>
 	public class ObjectExplorerWindow : MainWindow
 	{
@@ -43,6 +44,7 @@ namespace CalnoDor.Tests
 			Explorer("Folders tree", "FOLDERS", 0, 2, null, false);
 			Explorer("Customers by name", "sq_customers", 2, 1, "qt_customers", false);
 			Explorer("Sales cube", "SALES", 1, 1, null, false);
+			Explorer("Totals cube", "TOTALS", 1, 1, null, false);
 			Explorer("Orders grid", "ORDERS", 0, 1, null, false);
 			Save("BOF__STORED_QUERIES", "NAME", "sq_customers", "QUERY_NAME", "Customers by name",
 				"SCRIPT", "SELECT ID, NAME FROM CUSTOMERS WHERE NAME LIKE ? ORDER BY NAME");
@@ -186,6 +188,16 @@ namespace CalnoDor.Tests
 			editor.xtragrid.BindingContext[rows].Position = Enumerable.Range(0, rows.Count).First(i => (string)rows[i]["NAME"].Value == name);
 		}
 
+		/// <summary>
+		/// The commands the editor shows, on the toolbar of the standard controls and on its bars.
+		/// </summary>
+		static string[] Commands(DMSTableEditorForm editor)
+		{
+			return Ui.Find<ToolBar>(editor).Single().Buttons.Cast<ToolBarButton>().Where(b => b.Visible).Select(b => b.Text)
+				.Concat(Ui.Find<ToolStrip>(editor).Where(s => s.Visible).SelectMany(s => s.Items.Cast<ToolStripItem>()).Where(i => i.Available).Select(i => i.Text.Trim()))
+				.ToArray();
+		}
+
 		[Fact]
 		public void TableEditor_ListMode_FiltersByTheTagEditsOpensTheOrdersAndCopies()
 		{
@@ -211,6 +223,9 @@ namespace CalnoDor.Tests
 				Quiet(() => Key(editor, Keys.Shift | Keys.Enter));
 				DMSTableEditorForm orders = _Service.ApplicationMainForm.MdiChildren.OfType<DMSTableEditorForm>().Last();
 				Assert.Equal(100m, orders.objectList.Cast<BusinessObject>().Single()["AMOUNT"].Value);
+				// The new window starts at the customer, and a list view is not edited in place.
+				Assert.DoesNotContain("Parent", Commands(orders));
+				Assert.DoesNotContain(Commands(orders), c => c.StartsWith("Save"));
 				Quiet(orders.Close);
 
 				Quiet(editor.CopyList);
@@ -249,6 +264,11 @@ namespace CalnoDor.Tests
 				Assert.Equal("DialogForm,MessageBoxForm", Shown(editor.ImportObject, File(file), Ui.Yes));
 				Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM CUSTOMERS WHERE NAME=?", "Beta")));
 				Select(editor, "Beta");
+				Quiet(() => Key(editor, Keys.Shift | Keys.Enter));
+				DMSTableEditorForm orders = _Service.ApplicationMainForm.MdiChildren.OfType<DMSTableEditorForm>().Last();
+				Assert.Equal(2, Commands(orders).Count(c => c.StartsWith("Save")));
+				Assert.DoesNotContain("Parent", Commands(orders));
+				Quiet(orders.Close);
 				Quiet(editor.Close);
 			});
 			System.IO.File.Delete(file);
@@ -383,7 +403,7 @@ namespace CalnoDor.Tests
 		}
 
 		[Fact]
-		public void CubeDefinitions_ListTheCubesAndOpenTheirTables()
+		public void CubeDefinitions_DefineACubeThatShowsItsSums()
 		{
 			Ui.Run(delegate
 			{
@@ -395,9 +415,21 @@ namespace CalnoDor.Tests
 				Quiet(() => Key(editor, Keys.Enter));
 				Assert.Equal(new object[] { "ORDERS", "SALES_CACHE" }, editor.objectList.Cast<BusinessObject>().Select(b => b["TABLE_NAME"].Value).ToArray());
 				Quiet(editor.OpenParentObject);
-				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.Control | Keys.N), Edit("CUBE_NAME", "STOCK", "DESCRIPTION", "Stock")));
-				Assert.Equal("Stock", Scalar("SELECT DESCRIPTION FROM BOF__CUBE_MASTER WHERE CUBE_NAME=?", "STOCK"));
+				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.Control | Keys.N), Edit("CUBE_NAME", "TOTALS", "DESCRIPTION", "Totals")));
+				Assert.Equal("Totals", Scalar("SELECT DESCRIPTION FROM BOF__CUBE_MASTER WHERE CUBE_NAME=?", "TOTALS"));
+				// The cube's table and its fields are each given in their edit dialog.
+				BusinessObjectDisplayList cubes = (BusinessObjectDisplayList)editor.xtragrid.DataSource;
+				editor.xtragrid.BindingContext[cubes].Position = Enumerable.Range(0, cubes.Count).First(i => (string)cubes[i]["CUBE_NAME"].Value == "TOTALS");
+				Quiet(() => Key(editor, Keys.Enter));
+				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.Control | Keys.N), Edit("TABLE_NAME", "ORDERS", "ORDER_NUMBER", 1)));
+				Quiet(() => Key(editor, Keys.Enter));
+				Ui.Find<TabControl>(editor).Single().SelectedTab = Ui.Find<TabPage>(editor).Single(p => p.Text == "Cube fields");
+				Assert.Equal("BOEditDialog,BOEditDialog", Shown(() => { Key(editor, Keys.Control | Keys.N); Key(editor, Keys.Control | Keys.N); },
+					Edit("FIELD_NAME", "CUSTOMER_ID", "ORDER_NUMBER", 1), Edit("FIELD_NAME", "AMOUNT", "ORDER_NUMBER", 2, "CALCULATION_TYPE", 1, "AGGREGATE_FUNCTION", "SUM")));
 				Quiet(editor.Close);
+				DMSTableEditorForm cube = Open<DMSTableEditorForm>("Totals cube");
+				Assert.Equal(new object[] { 15m, 7m, 100m }, cube.objectList.Cast<BusinessObject>().Select(b => b["AMOUNT"].Value).ToArray());
+				Quiet(cube.Close);
 			});
 		}
 

@@ -3050,14 +3050,17 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 				newForm._TableItemDesc.tableName = _TableItemDesc.tableName;
 
                 newForm._OriginalListViewStyle = _OriginalListViewStyle;
-                newForm.SetObjectTableViews(SelectedObject, true, ListViewStyle, null);
+                // ReadOnly is set before the views, which show Save only where the list is edited
+                // in place.
                 newForm.ReadOnly = ReadOnly;
+                newForm.SetObjectTableViews(SelectedObject, true, ListViewStyle, null);
                 newForm.Show();
                 newForm.RefreshList();
                 newForm.RebuildMenus();
-                // The new window starts at the opened object, so its toolbar Parent button is
-                // hidden.
+                // The new window starts at the opened object, so its Parent buttons are hidden.
                 newForm.UpLevelButton.Visible = false;
+                newForm.UpLevelBarButton.Visibility = DevExpress.XtraBars.BarItemVisibility.Never;
+                newForm.bar2.Visible = newForm.IsBarVisible(newForm.bar2);
                 newForm.UpdateWindowText();
                 newForm.LoadGridLayout();
             }

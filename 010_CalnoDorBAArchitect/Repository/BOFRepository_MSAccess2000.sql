@@ -89,7 +89,7 @@ INSERT INTO BOF__TABLE_MASTER (TABLE_NAME, DISPLAY_NAME, KEY_FIELDS, DISPLAY_FIE
 	('BOF__LIST', 'Lists', 'LIST_NAME', 'LIST_NAME', NULL, 1, 1, 'CalnoDor.BOF.GUI.MasterDetailConfigureDialog'),
 	('BOF__LIST_ENTRY', 'List entries', 'LIST_NAME,NAME', 'ITEM_VALUE', 'ORDER_NUMBER, NAME', 0, 0, NULL),
 	('BOF__CUBE_MASTER', 'Cubes', 'CUBE_NAME', 'CUBE_NAME', NULL, 0, 1, 'CalnoDor.BOF.GUI.BOEditDialog'),
-	('BOF__CUBE_TABLES', 'Cube tables', 'ID', 'TABLE_NAME', 'ORDER_NUMBER, ID', 0, 1, 'CalnoDor.BOF.GUI.MasterDetailConfigureDialog'),
+	('BOF__CUBE_TABLES', 'Cube tables', 'ID', 'TABLE_NAME', 'ORDER_NUMBER, ID', 0, 1, 'CalnoDor.BOF.GUI.BOEditDialog'),
 	('BOF__CUBE_TABLE_FIELDS', 'Cube fields', 'ID', 'FIELD_NAME', 'ORDER_NUMBER, ID', 0, 0, NULL),
 	('BOF__CUBE_LINKED_TABLES', 'Cube linked tables', 'ID', 'TABLE_NAME', NULL, 0, 0, NULL);
 UPDATE BOF__TABLE_MASTER SET BROWSEABLE = 1;
