@@ -189,13 +189,21 @@ namespace CalnoDor.Tests
 		}
 
 		/// <summary>
+		/// The items the editor's bars show.
+		/// </summary>
+		static ToolStripItem[] BarItems(DMSTableEditorForm editor)
+		{
+			return Ui.Find<ToolStrip>(editor).Where(s => s.Visible).SelectMany(s => s.Items.Cast<ToolStripItem>())
+				.Where(i => i.Available && !(i is ToolStripSeparator)).ToArray();
+		}
+
+		/// <summary>
 		/// The commands the editor shows, on the toolbar of the standard controls and on its bars.
 		/// </summary>
 		static string[] Commands(DMSTableEditorForm editor)
 		{
 			return Ui.Find<ToolBar>(editor).Single().Buttons.Cast<ToolBarButton>().Where(b => b.Visible).Select(b => b.Text)
-				.Concat(Ui.Find<ToolStrip>(editor).Where(s => s.Visible).SelectMany(s => s.Items.Cast<ToolStripItem>()).Where(i => i.Available).Select(i => i.Text.Trim()))
-				.ToArray();
+				.Concat(BarItems(editor).Select(i => i.Text.Trim())).ToArray();
 		}
 
 		[Fact]
@@ -325,8 +333,7 @@ namespace CalnoDor.Tests
 			Ui.Run(delegate
 			{
 				DMSTableEditorForm editor = Open<DMSTableEditorForm>("Customers grid");
-				ToolStripItem[] items = Ui.Find<ToolStrip>(editor).Where(s => s.Visible).SelectMany(s => s.Items.Cast<ToolStripItem>())
-					.Where(i => i.Available && !(i is ToolStripSeparator)).ToArray();
+				ToolStripItem[] items = BarItems(editor);
 				Assert.Equal(new[] { "New Object", "Edit object", "Delete object", "Save changes", "Open", "Copy", "Refresh", "Print", "Actions", "Export/Import" },
 					items.Select(i => i.Text.Trim()).ToArray());
 				ToolStripItem print = ((ToolStripSplitButton)items[7]).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Print");
