@@ -345,7 +345,7 @@ namespace CalnoDor.Tests
 		}
 
 		[Fact]
-		public void StandardControls_ReloadService_KeepsTheFullMenus()
+		public void StandardControls_ReloadService_KeepsTheFullMenus_AlsoForAMaximisedWindow()
 		{
 			Ui.Run(delegate
 			{
@@ -366,6 +366,16 @@ namespace CalnoDor.Tests
 				Assert.Equal(new[] { "Window", "Help" }, menus.Skip(menus.Length - 2));
 				Assert.Equal(frame, main.Height - main.ClientSize.Height);
 				Assert.Equal(size, main.Size);
+				// While a window is maximised Mono shows a copy of the menu, and only if the form has no menu strip.
+				Form child = new Form();
+				child.MdiParent = main;
+				child.WindowState = FormWindowState.Maximized;
+				child.Show();
+				Application.DoEvents();
+				Assert.Null(main.MainMenuStrip);
+				MenuItem configuration = main.MainMenu.CloneMenu().MenuItems.Cast<MenuItem>().First(i => i.Text == "Configuration");
+				configuration.MenuItems.Cast<MenuItem>().First(i => i.Text == "Cubes configuration").PerformClick();
+				Assert.Contains("Cubes configuration", main.MdiChildren.Select(f => f.Text));
 				Dispose(service);
 			});
 		}
@@ -515,6 +525,7 @@ namespace CalnoDor.Tests
 				DMSGUIService service = StartMainWindow(0);
 				Assert.Equal("ran", AppDomain.CurrentDomain.GetData("AutoRun"));
 				Form main = service.ApplicationMainForm;
+				main.Show();
 				BusinessObject entry = _Database.New("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "CUSTOMERS", "OBJECT_TYPE", 0,
 					"MENU_NLS_KEY", "Sales", "MENU_ITEM_NLS_KEY", "Customers", "USES_GRID_STYLE", 0, "IS_MASTER_DETAIL", false,
 					"INPLACE_EDIT", false, "READ_ONLY", false);

@@ -101,6 +101,17 @@ namespace CalnoDor.DMS.GUI
 			}
 		}
 		
+		/// <summary>
+		/// CloneMenu. The copy is a MenuItemEx of the same command, so it is measured, drawn and
+		/// executed as this item is; Mono shows such copies while an MDI child is maximised.
+		/// </summary>
+		public override MenuItem CloneMenu()
+		{
+			MenuItemEx item = new MenuItemEx(_command);
+			item.CloneMenu(this);
+			return item;
+		}
+
 		private void command_Changed(object sender, EventArgs e)
 		{
 			Update();

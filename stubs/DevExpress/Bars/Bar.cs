@@ -166,8 +166,10 @@ namespace DevExpress.XtraBars
 				else if (!(_Strip is MenuStrip))
 					_Strip.GripStyle = _OptionsBar.DrawDragBorder ? ToolStripGripStyle.Visible : ToolStripGripStyle.Hidden;
 				Form form = _Manager.Form as Form;
-				if (_Strip is MenuStrip && form != null)
-					form.MainMenuStrip = (MenuStrip)_Strip;
+				MenuStrip menuStrip = _Strip as MenuStrip;
+				// Given to the form only once shown: a hidden one would take the place of the form's MainMenu.
+				if (menuStrip != null && form != null)
+					menuStrip.VisibleChanged += delegate { if (menuStrip.Visible) form.MainMenuStrip = menuStrip; };
 			}
 			_Strip.Text = _Text;
 			_Strip.Visible = _Visible;
