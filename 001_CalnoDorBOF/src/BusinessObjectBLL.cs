@@ -43,6 +43,12 @@ namespace CalnoDor.BOF
 		{
 			#region 获取表对象 TableMaster
 
+			if( !_Service.PermissionManager.GetPermission("BOF__TABLE_MASTER",_Service.SecurityInformation.UserName,tableName).CanSelect)
+			{
+				Exception ex = new Exception(string.Format(_Service.NLSManager["err_SelectPermissionDenied"],tableName));
+				throw ex;
+			}
+
 			return _BusinessObjectDAL.GetDataTable(tableName,filterExpression,Parameters);
 
 			#endregion
@@ -103,7 +109,7 @@ namespace CalnoDor.BOF
 			object[] newParams;
 			if(beforeLoadParams==null)
 				beforeLoadParams=Parameters;
-			else if(beforeLoadParams[0].GetType().IsArray)
+			else if(beforeLoadParams.Length>0&&beforeLoadParams[0]!=null&&beforeLoadParams[0].GetType().IsArray)
 			{
                 joinedTables = (string[])beforeLoadParams[0];
 				newParams = new object[beforeLoadParams.Length-1];
@@ -129,8 +135,6 @@ namespace CalnoDor.BOF
 				#region //解析关联字段
 				foreach(BusinessObject obj in objList)
 				{
-					obj.RunEventScript("AfterLoad");
-
 					foreach(FieldMaster field in tableMaster.Fields.Values )
 					{
 						// Only links to tables with a single key column are resolved, since the
@@ -281,8 +285,16 @@ namespace CalnoDor.BOF
 			#region //保存事件前调用的脚本 //保存事件后调用的脚本
 
 			// BeforeSave runs after the transaction starts but before the try block, so an
-			// exception from it is not wrapped or handled by the catch below.
-			businessObject.RunEventScript("BeforeSave");
+			// exception from it is not wrapped by the catch below; it only rolls the transaction back.
+			try
+			{
+				businessObject.RunEventScript("BeforeSave");
+			}
+			catch
+			{
+				_Service.DALProvider.RollbackTransaction();
+				throw;
+			}
 				
 
 			#endregion
@@ -517,7 +529,7 @@ namespace CalnoDor.BOF
 				#region //关联对象
 				// The matching objects are loaded only when a cascade or an object-level
 				// BeforeDelete script needs them; otherwise the delete is one set-based call.
-				if ( tableMaster.CascadeDeleteChildren || (tableMaster.Script!=null&&tableMaster.Script.Trim()!=""&&
+				if ( cascadeDeleteChildren || (tableMaster.Script!=null&&tableMaster.Script.Trim()!=""&&
 					tableMaster.Script.ToUpper().IndexOf("BEFOREDELETE")>0))//存在对象级脚本时,需要获取所有删除对象的列表
 				{
 					// Loads without linked lookups, since only keys and scripts are needed. This
@@ -525,7 +537,7 @@ namespace CalnoDor.BOF
 					objList = GetObjectList(tableMaster,false,filterExpression,Parameters);
 					for(int i=0;i<objList.Count;i++)
 					{
-						if(objList[i].TableMaster.CascadeDeleteChildren)
+						if(cascadeDeleteChildren)
 						{
 							DeleteChildrenCascade(objList[i]);
 
