@@ -163,6 +163,8 @@ namespace CalnoDor.BOF
 					foreach(DataRow r in roles.Tables[0].Rows)
 					{
 						result = p.IsInRole((string)r["USER_NAME"]);
+						if (!result)
+							continue;
 						user = r;
 						int isRole = Convert.ToInt32(user["IS_ROLE"]);
 						type = (BOFUserType)isRole;
