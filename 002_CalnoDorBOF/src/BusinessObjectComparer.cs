@@ -118,12 +118,12 @@ namespace CalnoDor.BOF
 					result = (valueNX > valueNY) ? 1 : (valueNX < valueNY) ? -1 : 0;
 					break;
 				case FieldDataType.Bool:
-					result = (bool) boX.Fields[sortField].Value ? 1 : 0;
+					result = ((bool) boX.Fields[sortField].Value).CompareTo((bool) boY.Fields[sortField].Value);
 					break;
 				case FieldDataType.Guid:
 					Guid valueGX = (Guid)boX.Fields[sortField].Value;
 					Guid valueGY = (Guid)boY.Fields[sortField].Value;
-					result = Guid.Equals(valueGX, valueGY) ? 0 : 1;
+					result = valueGX.CompareTo(valueGY);
 					break;
 				default:
 					return 0;
