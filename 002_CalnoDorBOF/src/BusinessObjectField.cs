@@ -191,6 +191,7 @@ namespace CalnoDor.BOF
 			// touch any business object.
 			BusinessObjectField field		= new BusinessObjectField(FieldMaster, null);
 			field.Value						= Value;
+			field._ValueCalculated			= _ValueCalculated;
 			field.State						= State;
 			field.LinkObject				= LinkObject;
 			return field;
