@@ -309,8 +309,14 @@ namespace CalnoDor.BOF
 				if(_PrimaryKeys.ContainsKey(Hash))
 				{
 					object result = _PrimaryKeys[Hash];
-					// When hashes collide, each candidate's key values are compared against
-					// Parameters to pick the right object.
+					if(!(result is ArrayList))
+					{
+						ArrayList single = new ArrayList(1);
+						single.Add(result);
+						result = single;
+					}
+					// Each candidate's key values are compared against Parameters, so an object
+					// whose hash merely collides is not returned.
 					if(result is ArrayList)
 					{
 						ArrayList results = result as ArrayList;
@@ -323,7 +329,7 @@ namespace CalnoDor.BOF
 							{
 								if(iresult.Fields.ContainsKey(foundParsedKeyFields[j]))
 								{
-									match = match && iresult[foundParsedKeyFields[j]].Value == Parameters[j];
+									match = match && object.Equals(iresult[foundParsedKeyFields[j]].Value, Parameters[j]);
 								}
 								else
 									return null;
@@ -717,7 +723,7 @@ namespace CalnoDor.BOF
 			{
 				if(_MasterList != null)
 				{
-					BusinessObject existingBusinessObject = _MasterList.GetByKey(this[Index].KeyFieldValues);
+					BusinessObject existingBusinessObject = (_MasterList.IndexOf(this[Index]) >= 0) ? this[Index] : null;
 					if(existingBusinessObject != null) _MasterList.Remove(existingBusinessObject);
 				}				
 			}
@@ -1064,16 +1070,16 @@ namespace CalnoDor.BOF
 		}
 
 		/// <summary>
-		/// Restores the view's own snapshot and then cancels the master. This only happens while
-		/// the master is in an editing state.
+		/// Cancels the master and rebuilds the view from the restored master. This only happens
+		/// while the master is in an editing state.
 		/// </summary>
 		public void CancelEdit()
 		{
 			if((_MasterList != null) && (_MasterList._Status == BusinessObjectStatus.Editing))
 			{
-				_InnerList = _SaveList._InnerList;
 				_SaveList = null;
 				_MasterList.CancelEdit();
+				_InnerList = new BusinessObjectDisplayList(_MasterList)._InnerList;
 			}
 		}
 

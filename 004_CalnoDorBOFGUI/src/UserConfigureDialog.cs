@@ -802,7 +802,7 @@ namespace CalnoDor.BOF.GUI
 
 		private void AddFunction( string functionId )
 		{
-			BusinessObject membershipBO = _BO.Children.GetByKey( "SYSTEM_FUNCTIONS", _BO[ "USER_NAME" ].Value, functionId );
+			BusinessObject membershipBO = _BO.Children.GetByKey( functionId, "SYSTEM_FUNCTIONS", _BO[ "USER_NAME" ].Value );
 			bool isNewMembership = false;
 
 			if( membershipBO != null )
@@ -843,7 +843,7 @@ namespace CalnoDor.BOF.GUI
 
 		private void RemoveFunction( string functionId )
 		{
-			BusinessObject bo = _BO.Children.GetByKey( "SYSTEM_FUNCTIONS", _BO[ "USER_NAME" ].Value, functionId );
+			BusinessObject bo = _BO.Children.GetByKey( functionId, "SYSTEM_FUNCTIONS", _BO[ "USER_NAME" ].Value );
             
 			if( bo == null )
 				return;
