@@ -69,10 +69,10 @@ namespace CalnoDor.BOF {
 
         public override bool IsBrowsable {
             get {
-                // A field shows when its edit style is not Hidden, and it also shows when its
-                // Hidden flag is true. Changing this changes which fields appear in editors.
+                // A field shows when its edit style is not Hidden and its Hidden flag is not
+                // true. Changing this changes which fields appear in editors.
                 if (_FieldMaster != null)
-                    return (_FieldMaster.EditStyle != FieldEditStyle.Hidden || _FieldMaster.Hidden == true);
+                    return (_FieldMaster.EditStyle != FieldEditStyle.Hidden && _FieldMaster.Hidden != true);
                 return base.IsBrowsable;
             }
         }
