@@ -683,7 +683,7 @@ namespace CalnoDor.BOF
 			else if (type == typeof(int))
 				paramType = DbType.Int32;
 			else if (type == typeof(DateTime))
-				paramType = DbType.Date;
+				paramType = DbType.DateTime;
 			else if (type == typeof(bool))
 				paramType = DbType.Int32;
 			else if (type == typeof(Guid))
