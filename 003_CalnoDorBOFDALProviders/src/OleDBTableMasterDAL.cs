@@ -136,7 +136,7 @@ namespace CalnoDor.BOF.DALProviders
 				// the control type.
 				if(LFieldLine["EDITOR_TYPE"] == DBNull.Value)
 				{
-					LFM.FieldEditControlType = (FieldEditControlType)Convert.ToInt32(LFieldLine["USES_LIST_DIALOG"]);
+					LFM.FieldEditControlType = (FieldEditControlType)(LFieldLine["USES_LIST_DIALOG"] == DBNull.Value?0:Convert.ToInt32(LFieldLine["USES_LIST_DIALOG"]));
 				}
 				else
 				{
