@@ -294,9 +294,8 @@ namespace CalnoDor.BOF.DALProviders
 			//Oracle Max rows limit from table master
 			if(_Provider.DatabaseType == DatabaseType.Oracle && tableMaster.MaxRowsLimit > 0)
 			{
-				// This checks only strWhereSQL. When joins added a WHERE but no filter did, a
-				// second WHERE is emitted here.
-				if(strWhereSQL.Length > 0)
+				// A WHERE already exists when either a filter or join conditions were added.
+				if(strWhereSQL.Length > 0 || bHasJoinedTables)
 					strSQL += " AND ";
 				else
 					strSQL += " WHERE ";
@@ -361,7 +360,7 @@ namespace CalnoDor.BOF.DALProviders
 			//Oracle Max rows limit from table master
 			if(_Provider.DatabaseType == DatabaseType.Oracle && tableMaster.MaxRowsLimit > 0)
 			{
-				if(strWhereSQL.Length > 0)
+				if(strWhereSQL.Length > 0 || bHasJoinedTables)
 					strSQL += " AND ";
 				else
 					strSQL += " WHERE ";
@@ -652,10 +651,9 @@ namespace CalnoDor.BOF.DALProviders
 					break;
 				case FieldDataType.Decimal:
 					param.OleDbType = OleDbType.Decimal;
-					// Scale is set to 18 and Precision to 4 here, the reverse of the 18/4
-					// precision/scale used in GetWhereConditionSQL.
-					param.Scale = 18; 
-					param.Precision = 4;
+					// Precision 18 and scale 4, as in GetWhereConditionSQL.
+					param.Scale = 4; 
+					param.Precision = 18;
 					break;
 				case FieldDataType.Float:
 				case FieldDataType.Double:
