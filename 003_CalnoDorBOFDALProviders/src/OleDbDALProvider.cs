@@ -106,17 +106,23 @@ namespace CalnoDor.BOF.DALProviders
 
 		private void CheckCreatePoolForThreadID()
 		{			
-			if(!_ConnectionPool.ContainsKey(Thread.CurrentThread.GetHashCode()))
+			lock(_ConnectionPool.SyncRoot)
 			{
-				_ConnectionPool.Add(Thread.CurrentThread.GetHashCode(), new ConnectionPoolItem());
+				if(!_ConnectionPool.ContainsKey(Thread.CurrentThread.GetHashCode()))
+				{
+					_ConnectionPool.Add(Thread.CurrentThread.GetHashCode(), new ConnectionPoolItem());
+				}
 			}
 		}
 
 		private void RemovePoolForThreadID()
 		{
-			if(_ConnectionPool.ContainsKey(Thread.CurrentThread.GetHashCode()))
+			lock(_ConnectionPool.SyncRoot)
 			{
-				_ConnectionPool.Remove(Thread.CurrentThread.GetHashCode());
+				if(_ConnectionPool.ContainsKey(Thread.CurrentThread.GetHashCode()))
+				{
+					_ConnectionPool.Remove(Thread.CurrentThread.GetHashCode());
+				}
 			}
 
 		}
@@ -254,7 +260,17 @@ namespace CalnoDor.BOF.DALProviders
 			cmd.CommandType = CommandType.Text;
 			cmd.CommandText = statement;
 			this.CreateCommandParameters(cmd, parameters);
-			return cmd.ExecuteScalar();
+			try
+			{
+				return cmd.ExecuteScalar();
+			}
+			finally
+			{
+				if(_ConnectionPooling && cmd.Transaction == null)
+				{
+					cmd.Connection.Close();
+				}
+			}
 		}
 
 		/// <summary>
@@ -287,7 +303,17 @@ namespace CalnoDor.BOF.DALProviders
 			cmd.CommandType = CommandType.Text;
 			cmd.CommandText = statement;
 			this.CreateCommandParameters(cmd, parameters);
-			cmd.ExecuteNonQuery();
+			try
+			{
+				cmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				if(_ConnectionPooling && cmd.Transaction == null)
+				{
+					cmd.Connection.Close();
+				}
+			}
 		}
 
 		/// <summary>
@@ -321,7 +347,17 @@ namespace CalnoDor.BOF.DALProviders
 			this.CreateCommandParameters(cmd, parameters);
 			OleDbDataAdapter odda = new OleDbDataAdapter(cmd);
 			DataSet ds = new DataSet();
-			odda.Fill(ds);
+			try
+			{
+				odda.Fill(ds);
+			}
+			finally
+			{
+				if(_ConnectionPooling && cmd.Transaction == null)
+				{
+					cmd.Connection.Close();
+				}
+			}
 			return ds;
 		}
 
@@ -394,7 +430,8 @@ namespace CalnoDor.BOF.DALProviders
 				}
 				else
 				{
-					if(_Authorized)
+					if(_Authorized && (_Connection.State == ConnectionState.Closed ||
+						_Connection.State == ConnectionState.Broken))
 					{
 						_Connection.Open();
 					}
@@ -459,6 +496,7 @@ namespace CalnoDor.BOF.DALProviders
 				{}
 			}
 			_Transaction = null;
+			_StartTransactionCount = 0;
 
 			if(_Connection.State != ConnectionState.Closed)
 			{
@@ -763,6 +801,7 @@ namespace CalnoDor.BOF.DALProviders
 					&& restrictions.Length > 2)
 				{
 					IDbCommand cmd = conn.CreateCommand();
+					cmd.Transaction = _Transaction;
 					cmd.CommandType = CommandType.Text;
 					// Each part is bracket-quoted, then single quotes are doubled because the
 					// whole name is passed as a string literal.
@@ -796,12 +835,12 @@ namespace CalnoDor.BOF.DALProviders
 			finally
 			{
 				// The original database is restored even when the query fails. In pooling mode the
-				// thread's connection is then released.
+				// thread's connection is then released, unless a transaction still holds it.
 				if(DatabaseName != catalog)
 				{
 					conn.ChangeDatabase(DatabaseName);
 				}
-				if(_ConnectionPooling)
+				if(_ConnectionPooling && _Transaction == null)
 				{
 					_Connection = null;
 				}
@@ -928,6 +967,7 @@ namespace CalnoDor.BOF.DALProviders
 						sql = sql + "\r\n" + line;
 						if(this.DatabaseType == DatabaseType.Oracle)
 						{
+							sql = sql.TrimEnd();
 							sql = sql.Remove(sql.Length-1, 1);
 						}
 					
