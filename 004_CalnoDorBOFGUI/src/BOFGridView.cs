@@ -343,6 +343,8 @@ namespace CalnoDor.BOF.GUI
                         if (!field.Hidden && field.EditStyle != FieldEditStyle.NotVisible)
                         {
                             DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn col = this.Columns[field.FieldName];
+                            if (col == null)
+                                continue;
                             if (field.DataType == FieldDataType.Memo || field.DataType == FieldDataType.BLOB)
                                 col.Width = (field.ColumnWidth < 0) ? 400 : field.ColumnWidth;
                             else if (field.LinkTable != null)
