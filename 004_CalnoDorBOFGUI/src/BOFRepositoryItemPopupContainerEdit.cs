@@ -237,7 +237,7 @@ namespace CalnoDor.BOF.GUI
                             _BOFGridViewPopup.OptionsBehavior.AllowIncrementalSearch = true;
                         }
                         gridPopup.MainView = _BOFGridViewPopup;
-                        if (gridPopup.DataSource == null || (gridPopup.DataSource as BusinessObjectDisplayList).MasterList != _BOList)
+                        if (!(gridPopup.DataSource is BusinessObjectDisplayList) || (gridPopup.DataSource as BusinessObjectDisplayList).MasterList != _BOList)
                         {
                             _BOFGridViewPopup.Columns.Clear();
                             gridPopup.DataSource = _BOList.GetList();
@@ -298,8 +298,8 @@ namespace CalnoDor.BOF.GUI
 			{
                 _LinkObject = null;
 			    int bindingPosition = gridPopup.BindingContext[gridPopup.DataSource].Position;
-				// A position at or past Rows.Count yields null instead of indexing out of range.
-				if (bindingPosition < (gridPopup.DataSource as DataTable).Rows.Count)
+				// A negative position or one at or past Rows.Count yields null instead of indexing out of range.
+				if (bindingPosition >= 0 && bindingPosition < (gridPopup.DataSource as DataTable).Rows.Count)
 				{
                     e.Value = (gridPopup.DataSource as DataTable).DefaultView[bindingPosition][0];
                     linkedObject = (gridPopup.DataSource as DataTable).DefaultView[bindingPosition].Row;
@@ -514,12 +514,19 @@ namespace CalnoDor.BOF.GUI
 
 					if (!info.Equals(fi)) 
 					{
-						if (list != null)
+						if (list != null && list.Count > 0)
 						{
 							//Âû÷èñëÿþ òèï ñòîëáöà äëÿ îïðåäåëåíèÿ ïðàâèëüíîãî ïðåîáðàçîâàíèÿ, ó÷èòûâàÿ, ÷òî ýëåìåíòû ñïèñêà ìîãóò ðèñîâàòü â ïàìÿòè ðàçëè÷íûå òèïû äàííûõ
 							Type fieldType = list[0][fieldName].FieldMaster.GetValueType();
-							object convertedValue = Convert.ChangeType(info.Value, fieldType);
-							position = list.Find(fieldName, convertedValue);
+							try
+							{
+								object convertedValue = Convert.ChangeType(info.Value, fieldType);
+								position = list.Find(fieldName, convertedValue);
+							}
+							catch (Exception)
+							{
+								position = -1;
+							}
 						}
 						else
 						position = -1;
