@@ -109,7 +109,7 @@ namespace CalnoDor.BOF.GUI
                     tableStyle.ReadOnly = ReadOnly;
                     if(pm.ColumnWidth > -1)
 					{
-						tableStyle.PreferredColumnWidth = pm.ColumnWidth;
+						tempColumn.Width = pm.ColumnWidth;
 					}
 				}
 			}
