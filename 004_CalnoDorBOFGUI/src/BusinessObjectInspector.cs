@@ -225,6 +225,7 @@ namespace CalnoDor.BOF.GUI
 					_FieldControls.Clear();
 					_FieldLabels.Clear();
 					_Errors.Clear();
+					ClearCategoryContainers();
 					_BusinessObject=null;
 				}
 				// UpdateEnabledState reads fields through the BusinessObject property, so it only
@@ -328,6 +329,7 @@ namespace CalnoDor.BOF.GUI
 			_FieldControls.Clear();
 			_FieldLabels.Clear();
 			_Errors.Clear();
+			ClearCategoryContainers();
 			ArrayList ctrs = new ArrayList();
 			bool hasCategories = _BusinessObject.TableMaster.HasCategories();
 			GroupBox gb=null;
@@ -390,7 +392,8 @@ namespace CalnoDor.BOF.GUI
 					case FieldDataType.Select:
 					case FieldDataType.Processor:
 						ctr=CreateTextControl(fm);
-						(ctr as TextBox).ReadOnly=true;
+						if(ctr is TextBox)
+							(ctr as TextBox).ReadOnly=true;
 						break;
 					case FieldDataType.Image:
 						switch(fm.FieldEditControlType){
@@ -400,6 +403,9 @@ namespace CalnoDor.BOF.GUI
 								break;
 							case FieldEditControlType.RTF:
 								ctr = new RTFEditControl();
+								break;
+							default:
+								ctr=new UserControl();
 								break;
 						}
 						break;
@@ -520,6 +526,16 @@ namespace CalnoDor.BOF.GUI
 			}
 		}
 
+		private void ClearCategoryContainers(){
+			for(int i=this.Controls.Count-1;i>=0;i--){
+				Control c=this.Controls[i];
+				if(c is GroupBox || c is TabControl){
+					c.Parent=null;
+					c.Dispose();
+				}
+			}
+		}
+
 		public void LayoutControls(){
 			foreach(DictionaryEntry de in _FieldControls){
 				Control c=(Control)de.Value;
@@ -629,6 +645,7 @@ namespace CalnoDor.BOF.GUI
 					else{
 						return;
 					}
+					cb.Items.Clear();
 					cb.Items.AddRange(ss);
 				}
 				else{
