@@ -545,6 +545,7 @@ namespace CalnoDor.BOF.GUI
                 // never shows for them.
                 if (Field.FieldMaster.GetValueType() == typeof(string))
                     FieldTextBox.Text = (string)Field.Value;
+                _FieldTextBoxChanged = false;
 
 			}
 			catch(Exception ex)
@@ -685,7 +686,8 @@ namespace CalnoDor.BOF.GUI
             }
             if (e.KeyCode == Keys.Delete)
             {
-                _ClearItem_Click(sender, e);
+                if (!ReadOnly)
+                    _ClearItem_Click(sender, e);
                 e.Handled = true;
                 return;
             }
