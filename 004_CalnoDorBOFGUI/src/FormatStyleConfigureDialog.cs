@@ -423,8 +423,13 @@ namespace CalnoDor.BOF.GUI
 
 		private void OkButton_Click(object sender, System.EventArgs e)
 		{
+			string[] fieldNames = {"BACK_COLOR","FORE_COLOR","FONT_BOLD","FONT_ITALIC","FONT_UNDERLINE","FONT_STRIKEOUT","FONT_SIZE","FONT","VALIGNMENT","HALIGNMENT"};
+			object[] oldValues = new object[fieldNames.Length];
+			int saved = 0;
 			try
 			{
+				for(;saved < fieldNames.Length;saved ++)
+					oldValues[saved] = _FormatStyle[fieldNames[saved]].Value;
 				_FormatStyle["BACK_COLOR"].Value = BackColorEdit.Color.ToArgb();
 				_FormatStyle["FORE_COLOR"].Value = FontColorEdit.Color.ToArgb();
 				_FormatStyle["FONT_BOLD"].Value = BoldCheckBox.Checked;
@@ -445,6 +450,8 @@ namespace CalnoDor.BOF.GUI
 			}
 			catch(Exception ex)
 			{
+				for(int i = 0;i < saved;i ++)
+					_FormatStyle[fieldNames[i]].Value = oldValues[i];
 				ExceptionForm.ShowException(ex,_Service.NLSManager["nls_Error"]);
 				// None keeps the dialog open after a failed write or save, so the user can correct
 				// the input.
@@ -535,7 +542,8 @@ namespace CalnoDor.BOF.GUI
 			{
 				// The sample is drawn only when the text exactly equals an installed family name.
 				// While a partial name is typed, the last sample stays shown.
-				if(FontListBox.Items.IndexOf(FontTextBox.Text) > -1)
+				float fontSize;
+				if(FontListBox.Items.IndexOf(FontTextBox.Text) > -1 && float.TryParse(SizeTextBox.Text, out fontSize) && fontSize > 0)
 				{
 					using(Graphics graphics = Graphics.FromImage(_SampleBitmap))
 					{
@@ -550,7 +558,7 @@ namespace CalnoDor.BOF.GUI
 							style |= FontStyle.Underline;
 						SolidBrush backgroundBrush = new SolidBrush(BackColorEdit.Color);
 						SolidBrush foreGroundBrush = new SolidBrush(FontColorEdit.Color);
-						Font fontObject = new Font(FontTextBox.Text,float.Parse(SizeTextBox.Text),style);
+						Font fontObject = new Font(FontTextBox.Text,fontSize,style);
 						graphics.FillRectangle(backgroundBrush,0,0,_SampleBitmap.Width,_SampleBitmap.Height);
 						string sampleString = "Sample text";
 						SizeF size = graphics.MeasureString(sampleString,fontObject);
