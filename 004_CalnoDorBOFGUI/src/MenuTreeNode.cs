@@ -117,7 +117,7 @@ namespace CalnoDor.BOF.GUI
             item.BusinessObject = bo;
             if (TreeView != null && TreeView.Parent != null)
             {
-                (TreeView.Parent as TableMasterTreeView).CallOnInitTreeNode(this, this);
+                (TreeView.Parent as TableMasterTreeView).CallOnInitTreeNode(this, item);
             }
             Nodes.Add(item);
             return item;
