@@ -261,6 +261,9 @@ namespace CalnoDor.BOF.GUI {
 		private void OKBtn_Click( object sender, EventArgs e ) {
 			try {
 				if( this._QueryTag.Children == null || this._QueryTag.Children.Count == 0 ) {
+					if( sqlModified ) {
+						this._QueryTag["ORDER_BY"].Value = this.QueryEditorText;
+					}
 					if( this._QueryTag["ORDER_BY"].Value == null || this._QueryTag["ORDER_BY"].Value.ToString() == string.Empty ) {
 						this._QueryTag.State = BusinessObjectState.Deleted; // delete if this is an empty tag
 					}
@@ -358,7 +361,7 @@ namespace CalnoDor.BOF.GUI {
 					}
 					condition = condition.Substring( 0, condition.Length - 1 ) + ")";
 				}
-				else if( (int)field["EDIT_STYLE"].Value != (int)FieldEditStyle.NoDataEdit ) {
+				else if( (int)field["EDIT_STYLE"].Value == (int)FieldEditStyle.NoDataEdit ) {
 					string[] parts = { field["QUERY_FIELD"].Value.ToString(), " ", field["QUERY_OPERATION"].Value.ToString(),
 										" (", field["DEFAULT_VALUE"].Value.ToString(), ")" };
 
@@ -434,7 +437,10 @@ namespace CalnoDor.BOF.GUI {
 				field["DEFAULT_VALUE"].Value = this.dateValuePicker.Value.ToString( "yyyy/MM/dd HH:mm:ss" );
 			}
 			else if( this.selectListControl.Visible ) {
-				if( this.selectListControl.Field.Value != null ) {
+				if( this.selectListControl.Field.Value is object[] ) {
+					field["DEFAULT_VALUE"].Value = JoinValues( (object[])this.selectListControl.Field.Value );
+				}
+				else if( this.selectListControl.Field.Value != null ) {
 					field["DEFAULT_VALUE"].Value = ( this.selectListControl.Field.Value ).ToString();
 				}
 			}
@@ -478,6 +484,14 @@ namespace CalnoDor.BOF.GUI {
 			queryConditionsListBox.DataSource = _QueryTag.Children.GetList();
 
 			this.QueryEditorText = this.QueryEditorText + ( ( ( queryConditionsListBox.DataSource as IList ).Count < 2 ) ? "" : " AND " ) + GenerateConditionSQL( field );
+		}
+
+		private static string JoinValues( object[] values ) {
+			string[] parts = new string[values.Length];
+			for( int i = 0; i < values.Length; i++ ) {
+				parts[i] = Convert.ToString( values[i] );
+			}
+			return string.Join( ",", parts );
 		}
 
 		private void clearButton_Click( object sender, System.EventArgs e ) {
