@@ -936,7 +936,7 @@ namespace CalnoDor.BOF.GUI
 				// This reads a non-public designer property by reflection. If the lookup finds
 				// nothing or the value is null, the error list is hidden.
 				Type t = Designer.GetType();
-				PropertyInfo propertyInfo = t.GetProperty("CompilerResults",BindingFlags.GetProperty | BindingFlags.NonPublic);
+				PropertyInfo propertyInfo = t.GetProperty("CompilerResults",BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic);
 				if (propertyInfo != null && propertyInfo.GetValue(Designer,null) != null)
 				{
 					ShowErrorList = true;
