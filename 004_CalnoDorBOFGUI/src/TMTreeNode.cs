@@ -101,7 +101,7 @@ namespace CalnoDor.BOF.GUI
                         item.BusinessObject = documentItem;
                         if (TreeView != null && TreeView.Parent != null)
                         {
-                            (TreeView.Parent as TableMasterTreeView).CallOnInitTreeNode(this, this);
+                            (TreeView.Parent as TableMasterTreeView).CallOnInitTreeNode(this, item);
                         }
                         Nodes.Add(item);
                     }
@@ -275,7 +275,7 @@ namespace CalnoDor.BOF.GUI
             for (int index = 0; index < nodes.Count; index++)
             {
                 MenuTreeNode menuNode = nodes[index] as MenuTreeNode;
-                if (menuNode != null && menuNode.Text == menuName)
+                if (menuNode != null && menuNode.Text == Service.NLSManager[menuName])
                 {
                     return menuNode;
                 }
