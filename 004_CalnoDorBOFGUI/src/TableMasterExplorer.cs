@@ -842,18 +842,9 @@ namespace CalnoDor.BOF.GUI
 					{
 						TMTreeNode MenuTMNode = TMTreeView.GetMenuEditorNode(TMTreeView.SelectedNode);
 						MenuTreeNode SelNode = (MenuTreeNode)TMTreeView.SelectedNode;
-						// Only the submenu's own list is deleted and taken out of the menu
-						// editor's list. Nested submenus are not visited here.
-						foreach (BusinessObject bo in SelNode.BOList)
-						{
-							if (bo == null)
-								continue;
-						
-							if (bo.State != BusinessObjectState.Created)
-								Service.BLLayers[bo.TableName].Delete(bo);
-							MenuTMNode.BOList.Remove(bo);
-						}
-						SelNode.BOList.Clear();
+						// The submenu's list and those of its nested submenus are deleted and
+						// taken out of the menu editor's list.
+						DeleteSubmenuObjects(SelNode, MenuTMNode);
 						RemoveSelectedNode();
 						_GridUpdateNeeded = true;
 					}
@@ -864,6 +855,25 @@ namespace CalnoDor.BOF.GUI
 			{
 				ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
 			}
+		}
+
+		private void DeleteSubmenuObjects(MenuTreeNode node, TMTreeNode menuTMNode)
+		{
+			if (node.BOList != null)
+			{
+				foreach (BusinessObject bo in node.BOList)
+				{
+					if (bo == null)
+						continue;
+					if (bo.State != BusinessObjectState.Created)
+						Service.BLLayers[bo.TableName].Delete(bo);
+					menuTMNode.BOList.Remove(bo);
+				}
+				node.BOList.Clear();
+			}
+			foreach (TreeNode child in node.Nodes)
+				if (child is MenuTreeNode)
+					DeleteSubmenuObjects((MenuTreeNode)child, menuTMNode);
 		}
 
 		private void TMTreeView_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
