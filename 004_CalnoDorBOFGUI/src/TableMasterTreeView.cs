@@ -626,7 +626,7 @@ namespace CalnoDor.BOF.GUI
 
 				// Dropping a node onto itself would remove it and then try to insert it under
 				// itself, so that case is skipped.
-				if(dragAllowed && !ReferenceEquals(nodeDragDrop, nodeDragOver))
+				if(dragAllowed && !ReferenceEquals(nodeDragDrop, nodeDragOver) && !IsSelfOrAncestor(nodeDragDrop, nodeDragOver))
 				{
 					System.Windows.Forms.TreeNode parent = nodeDragDrop.Parent;
 					// The business object list of a menu folder is kept in step with its child
@@ -654,6 +654,14 @@ namespace CalnoDor.BOF.GUI
 			}
 		}
 
+		private static bool IsSelfOrAncestor(System.Windows.Forms.TreeNode ancestor, System.Windows.Forms.TreeNode node)
+		{
+			for(System.Windows.Forms.TreeNode n = node; n != null; n = n.Parent)
+				if(ReferenceEquals(n, ancestor))
+					return true;
+			return false;
+		}
+
         public void MoveMenuNode(System.Windows.Forms.TreeNode node, int offset)
         {
             try
@@ -662,7 +670,7 @@ namespace CalnoDor.BOF.GUI
                 TMTreeNode tmNode = this.GetMenuEditorNode(node);
                 // Nodes outside the object explorer branch are not moved; the finally block still
                 // ends the update.
-                if (tmNode == null)
+                if (tmNode == null || node.Parent == null)
                     return;
                 System.Windows.Forms.TreeNode parent = node.Parent;
                 int index = parent.Nodes.IndexOf(node);
