@@ -925,6 +925,19 @@ namespace CalnoDor.DMS.GUI
             MainMenu newMenu = new MainMenu();
             this.mainMenu.MenuItems.Remove(this.windowMenuItem);
             this.mainMenu.MenuItems.Remove(this.helpItem);
+            this.helpItem.MenuItems.Clear();
+            this.helpItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.helpContentsItem,
+            this.helpBOFItem,
+            this.menuItem3,
+            this.onTheWebItem,
+            this.checkUpdatesItem,
+            this.menuItem6,
+            this.registerNowItem,
+            this.aboutItem});
+            newMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.windowMenuItem,
+            this.helpItem});
             this.Menu = null;
             this.mainMenu = newMenu;
 
