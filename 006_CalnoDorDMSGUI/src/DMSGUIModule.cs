@@ -99,7 +99,7 @@ namespace CalnoDor.DMS.GUI
 			LoadAssembly();
 			foreach (Type moduleType in _AppAssembly.GetTypes())
 			{
-				if ((moduleType.GetInterface("IDMSGUIPlugin") != null)&&(!moduleType.IsInterface))
+				if ((moduleType.GetInterface("IDMSGUIPlugin") != null)&&(!moduleType.IsInterface)&&(!moduleType.IsAbstract))
 				{
 					_DMSGUIPlugin = (IDMSGUIPlugin)Activator.CreateInstance(moduleType);
 					return (IDMSGUIPlugin)_DMSGUIPlugin;
@@ -612,9 +612,9 @@ namespace CalnoDor.DMS.GUI
                     catch(Exception exc)
                     {
                         if(exc_mod == null) 
-                            exc_mod = new Exception(NLSManager["err_DMSLoadModuleError"] + module.ModuleName, exc);
+                            exc_mod = new Exception(GetNLSText("err_DMSLoadModuleError", "The module could not be loaded: ") + module.ModuleName, exc);
                         else 
-                            exc_mod = new Exception(NLSManager["err_DMSLoadModuleError"] + module.ModuleName, exc);
+                            exc_mod = new Exception(GetNLSText("err_DMSLoadModuleError", "The module could not be loaded: ") + module.ModuleName, exc);
                     }
                 }
                 if(exc_mod != null) throw exc_mod;
@@ -622,9 +622,14 @@ namespace CalnoDor.DMS.GUI
             catch(Exception exc)
             {
                 Exception e =
-                    new Exception(NLSManager["err_DMSLoadModulesError"],exc);
+                    new Exception(GetNLSText("err_DMSLoadModulesError", "The modules could not be loaded."),exc);
                 throw e;
             }
+        }
+
+        private string GetNLSText(string key, string defaultText)
+        {
+            return _NLSManager != null ? _NLSManager[key] : defaultText;
         }
 
         /// <summary>
@@ -879,7 +884,7 @@ namespace CalnoDor.DMS.GUI
                             }
                             else if (parameters[i] is BusinessObjectList)
                             {
-                                this.AddListToDataSet(((BusinessObjectList)parameters[i]).GetList() as BusinessObjectDisplayList, tables);
+                                this.AddListToDataSet(((BusinessObjectList)parameters[i]).GetList() as BusinessObjectDisplayList, tables, qrytags);
                             }
                         }
                     }
@@ -942,11 +947,11 @@ namespace CalnoDor.DMS.GUI
         /// </summary>
         /// <param name="list">the objects list </param>
         /// <param name="ds">the dataset</param>
-        private void AddListToDataSet(BusinessObjectDisplayList list, DataSet ds)
+        private void AddListToDataSet(BusinessObjectDisplayList list, DataSet ds, DataSet queryTagDataSet)
         {
             for (int i = 0; i < list.Count; i++)
             {
-                this.AddBOToDataSet(list[i], ds, null);
+                this.AddBOToDataSet(list[i], ds, queryTagDataSet);
             }
         }
 
@@ -977,13 +982,16 @@ namespace CalnoDor.DMS.GUI
             foreach (BusinessObjectField field in bo.Fields.Values)
             {
                 newRow[field.FieldName] = field.Value == null ? DBNull.Value : field.Value;
+            }
+            dt.Rows.Add(newRow);
+            foreach (BusinessObjectField field in bo.Fields.Values)
+            {
                 //if it has linkobject add it too
                 if (field.LinkObject != null)
                 {
                     this.AddBOToDataSet(field.LinkObject, tableDataSet, queryTagDataSet);
                 }
             }
-            dt.Rows.Add(newRow);
         }
 
         public void Dispose()
