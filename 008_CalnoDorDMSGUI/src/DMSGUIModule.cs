@@ -88,7 +88,7 @@ namespace CalnoDor.DMS.GUI
     		foreach (Type pluginType in _AppAssembly.GetTypes())
     		{
 				// Interfaces are skipped because Activator cannot instantiate them.
-				if ((pluginType.GetInterface("IDMSGUIPlugin") != null)&(!pluginType.IsInterface))
+				if ((pluginType.GetInterface("IDMSGUIPlugin") != null)&(!pluginType.IsInterface)&(!pluginType.IsAbstract))
 				{
 					_DMSGUIPlugin = (IDMSGUIPlugin)Activator.CreateInstance(pluginType);
 					return _DMSGUIPlugin;
