@@ -688,7 +688,7 @@ namespace CalnoDor.DMS.GUI
         {
             bool isTable = this.DMSService.BOFService.Tables.ContainsKey(bo.TableName);
 
-            if (!isTable && !this.DMSService.BOFService.QueryTags.ContainsKey(bo.TableName))
+            if (!isTable && (queryTagDataSet == null || !this.DMSService.BOFService.QueryTags.ContainsKey(bo.TableName)))
             {
                 return;
             }
@@ -711,13 +711,16 @@ namespace CalnoDor.DMS.GUI
             {
                 // Null field values become DBNull because a DataRow does not accept null.
                 row[field.FieldName] = field.Value == null ? DBNull.Value : field.Value;
+            }
+            // The row is added before its linked objects, so a reference cycle finds it present.
+            table.Rows.Add(row);
+            foreach (BusinessObjectField field in bo.Fields.Values)
+            {
                 if (field.LinkObject != null)
                 {
                     AddBOToDataSet(field.LinkObject, tableDataSet, queryTagDataSet);
                 }
             }
-            // The row is added after its linked objects, so referenced rows are already present.
-            table.Rows.Add(row);
         }
         #endregion
         #region IDisposable Members
