@@ -28,6 +28,7 @@ namespace CalnoDor.DMS.GUI
         private System.Windows.Forms.RadioButton appServerCheck;
         private DMSGUIService _Service;	
         private bool _CreateRepositoryMode;
+        private bool _RepositoryCreated;
 
         internal DMSGUIService Service
         {
@@ -303,10 +304,13 @@ namespace CalnoDor.DMS.GUI
                     }
                     this._Service.DMSService.BOFService.DALProvider.Connect(this._Service.DMSService.BOFService.SecurityInformation);
                     CreateRepository();
-                    // The connection is closed once the repository exists, even though the dialog
-                    // still reports OK.
+                    // The connection is closed either way; the dialog reports OK only when the
+                    // repository was created.
                     this._Service.DMSService.BOFService.DALProvider.Disconnect();
-                    this.DialogResult = DialogResult.OK;
+                    if(_RepositoryCreated)
+                    {
+                        this.DialogResult = DialogResult.OK;
+                    }
                 }
                 else
                 {
@@ -356,7 +360,7 @@ namespace CalnoDor.DMS.GUI
         private void CreateRepository()
         {
             RepositoryCreatorForm repCreatorForm = new RepositoryCreatorForm();
-            repCreatorForm.Execute(_Service, RepositoryOperation.Create);
+            _RepositoryCreated = repCreatorForm.Execute(_Service, RepositoryOperation.Create);
         }
 
         private bool UpgradeRepository()
