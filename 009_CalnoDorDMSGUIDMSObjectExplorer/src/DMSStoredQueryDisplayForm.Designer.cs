@@ -463,7 +463,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer {
 		// SelectedObject
 		public DataRow SelectedObject
 		{
-			get { return xtragrid.BindingContext[_DataSet, xtragrid.DataMember] == null ? null : (DataRow)xtragrid.BindingContext[_DataSet, xtragrid.DataMember].Current; }
+			get { return xtragrid.BindingContext[_DataSet, xtragrid.DataMember] == null ? null : ((DataRowView)xtragrid.BindingContext[_DataSet, xtragrid.DataMember].Current).Row; }
 		}
 
 		// PrintItem_ItemClick
