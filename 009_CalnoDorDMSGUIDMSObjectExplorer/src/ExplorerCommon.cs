@@ -89,8 +89,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 	    }
 
 		/// <summary>
-		/// Text shown to users: uses display name and displayValue, and appends concatOperation so
-		/// consecutive conditions read as one sentence.
+		/// Text shown to users: uses display name and displayValue, and prefixes concatOperation, the
+		/// operator joining this condition to the preceding one.
 		/// </summary>
 		public override string ToString() 
 		{
@@ -98,7 +98,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 					? " " + operation + " '" + displayValue + "'"
 					: " is null ";
 
-			return fieldDisplayName + s + " " + concatOperation;
+			return concatOperation + " " + fieldDisplayName + s;
 		}
 	}
 }
