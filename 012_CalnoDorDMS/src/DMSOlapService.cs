@@ -530,7 +530,10 @@ namespace CalnoDor.DMS
 				finalSql += ", ";
 			}
 			finalSql = finalSql.Substring(0, finalSql.Length-2);
-			groupByStr = groupByStr.Substring(0, groupByStr.Length-2);
+			if(groupByStr.Length>0)
+			{
+				groupByStr = groupByStr.Substring(0, groupByStr.Length-2);
+			}
 			finalSql += "\r\n FROM (\r\n" + sql + "\r\n) TempTable ";
 			//adding condition formula
 			string conditionFormula = "";
@@ -566,7 +569,10 @@ namespace CalnoDor.DMS
 			{
 				finalSql += "\r\n" + conditionFormula;
 			}
-			finalSql+="\r\nGROUP BY " + groupByStr + "\r\nORDER BY " + groupByStr;
+			if(groupByStr.Length>0)
+			{
+				finalSql+="\r\nGROUP BY " + groupByStr + "\r\nORDER BY " + groupByStr;
+			}
 			cubeSelectSql = finalSql;
 		}
 
