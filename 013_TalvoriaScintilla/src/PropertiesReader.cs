@@ -27,7 +27,7 @@ namespace Talvoria.Scintilla
             StreamReader sr = new StreamReader(inStream, Encoding.ASCII);
 
             // Lines whose first non-blank character is '#' are comments. Every other non-empty
-            // line must contain '=', or there is no value part to add.
+            // line without '=' has no value part and is skipped.
             try
             {
 
@@ -45,6 +45,9 @@ namespace Talvoria.Scintilla
 
                     // split on first equal symbol
                     string[] CoupleProp = lin.Split(new char[]{s_EqualSymbol}, 2);
+
+                    // a line without an equal symbol has no value part, so skip it
+                    if(CoupleProp.Length < 2) continue;
 		
                     // if multi-line configuration loop through them
                     if(lin[lin.Length - 1] == s_NextLineSymbol)
