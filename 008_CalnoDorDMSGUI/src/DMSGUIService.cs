@@ -466,11 +466,11 @@ namespace CalnoDor.DMS.GUI
 					{
 						if (e == null)
 						{		
-							e = new Exception(NLSManager["err_DMSLoadModuleError"] + m.ModuleName, exc);
+							e = new Exception(GetNLSText("err_DMSLoadModuleError", "The module could not be loaded: ") + m.ModuleName, exc);
 						}
 						else 
 						{
-							e = new Exception(NLSManager["err_DMSLoadModuleError"] + m.ModuleName, exc);
+							e = new Exception(GetNLSText("err_DMSLoadModuleError", "The module could not be loaded: ") + m.ModuleName, exc);
 						}
 					}
 				}
@@ -482,9 +482,15 @@ namespace CalnoDor.DMS.GUI
 			catch(Exception exc)
 			{
 				Exception exc1;
-				exc1 = new Exception(NLSManager["err_DMSLoadModulesError"], exc);
+				exc1 = new Exception(GetNLSText("err_DMSLoadModulesError", "The modules could not be loaded."), exc);
 				throw exc1;
 			}
+		}
+
+		// Modules load before the NLS manager is made, so their errors fall back to the English text.
+		private string GetNLSText(string key, string defaultText)
+		{
+			return _NLSManager != null ? _NLSManager[key] : defaultText;
 		}
 
         #endregion
