@@ -69,7 +69,7 @@ namespace CalnoDor.DMS
 			// assembly has none.
 			foreach(System.Type type in _AppAssembly.GetTypes())
 			{
-				if ((type.GetInterface("IDMSPlugin")!=null)&&(!type.IsInterface)&&(type.IsSubclassOf(typeof(DMSPlugin))))
+				if ((type.GetInterface("IDMSPlugin")!=null)&&(!type.IsInterface)&&(!type.IsAbstract)&&(type.IsSubclassOf(typeof(DMSPlugin))))
 				{
 					_DMSPlugin=(DMSPlugin)System.Activator.CreateInstance(type);
 					// Initialize runs before the plugin is returned, so Module is set by the time
