@@ -794,7 +794,7 @@ namespace CalnoDor.DMS
 					param.DbType= DbType.Int32;
 					break;
 				case FieldDataType.Date:
-					param.DbType= DbType.Date;
+					param.DbType= DbType.DateTime;
 					break;
 				case FieldDataType.UniqueIdentifier:
 					param.DbType= DbType.Guid;
