@@ -510,6 +510,7 @@ namespace CalnoDor.Tests
 		public void ExplorerItem_GetsAQueryTag()
 		{
 			Save("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "CUSTOMERS", "OBJECT_TYPE", 0, "MENU_NLS_KEY", "CE_Filtered", "ORDER_NUMBER", 1);
+			Save("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "CUSTOMERS", "OBJECT_TYPE", 0, "MENU_NLS_KEY", "CE_Typed", "ORDER_NUMBER", 2);
 			Explore(delegate (DMSClassExplorerForm form, TableMasterExplorer explorer)
 			{
 				TreeNode folder = Select(explorer, "Explorer menu", null).Nodes.Cast<TreeNode>().Single(n => n.Text == "CE_Filtered");
@@ -522,9 +523,18 @@ namespace CalnoDor.Tests
 					Click(builder, "addButton");
 					Click(builder, "OKBtn");
 				}));
+				// A condition typed as SQL alone is kept as the tag's condition.
+				explorer.TMTreeView.SelectedNode = Select(explorer, "Explorer menu", null).Nodes.Cast<TreeNode>().Single(n => n.Text == "CE_Typed").Nodes[0];
+				Assert.Equal("QueryTagBuilderForm;MessageBoxForm", ConfigureAndSave(form, explorer, delegate (Form builder)
+				{
+					Ui.Find<Talvoria.Scintilla.ScintillaEditor>(builder).Single(e => e.Name == "queryEditor").Text = "NAME LIKE 'B%'";
+					Click(builder, "OKBtn");
+				}));
 			});
 			string tag = (string)Scalar("SELECT QUERY_TAG FROM BOF__OBJECT_EXPLORER WHERE MENU_NLS_KEY=?", "CE_Filtered");
 			Assert.Equal("A%", Scalar("SELECT DEFAULT_VALUE FROM BOF__FIELD_MASTER WHERE TABLE_NAME=?", tag));
+			string typed = (string)Scalar("SELECT QUERY_TAG FROM BOF__OBJECT_EXPLORER WHERE MENU_NLS_KEY=?", "CE_Typed");
+			Assert.Equal("NAME LIKE 'B%'", Scalar("SELECT ORDER_BY FROM BOF__QUERY_TAGS WHERE TABLE_NAME=?", typed));
 		}
 
 		/// <summary>

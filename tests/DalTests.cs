@@ -229,6 +229,69 @@ namespace CalnoDor.Tests
 			Assert.Null(_Service.BLLayers["CUSTOMERS"].Load(_Service.Tables["CUSTOMERS"], customer["ID"].Value));
 		}
 
+		/// <summary>
+		/// A schema read inside a transaction keeps the transaction's work, and a BeforeSave
+		/// script that throws rolls back the transaction its save began, so the next save commits.
+		/// </summary>
+		[Fact]
+		public void Transaction_OutlivesASchemaRead_AndEndsWithAFailedBeforeSave()
+		{
+			_Service.DALProvider.StartTransaction();
+			BusinessObject customer = SaveCustomer("Kept over a schema read");
+			_Service.DALProvider.GetSchemaTable(DALSchemaGuid.Tables, null);
+			_Service.DALProvider.CommitTransaction();
+			Assert.Equal(1, Committed("SELECT COUNT(*) FROM CUSTOMERS WHERE ID=?", customer["ID"].Value));
+
+			TableMaster orders = _Service.Tables["ORDERS"];
+			ScriptSite site = _Service.GetScriptSite(orders);
+			orders.Script = "Imports CalnoDor.BOF\n" +
+				"Module _ORDERS\n" +
+				"	Public Function BeforeSave(CurrentObject As BusinessObject) As Object\n" +
+				"		If CStr(CurrentObject(\"NOTE\").Value) = \"refused\" Then Throw New System.ApplicationException(\"refused\")\n" +
+				"		Return Nothing\n" +
+				"	End Function\n" +
+				"End Module\n";
+			site.AddScript("_ORDERS", orders.Script);
+			site.UpdateScript(true);
+			try
+			{
+				Assert.ThrowsAny<Exception>(() => _Service.BLLayers["ORDERS"].Save(_Database.New("ORDERS", "NOTE", "refused")));
+				_Service.BLLayers["ORDERS"].Save(_Database.New("ORDERS", "NOTE", "saved after a refusal"));
+			}
+			finally
+			{
+				orders.Script = null;
+				site.ClearScript();
+				site.UpdateScript(true);
+			}
+			Assert.Equal(1, Committed("SELECT COUNT(*) FROM ORDERS WHERE NOTE=?", "saved after a refusal"));
+		}
+
+		/// <summary>
+		/// The list a grid shows: sorting by a yes/no field puts no first, a new row taken out of
+		/// the view leaves the list, and a cancelled edit shows the list's own objects again.
+		/// </summary>
+		[Fact]
+		public void ObjectListView_SortsByAYesNoField_DropsANewRow_AndCancelsAnEdit()
+		{
+			BusinessObjectList list = new BusinessObjectList(_Service.Tables["CUSTOMERS"]);
+			foreach (bool active in new bool[] { true, false, true, false })
+				list.Add(_Database.New("CUSTOMERS", "NAME", "Listed", "ACTIVE", active));
+			list.Sort("ACTIVE");
+			Assert.Equal(new object[] { false, false, true, true },
+				new object[] { list[0]["ACTIVE"].Value, list[1]["ACTIVE"].Value, list[2]["ACTIVE"].Value, list[3]["ACTIVE"].Value });
+
+			BusinessObjectDisplayList view = (BusinessObjectDisplayList)list.GetList();
+			view.RemoveAt(0);
+			Assert.Equal(3, list.Count);
+
+			view.BeginEdit();
+			view[0]["NAME"].Value = "Edited";
+			view.CancelEdit();
+			Assert.Same(list[0], view[0]);
+			Assert.Equal("Listed", view[0]["NAME"].Value);
+		}
+
 		[Fact]
 		public void ExplorerRecords_NumberOnFromTheIncrementsTable()
 		{
@@ -276,6 +339,23 @@ namespace CalnoDor.Tests
 			Assert.Equal("ID", key["COLUMN_NAME"]);
 			DataRow link = dal.GetSchemaTable(dal.DatabaseName, DALSchemaGuid.Foreign_Keys, new object[0]).Select("FK_TABLE_NAME='ORDERS'")[0];
 			Assert.Equal(new object[] { "CUSTOMERS", "ID", "CUSTOMER_ID" }, new object[] { link["PK_TABLE_NAME"], link["PK_COLUMN_NAME"], link["FK_COLUMN_NAME"] });
+		}
+
+		/// <summary>
+		/// Counts through a connection of its own, which sees committed rows alone.
+		/// </summary>
+		int Committed(string sql, object value)
+		{
+			BOFService other = RepositoryDatabase.NewService(_Database.DatabaseFile, "");
+			other.DALProvider.Connect(other.SecurityInformation);
+			try
+			{
+				return Convert.ToInt32(other.DALProvider.ExecuteScalar(sql, value));
+			}
+			finally
+			{
+				other.DALProvider.Disconnect();
+			}
 		}
 
 		BusinessObject SaveCustomer(string name)

@@ -133,6 +133,10 @@ namespace CalnoDor.Tests
 				new object[] { rows[0]["CUSTOMER_ID"].Value, rows[0]["AMOUNT"].Value, rows[0]["CUSTOMER_ID"].LinkObject["NAME"].Value });
 			Assert.Equal(new object[] { _Database.CustomerIds[1], 7m, "Beta" },
 				new object[] { rows[1]["CUSTOMER_ID"].Value, rows[1]["AMOUNT"].Value, rows[1]["CUSTOMER_ID"].LinkObject["NAME"].Value });
+
+			// Only sums asked for: one row of totals.
+			BusinessObjectList totals = _Olap.GetData("SALES", new string[] { "AMOUNT" }, null);
+			Assert.Equal(new object[] { 1, 22m }, new object[] { totals.Count, totals[0]["AMOUNT"].Value });
 		}
 
 		[Fact]

@@ -352,6 +352,8 @@ namespace CalnoDor.Tests
 				Form form = Open<DMSStoredQueryDisplayForm>("Customers by name", Edit("NAME", "Al%"));
 				System.Data.DataSet result = (System.Data.DataSet)Ui.Find<DevExpress.XtraGrid.GridControl>(form).Single().DataSource;
 				Assert.Equal("Alpha", result.Tables[0].Rows.Cast<System.Data.DataRow>().Single()["NAME"]);
+				// The row the print and action subroutines are run on.
+				Assert.Equal("Alpha", ((DMSStoredQueryDisplayForm)form).SelectedObject["NAME"]);
 				Quiet(form.Close);
 			});
 		}
