@@ -458,7 +458,7 @@ namespace CalnoDor.Tests
 		/// A password mismatch keeps the dialog open with what was typed, until it is cancelled.
 		/// </summary>
 		[Fact]
-		public void UserConfigure_GivesAUserARoleAndEveryFunction()
+		public void UserConfigure_GivesAUserARoleAndEveryFunctionButOne()
 		{
 			Save("BOF__SYSTEM_USERS", "USER_NAME", "ce_user", "USER_ENABLED", true, "IS_ROLE", 0);
 			Explore(delegate (DMSClassExplorerForm form, TableMasterExplorer explorer)
@@ -471,6 +471,9 @@ namespace CalnoDor.Tests
 					Ui.Find<TabControl>(dialog).Single().SelectedIndex = 1;
 					Click(dialog, "addAllFunctionsButton");
 					Assert.Empty(Ui.Find<ListBox>(dialog).Single(l => l.Name == "availableFunctionsListBox").Items);
+					Ui.Find<ListBox>(dialog).Single(l => l.Name == "assignedFunctionsListBox").SelectedIndex = 0;
+					Click(dialog, "removeFunctionButton");
+					Assert.Single(Ui.Find<ListBox>(dialog).Single(l => l.Name == "availableFunctionsListBox").Items);
 					Click(dialog, "okButton");
 				}));
 				Assert.Equal("UserConfigureDialog(left open: Secret|secret)", Names(Ui.Answering(Button(explorer, "ConfigureButton").PerformClick, delegate (Form dialog)
@@ -481,7 +484,7 @@ namespace CalnoDor.Tests
 				})));
 			});
 			Assert.Equal("Administrators", Scalar("SELECT ROLE_NAME FROM BOF__SYSTEM_USER_ROLES WHERE USER_NAME=?", "ce_user"));
-			Assert.Equal(_Service.DMSService.BOFService.PermissionManager.SystemCommands.Count, Convert.ToInt32(Scalar(
+			Assert.Equal(_Service.DMSService.BOFService.PermissionManager.SystemCommands.Count - 1, Convert.ToInt32(Scalar(
 				"SELECT COUNT(*) FROM BOF__OBJECT_PERMISSIONS WHERE USER_NAME=? AND TABLE_NAME=? AND EXECUTE_PERM<>0", "ce_user", "SYSTEM_FUNCTIONS")));
 		}
 
