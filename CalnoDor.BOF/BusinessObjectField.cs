@@ -272,8 +272,8 @@ namespace CalnoDor.BOF
 				double value = System.Convert.ToDouble(Value);
 				// A precision of 0 means 4 decimals, so 1.5 is shown as "1.5" with format
 				// "0.####".
-				int pricecurr= (FieldMaster.Precision == 0) ? 4 : FieldMaster.Precision;
-				string format= (FieldMaster.Format == null || FieldMaster.Format==string.Empty) ? "0." + new string('#',pricecurr) : FieldMaster.Format;
+				int decimals= (FieldMaster.Precision == 0) ? 4 : FieldMaster.Precision;
+				string format= (FieldMaster.Format == null || FieldMaster.Format==string.Empty) ? "0." + new string('#',decimals) : FieldMaster.Format;
 				return(value.ToString(format));
 			}
 

@@ -297,18 +297,18 @@ namespace CalnoDor.BOF
 		{
 			if(TableMaster != null && TableMaster.KeyFields != null && TableMaster.KeyFields.Length > 0)
 			{
-				int Hash = 0;
+				int keyHash = 0;
 				StringCollection parsedKeyFields = TableMaster.ParseKeyFields();
 				for(int i = 0 ; i < Parameters.Length ; i++)
 				{
 					// Extra parameters beyond the key fields keep their own runtime type.
 					Type type = (parsedKeyFields.Count > i && TableMaster.Fields.Contains(parsedKeyFields[i]))?TableMaster.Fields[parsedKeyFields[i]].GetValueType():Parameters[i].GetType();
-					int thisHash = (Parameters[i] == null)?0:(Parameters[i].GetType().Equals(type)?Parameters[i].GetHashCode():Convert.ChangeType(Parameters[i] , type).GetHashCode());
-					Hash ^= thisHash;
+					int valueHash = (Parameters[i] == null)?0:(Parameters[i].GetType().Equals(type)?Parameters[i].GetHashCode():Convert.ChangeType(Parameters[i] , type).GetHashCode());
+					keyHash ^= valueHash;
 				}
-				if(_PrimaryKeys.ContainsKey(Hash))
+				if(_PrimaryKeys.ContainsKey(keyHash))
 				{
-					object result = _PrimaryKeys[Hash];
+					object result = _PrimaryKeys[keyHash];
 					if(!(result is ArrayList))
 					{
 						ArrayList single = new ArrayList(1);
@@ -323,19 +323,19 @@ namespace CalnoDor.BOF
 						for(int i = 0 ; i < results.Count ; i++)
 						{
 							bool match = true;
-							BusinessObject iresult = results[i] as BusinessObject;
-							StringCollection foundParsedKeyFields = iresult.TableMaster.ParseKeyFields();
+							BusinessObject candidate = results[i] as BusinessObject;
+							StringCollection foundParsedKeyFields = candidate.TableMaster.ParseKeyFields();
 							for(int j = 0 ; j < foundParsedKeyFields.Count ; j++)
 							{
-								if(iresult.Fields.ContainsKey(foundParsedKeyFields[j]))
+								if(candidate.Fields.ContainsKey(foundParsedKeyFields[j]))
 								{
-									match = match && object.Equals(iresult[foundParsedKeyFields[j]].Value, Parameters[j]);
+									match = match && object.Equals(candidate[foundParsedKeyFields[j]].Value, Parameters[j]);
 								}
 								else
 									return null;
 							}
 							if(match)
-								return iresult;
+								return candidate;
 						}
 						return null;
 					}

@@ -823,26 +823,26 @@ namespace CalnoDor.BOF {
             if (_KeyFieldCollection != null)
                 return _KeyFieldCollection;
             StringCollection parsedFields = new StringCollection();
-            string currffld = "";
-            string fldSpec = KeyFields;
+            string currentField = "";
+            string keyFieldSpec = KeyFields;
             // Spaces are removed and ";" is treated like ",". For example, "ID; CODE ,NAME"
             // becomes ID, CODE, NAME. Empty items, as in "A,,B", are skipped. KeyFields must not
             // be null.
-            fldSpec = fldSpec.Replace(" ", ""); // remove all spaces
-            fldSpec = fldSpec.Replace(";", ",");
-            for (int i = 0; i < fldSpec.Length; i++) {
-                if (fldSpec[i] == ',') {
-                    if (currffld != "") {
-                        parsedFields.Add(currffld);
+            keyFieldSpec = keyFieldSpec.Replace(" ", ""); // remove all spaces
+            keyFieldSpec = keyFieldSpec.Replace(";", ",");
+            for (int i = 0; i < keyFieldSpec.Length; i++) {
+                if (keyFieldSpec[i] == ',') {
+                    if (currentField != "") {
+                        parsedFields.Add(currentField);
                     }
-                    currffld = "";
+                    currentField = "";
                 }
                 else {
-                    currffld += fldSpec[i];
+                    currentField += keyFieldSpec[i];
                 }
             }
-            if (currffld != "") {
-                parsedFields.Add(currffld.Trim());
+            if (currentField != "") {
+                parsedFields.Add(currentField.Trim());
             }
             _KeyFieldCollection = parsedFields;
             return parsedFields;
@@ -929,10 +929,10 @@ namespace CalnoDor.BOF {
         }
         public TableMaster[] GetChildren(bool browseableOnly) {
             // first check for a custom get children routine
-            object retobj = RunEventScript("GetChildrenTableMasters");
+            object scriptResult = RunEventScript("GetChildrenTableMasters");
 
-            if (retobj != null) { // returns null or correct type always
-                TableMaster[] tm = retobj as TableMaster[];
+            if (scriptResult != null) { // returns null or correct type always
+                TableMaster[] tm = scriptResult as TableMaster[];
                 // When the script returns a non-null result that is not a TableMaster array, or
                 // whose first item is null, no children are reported. An empty array would throw
                 // on tm[0].
@@ -940,36 +940,36 @@ namespace CalnoDor.BOF {
                     return null;
                 }
                 else if (browseableOnly) {
-                    ArrayList arList = new ArrayList();
+                    ArrayList browseable = new ArrayList();
                     for (int i = 0; i < tm.Length; i++) {
                         // Filtering through an ArrayList gives an exact-size array of only the
                         // browseable tables.
                         if (tm[i].Browseable == true)
-                            arList.Add(tm[i]);
+                            browseable.Add(tm[i]);
                     }
-                    tm = (TableMaster[])arList.ToArray(typeof(TableMaster));
+                    tm = (TableMaster[])browseable.ToArray(typeof(TableMaster));
                     return tm;
                 }
                 else {
-                return (TableMaster[])retobj;
+                return (TableMaster[])scriptResult;
                 }
             }
             // if there is no custom getChildren
-            ArrayList arl = new ArrayList();
+            ArrayList children = new ArrayList();
             // This is a full scan of every field of every table, checking for links to this
             // instance. The Contains check stops a table with several links here from being listed
             // twice.
             foreach (TableMaster tm in Service.Tables.Values) {
                 foreach (FieldMaster fm in tm.Fields.Values) {
                     if (fm.LinkTable == this) {
-                        if (!arl.Contains(tm)) {
+                        if (!children.Contains(tm)) {
                             if (tm.Browseable || browseableOnly == false)
-                                arl.Add(tm);
+                                children.Add(tm);
                         }
                     }
                 }
             }
-            return (TableMaster[])arl.ToArray(typeof(TableMaster));
+            return (TableMaster[])children.ToArray(typeof(TableMaster));
         }
         #endregion
 
@@ -995,11 +995,11 @@ namespace CalnoDor.BOF {
                         if (field.FieldMaster.MultiSelect) {
                             // A multi-select value must be an object array. An empty array loses
                             // its "(" to the Substring and gives invalid SQL.
-                            object[] values2 = (object[])field.Value;
+                            object[] selectedValues = (object[])field.Value;
                             whereStatement += field.FieldMaster.QueryField + " in (";
-                            for (int loop = 0; loop < values2.Length; loop++) {
+                            for (int loop = 0; loop < selectedValues.Length; loop++) {
                                 whereStatement += "?,";
-                                values.Add(values2[loop]);
+                                values.Add(selectedValues[loop]);
                             }
                             // Replaces the final "," with ")". For example, three values give "F
                             // in (?,?,?) AND ".
