@@ -772,7 +772,7 @@ namespace CalnoDor.BOF.DALProviders
 				try
 				{
 					adapter.Fill(ds);
-					BusinessObjectList oboList = new BusinessObjectList(tableMaster);
+					BusinessObjectList objectList = new BusinessObjectList(tableMaster);
 					// With a limit set, at most MaxRowsLimit rows are materialised even if the
 					// database returned more. The count is capped at the actual number of rows.
 					int rowsCount = tableMaster.MaxRowsLimit>0? tableMaster.MaxRowsLimit: ds.Tables[0].Rows.Count;
@@ -781,10 +781,10 @@ namespace CalnoDor.BOF.DALProviders
 					DataTable tab = ds.Tables[0];
 					for(int i=0; i < rowsCount; i++)
 					{
-						oboList.Add(LoadFromDataRow(tab.Rows[i],tableMaster));
+						objectList.Add(LoadFromDataRow(tab.Rows[i],tableMaster));
 					}
 
-					return oboList;
+					return objectList;
 				}
 				finally
 				{

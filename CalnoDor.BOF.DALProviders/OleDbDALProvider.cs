@@ -345,11 +345,11 @@ namespace CalnoDor.BOF.DALProviders
 			cmd.CommandType = CommandType.Text;
 			cmd.CommandText = statement;
 			this.CreateCommandParameters(cmd, parameters);
-			OleDbDataAdapter odda = new OleDbDataAdapter(cmd);
+			OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
 			DataSet ds = new DataSet();
 			try
 			{
-				odda.Fill(ds);
+				adapter.Fill(ds);
 			}
 			finally
 			{

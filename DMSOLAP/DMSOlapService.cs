@@ -364,7 +364,7 @@ namespace CalnoDor.DMS
 			StringCollection unionFieldNames = new StringCollection();
 			TableMaster mainTableMaster = null;
 			string sql = "";
-			BusinessObjectField uhField = null;
+			BusinessObjectField dateHistoryTagField = null;
 			sqlParameters = new ArrayList();
 			//getting the date history query field to optimize the sql
 			if(cubeQueryTag != null)
@@ -373,13 +373,13 @@ namespace CalnoDor.DMS
 				{
 					if(fld.FieldMaster.QueryField == (string)tables[0]["DATE_HISTORY_FIELD"].Value)
 					{
-						uhField = fld;
+						dateHistoryTagField = fld;
 						break;
 					}
 				}
 			}
 			//getting nearest caching table value
-			object cachingDateField = (uhField==null ? null : GetNearestCacheValue(cachingTable, uhField.Value));
+			object cachingDateField = (dateHistoryTagField==null ? null : GetNearestCacheValue(cachingTable, dateHistoryTagField.Value));
 			//generating subqueries
 			for(int i=0; i<tables.Count; i++)
 			{
@@ -457,7 +457,7 @@ namespace CalnoDor.DMS
 					whereCondition += tables[i]["CONDITION_FORMULA"].Value.ToString();
 				}
 				//adding where condition
-				if(uhField != null || historyCacheValue != null)
+				if(dateHistoryTagField != null || historyCacheValue != null)
 				{
 					if(whereCondition.Length==0)
 					{
@@ -480,10 +480,10 @@ namespace CalnoDor.DMS
 							//optimizing materialized values
 							whereCondition+=(string)tables[i]["DATE_HISTORY_FIELD"].Value + " > ? AND ";
 							sqlParameters.Add(cachingDateField);
-							if(uhField != null)
+							if(dateHistoryTagField != null)
 							{
-								whereCondition += (string)tables[i]["DATE_HISTORY_FIELD"].Value + uhField.FieldMaster.QueryOperation + " ?";
-								sqlParameters.Add(uhField);
+								whereCondition += (string)tables[i]["DATE_HISTORY_FIELD"].Value + dateHistoryTagField.FieldMaster.QueryOperation + " ?";
+								sqlParameters.Add(dateHistoryTagField);
 							}
 							else
 							{
@@ -492,10 +492,10 @@ namespace CalnoDor.DMS
 							}
 						}
 					}
-					else if(uhField != null)
+					else if(dateHistoryTagField != null)
 					{
-						whereCondition+=(string)tables[i]["DATE_HISTORY_FIELD"].Value + uhField.FieldMaster.QueryOperation + " ?";
-						sqlParameters.Add(uhField);
+						whereCondition+=(string)tables[i]["DATE_HISTORY_FIELD"].Value + dateHistoryTagField.FieldMaster.QueryOperation + " ?";
+						sqlParameters.Add(dateHistoryTagField);
 					}
 					else
 					{
@@ -542,7 +542,7 @@ namespace CalnoDor.DMS
 				foreach(BusinessObjectField fld in cubeQueryTag.Fields.Values)
 				{
 					//date history query field is included
-					if(fld != uhField)
+					if(fld != dateHistoryTagField)
 					{
 						if(conditionFormula.Length==0)
 						{
