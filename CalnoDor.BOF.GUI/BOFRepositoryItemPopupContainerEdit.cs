@@ -476,10 +476,10 @@ namespace CalnoDor.BOF.GUI
 				// Field type is read from the first element, so an empty list is skipped and
 				// conversion failures are swallowed below, leaving the raw text.
 				if (list.Count >0)
-				for (int teller = 0; teller < values.Length; teller++)
+				for (int i = 0; i < values.Length; i++)
 				{
 					Type fieldType = list[0][fieldName].FieldMaster.GetValueType();
-					DevExpress.XtraGrid.Views.Grid.FilterItem item = (DevExpress.XtraGrid.Views.Grid.FilterItem) values[teller];
+					DevExpress.XtraGrid.Views.Grid.FilterItem item = (DevExpress.XtraGrid.Views.Grid.FilterItem) values[i];
 					// Filter values may be stored as a different type than the field holds, so
 					// they are converted before Find. For example, a boxed long 5 becomes an int 5
 					// for an int field.

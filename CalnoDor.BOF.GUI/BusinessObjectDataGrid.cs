@@ -50,22 +50,20 @@ namespace CalnoDor.BOF.GUI
 				return base.CreateGridColumn (prop, isDefault);
 			}
 			BusinessObjectDisplayList bol = (BusinessObjectDisplayList) DataSource;
-			FieldMaster pm = bol.TableMaster.Fields[prop.Name];
+			FieldMaster fieldMaster = bol.TableMaster.Fields[prop.Name];
 			
 			object CurrentObject=this.BindingContext [DataSource].Position>-1 ? this.BindingContext [DataSource].Current : null;
-			object objStandardValues = pm.GetStandardValues(CurrentObject); 
+			object objStandardValues = fieldMaster.GetStandardValues(CurrentObject); 
 			if ( objStandardValues != null)
 			{
                 //Fill the combo Box with standard values
-                if (pm.UsesListDialog)
+                if (fieldMaster.UsesListDialog)
                 {
-                    SelectListItemColumn gsc = new SelectListItemColumn(pm);
-                    return gsc;
+                    return new SelectListItemColumn(fieldMaster);
                 }
                 else
                 {
-                    DataGridComboBoxColumn dgc = new DataGridComboBoxColumn(pm, objStandardValues);
-                    return dgc;
+                    return new DataGridComboBoxColumn(fieldMaster, objStandardValues);
                 }
 			}
 			return base.CreateGridColumn (prop, isDefault);
@@ -98,18 +96,18 @@ namespace CalnoDor.BOF.GUI
 			// Loop through the list of FieldMaster objects
 			for(int i = 0; i < listFields.Count; i++)
 			{
-				FieldMaster pm = (FieldMaster) listFields[i];
-				if (pm.Hidden == false)
+				FieldMaster fieldMaster = (FieldMaster) listFields[i];
+				if (fieldMaster.Hidden == false)
 				{
 					// Create a new column
-					DataGridColumnStyle tempColumn = CreateGridColumn(pdc[pm.FieldName], false);
-                    tempColumn.MappingName = pm.FieldName;
-                    tempColumn.HeaderText = pm.DisplayName;
+					DataGridColumnStyle tempColumn = CreateGridColumn(pdc[fieldMaster.FieldName], false);
+                    tempColumn.MappingName = fieldMaster.FieldName;
+                    tempColumn.HeaderText = fieldMaster.DisplayName;
                     tableStyle.GridColumnStyles.Add(tempColumn);
                     tableStyle.ReadOnly = ReadOnly;
-                    if(pm.ColumnWidth > -1)
+                    if(fieldMaster.ColumnWidth > -1)
 					{
-						tempColumn.Width = pm.ColumnWidth;
+						tempColumn.Width = fieldMaster.ColumnWidth;
 					}
 				}
 			}

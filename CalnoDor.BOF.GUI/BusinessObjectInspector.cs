@@ -42,7 +42,7 @@ namespace CalnoDor.BOF.GUI
 		private	bool _WantsEnter=false;
 
 		private ToolTip toolTip;
-		private string _BFEventFlag = "";
+		private string _FieldBeingSet = "";
 		#endregion
 
 		public BusinessObjectInspector()
@@ -281,10 +281,10 @@ namespace CalnoDor.BOF.GUI
 				else{
 					ctr=new ComboBox();
 					// Free typing is allowed only for string fields that are marked editable and
-					// have no link table. The same condition is computed again wherever "ele"
+					// have no link table. The same condition is computed again wherever "editableList"
 					// appears.
-					bool ele = fm.EditableListValue && fm.GetValueType()==typeof(string) && fm.LinkTable==null;
-					(ctr as ComboBox).DropDownStyle=ele?ComboBoxStyle.DropDown:ComboBoxStyle.DropDownList;
+					bool editableList = fm.EditableListValue && fm.GetValueType()==typeof(string) && fm.LinkTable==null;
+					(ctr as ComboBox).DropDownStyle=editableList?ComboBoxStyle.DropDown:ComboBoxStyle.DropDownList;
 					(ctr as ComboBox).Enabled=!fm.ReadOnly;
 				}
 			}
@@ -334,7 +334,7 @@ namespace CalnoDor.BOF.GUI
 			bool hasCategories = _BusinessObject.TableMaster.HasCategories();
 			GroupBox gb=null;
 			TabPage tp=null;
-			string cg=string.Empty;
+			string currentCategory=string.Empty;
 			foreach(FieldMaster fm in _BusinessObject.TableMaster.GetFieldList()){
 				BusinessObjectField o = _BusinessObject[fm.FieldName];
 				if(fm.EditStyle==FieldEditStyle.Hidden)
@@ -452,7 +452,7 @@ namespace CalnoDor.BOF.GUI
 						// Categories start a new box or tab whenever the category changes between
 						// consecutive fields. Fields must therefore arrive grouped by category, or
 						// a category shows up more than once.
-						if(gb==null || cg!=fm.Category){
+						if(gb==null || currentCategory!=fm.Category){
 							if(gb!=null){
 								gb.Height+=_ControlInterval;
 							}
@@ -468,7 +468,7 @@ namespace CalnoDor.BOF.GUI
 							gb.TabIndex=TabIndex;
 							ctrs.Add(gb);
 							TabIndex++;
-							cg=fm.Category;
+							currentCategory=fm.Category;
 						}
 						else{
 							gb.Height+=ctr.Height+_ControlInterval;
@@ -480,14 +480,14 @@ namespace CalnoDor.BOF.GUI
 						top+=ctr.Height+_ControlInterval;
 					}
 					else{
-						if(tp==null || cg!=fm.Category){
+						if(tp==null || currentCategory!=fm.Category){
 							top=_TopMargin;
 							tp=new TabPage(fm.Category);
 							tp.Dock=DockStyle.Fill;
 							tp.AutoScroll=true;
 							ctrs.Add(tp);
 							TabIndex++;
-							cg=fm.Category;
+							currentCategory=fm.Category;
 						}
 						ctr.Parent=tp;
 						l.Parent=tp;
@@ -561,14 +561,14 @@ namespace CalnoDor.BOF.GUI
 				// twice.
 				if(c is ComboBox){
 					(c as ComboBox).SelectedValueChanged-=new EventHandler(ComboBox_SelectedValueChanged);
-					bool ele = o.FieldMaster.EditableListValue && o.FieldMaster.GetValueType()==typeof(string) && o.FieldMaster.LinkTable==null;
-					if(ele){
+					bool editableList = o.FieldMaster.EditableListValue && o.FieldMaster.GetValueType()==typeof(string) && o.FieldMaster.LinkTable==null;
+					if(editableList){
 						(c as ComboBox).Validating-=new System.ComponentModel.CancelEventHandler(ComboBox_Validating);
 					}
 					FillComboBox((ComboBox)c);
 					UpdateFieldControlValue(c);
 					(c as ComboBox).SelectedValueChanged+=new EventHandler(ComboBox_SelectedValueChanged);
-					if(ele){
+					if(editableList){
 						(c as ComboBox).Validating+=new System.ComponentModel.CancelEventHandler(ComboBox_Validating);
 					}
 				}
@@ -703,8 +703,8 @@ namespace CalnoDor.BOF.GUI
 			}
 			else if(FieldControl is ComboBox){
 				ComboBox cb = (ComboBox)FieldControl;
-				bool ele = o.FieldMaster.EditableListValue && o.FieldMaster.GetValueType()==typeof(string) && o.FieldMaster.LinkTable==null;
-				if(ele){
+				bool editableList = o.FieldMaster.EditableListValue && o.FieldMaster.GetValueType()==typeof(string) && o.FieldMaster.LinkTable==null;
+				if(editableList){
 					try{
 						cb.Text=(string)o.Value;
 					}catch(Exception exc){
@@ -774,7 +774,7 @@ namespace CalnoDor.BOF.GUI
 			string fn = (sender as BusinessObjectField).FieldMaster.FieldName;
 			// The control that caused the change is never refreshed, and neither are fields
 			// without a control (hidden fields).
-			if(_BFEventFlag!=fn && (_FieldControls.ContainsKey(fn)&&_FieldControls[fn]!=null)){
+			if(_FieldBeingSet!=fn && (_FieldControls.ContainsKey(fn)&&_FieldControls[fn]!=null)){
 				UpdateFieldControlValue((Control)_FieldControls[fn]);
 			}
 			UpdateEnabledState();
@@ -938,12 +938,12 @@ namespace CalnoDor.BOF.GUI
 		public void SetFieldValue(BusinessObjectField bf, object Value){
 			try{
 				this.BusinessObject.BeginEdit();
-				// _BFEventFlag names the field being written from its own control.
+				// _FieldBeingSet names the field being written from its own control.
 				// BusinessObjectField_ValueChanged skips that control, so the text the user is
 				// typing is not overwritten by a refresh from the value just set.
-				this._BFEventFlag = bf.FieldName;
+				this._FieldBeingSet = bf.FieldName;
 				bf.Value=Value;
-				this._BFEventFlag = "";
+				this._FieldBeingSet = "";
 				if(AfterFieldValueChange!=null){
 					AfterFieldValueChange(this,bf);
 				}
@@ -1090,10 +1090,10 @@ namespace CalnoDor.BOF.GUI
 			try{
 				ComboBox cb = (ComboBox)sender;
 				BusinessObjectField bf = (BusinessObjectField)cb.Tag;
-				bool ele = bf.FieldMaster.EditableListValue && bf.FieldMaster.GetValueType()==typeof(string) && bf.FieldMaster.LinkTable==null;
+				bool editableList = bf.FieldMaster.EditableListValue && bf.FieldMaster.GetValueType()==typeof(string) && bf.FieldMaster.LinkTable==null;
 				// Editable string lists are written from the typed text in ComboBox_Validating,
 				// not when the selection changes.
-				if(!ele){
+				if(!editableList){
 					this._BusinessObject.BeginEdit();
 					if(cb.DataSource is DataTable){
 						DataRow dr = (cb.DataSource as DataTable).DefaultView[cb.SelectedIndex].Row;
@@ -1137,8 +1137,8 @@ namespace CalnoDor.BOF.GUI
 		private void ComboBox_Validating(object sender, System.ComponentModel.CancelEventArgs e){
 			BusinessObjectField bf = (BusinessObjectField)(sender as ComboBox).Tag;
 			if(bf!=null){
-				bool ele = bf.FieldMaster.EditableListValue && bf.FieldMaster.GetValueType()==typeof(string) && bf.FieldMaster.LinkTable==null;
-				if(ele){
+				bool editableList = bf.FieldMaster.EditableListValue && bf.FieldMaster.GetValueType()==typeof(string) && bf.FieldMaster.LinkTable==null;
+				if(editableList){
 					SetFieldValue(bf,(sender as ComboBox).Text);
 				}
 				// A mandatory field with no value after validation gets the localised mandatory

@@ -131,10 +131,10 @@ namespace CalnoDor.BOF.GUI
         {
             // Saves the ReadOnly flag and restores it afterwards, so the displayed text can change
             // without leaving the box editable for typing.
-            bool UpRO = FieldTextBox.ReadOnly;
+            bool wasReadOnly = FieldTextBox.ReadOnly;
             FieldTextBox.ReadOnly = false;
             FieldTextBox.Text = DisplayValue;
-            FieldTextBox.ReadOnly = UpRO;
+            FieldTextBox.ReadOnly = wasReadOnly;
 		}
 
 		private void ExecuteListItemDialog(string InitialText)

@@ -445,7 +445,7 @@ namespace CalnoDor.BOF.GUI
         {
             try
             {
-                BusinessObjectInspector boip = BusinessObjectInspector;
+                BusinessObjectInspector inspector = BusinessObjectInspector;
                 // With no field bound there is nothing to check, so any earlier error is cleared
                 // and the control counts as valid.
                 if (Field != null)
@@ -455,14 +455,14 @@ namespace CalnoDor.BOF.GUI
                     {
                         // The validation message is shown on this control, and false stops the
                         // inspector from accepting it.
-                        boip.SetError(this, e.Message);
+                        inspector.SetError(this, e.Message);
                         return false;
                     }
                     else
-                        boip.SetError(this, "");
+                        inspector.SetError(this, "");
                 }
                 else
-                    boip.SetError(this, "");
+                    inspector.SetError(this, "");
                 return true;
             }
             catch (Exception ex)
@@ -516,8 +516,7 @@ namespace CalnoDor.BOF.GUI
                                 // The stored path is loaded as a preview. A path to a file that is
                                 // missing or is not an image clears the preview and reports the
                                 // error.
-                                Image d = new Bitmap((string)Field.Value);
-                                _PictureEdit.Image = d;
+                                _PictureEdit.Image = new Bitmap((string)Field.Value);
                             }
                             catch (Exception ex)
                             {

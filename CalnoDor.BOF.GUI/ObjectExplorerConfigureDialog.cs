@@ -86,13 +86,13 @@ namespace CalnoDor.BOF.GUI
             }
             else
             {
-                SelectListItemForm slif = new SelectListItemForm();
-                if (slif.Execute(Service.Tables["BOF__QUERY_TAGS"], _MenuItem["QUERY_TAG"].Value, Service.NLSManager["SelectListItemForm.Text"], string.Empty))
+                SelectListItemForm selectForm = new SelectListItemForm();
+                if (selectForm.Execute(Service.Tables["BOF__QUERY_TAGS"], _MenuItem["QUERY_TAG"].Value, Service.NLSManager["SelectListItemForm.Text"], string.Empty))
                 {
                     // If nothing is chosen, the key and the link are both cleared, yet the item is
                     // still marked modified.
-                    _MenuItem["QUERY_TAG"].Value = slif.Value == null ? null : (slif.Value as BusinessObject)["TABLE_NAME"].Value;
-                    _MenuItem["QUERY_TAG"].LinkObject = (BusinessObject)slif.Value;
+                    _MenuItem["QUERY_TAG"].Value = selectForm.Value == null ? null : (selectForm.Value as BusinessObject)["TABLE_NAME"].Value;
+                    _MenuItem["QUERY_TAG"].LinkObject = (BusinessObject)selectForm.Value;
                     _MenuItem.State = BusinessObjectState.Modified;
                     return true;
                 }

@@ -155,15 +155,15 @@ namespace CalnoDor.BOF.GUI
                     MenuTreeNode menuItem = CreateCommandFoldersMenu(nlsKey);
 
                     string nodeText = (boObject[boObject.TableMaster.DisplayField].Value == null) ? "" : boObject[boObject.TableMaster.DisplayField].Value.ToString();
-                    BOTreeNode item3 = new BOTreeNode(nodeText, 1, 1);
-                    item3.BusinessObject = boObject;
+                    BOTreeNode objectNode = new BOTreeNode(nodeText, 1, 1);
+                    objectNode.BusinessObject = boObject;
 
                     if (this.TreeView != null && this.TreeView.Parent != null)
                     {
-                        (this.TreeView.Parent as TableMasterTreeView).CallOnInitTreeNode(this, item3);
+                        (this.TreeView.Parent as TableMasterTreeView).CallOnInitTreeNode(this, objectNode);
                     }
 
-                    menuItem.Nodes.Add(item3);
+                    menuItem.Nodes.Add(objectNode);
 
                     //добавляем пункт меню в закладки 
                     if (menuItem.BOList.Count == 0)
@@ -239,27 +239,27 @@ namespace CalnoDor.BOF.GUI
             TreeNodeCollection nodes = parentNode == null ? Nodes : parentNode.Nodes;
             
             //поиск узла
-            MenuTreeNode nDude = FindNodeInternal(menus[currentIndex], nodes);
+            MenuTreeNode menuNode = FindNodeInternal(menus[currentIndex], nodes);
 
-            if (nDude == null)
+            if (menuNode == null)
             {
 
                 // The node is created from the raw key. Its label comes from the NLS lookup, while
                 // NLSKey keeps the key so the saved path can be rebuilt.
-                nDude = new MenuTreeNode(Service.NLSManager[menus[currentIndex]], 0, 0);
+                menuNode = new MenuTreeNode(Service.NLSManager[menus[currentIndex]], 0, 0);
 
                 if (parentNode == null)
-                    Nodes.Add(nDude);
+                    Nodes.Add(menuNode);
                 else
-                    parentNode.Nodes.Add(nDude);
+                    parentNode.Nodes.Add(menuNode);
             }
 
             // Recursion goes one level per segment, so its depth equals the number of path
             // segments.
             if (currentIndex != menus.Count - 1)
-                return CreateCommandFoldersMenuInternal(menus, currentIndex + 1, nDude);
+                return CreateCommandFoldersMenuInternal(menus, currentIndex + 1, menuNode);
             else
-                return nDude;
+                return menuNode;
         }
 
         /// <summary>
@@ -302,13 +302,13 @@ namespace CalnoDor.BOF.GUI
         {
             if (node is BOTreeNode)
             {
-                BusinessObject boDude = ((BOTreeNode)node).BusinessObject;
+                BusinessObject entry = ((BOTreeNode)node).BusinessObject;
 
                 // Writes back the key path of the enclosing folders, which SetMenuList later
                 // re-splits. This cast requires every entry node to sit directly inside a
                 // MenuTreeNode.
-                boDude["MENU_NLS_KEY"].Value = ((MenuTreeNode)node.Parent).ParentPath;
-                boDude["ORDER_NUMBER"].Value = index;
+                entry["MENU_NLS_KEY"].Value = ((MenuTreeNode)node.Parent).ParentPath;
+                entry["ORDER_NUMBER"].Value = index;
 
                 return;
             }

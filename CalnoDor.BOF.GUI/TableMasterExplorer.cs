@@ -515,21 +515,21 @@ namespace CalnoDor.BOF.GUI
 					BOInspector.BusinessObject.TableMaster.ConfigureDialog != null &&
 					BOInspector.BusinessObject.TableMaster.ConfigureDialog != "")
 				{
-					bool BOLoaded;
-					object s;
-					s = BOInspector.BusinessObject.RunEventScript("BeforeDisplayConfigureDialog");
+					bool showDialog;
+					object scriptResult;
+					scriptResult = BOInspector.BusinessObject.RunEventScript("BeforeDisplayConfigureDialog");
 
 					// The script can veto the dialog by returning false. A null or non-bool result
 					// lets it open.
-					if (s != null && s is bool)
+					if (scriptResult != null && scriptResult is bool)
 					{
-						BOLoaded = (bool)s;
+						showDialog = (bool)scriptResult;
 					}
 					else
 					{
-						BOLoaded = true;
+						showDialog = true;
 					}
-					if (!BOLoaded)
+					if (!showDialog)
 					{
 						return;
 					}
@@ -545,9 +545,9 @@ namespace CalnoDor.BOF.GUI
 					}
 					if (ConfigureDialogType != null)
 					{
-						Object cd =  Activator.CreateInstance(ConfigureDialogType);
-						((IConfigureDialog)cd).Service = this.Service;
-						((IConfigureDialog)cd).Execute(BOInspector.BusinessObject, "");
+						IConfigureDialog configureDialog = (IConfigureDialog)Activator.CreateInstance(ConfigureDialogType);
+						configureDialog.Service = this.Service;
+						configureDialog.Execute(BOInspector.BusinessObject, "");
 					}
 				}
 			}
@@ -712,7 +712,7 @@ namespace CalnoDor.BOF.GUI
 				else
 					if (TMTreeView.SelectedNode is MenuTreeNode) 
 				{
-					TableMaster tm = (TableMaster)Service.Tables["BOF__OBJECT_EXPLORER"];
+					TableMaster tm = Service.Tables["BOF__OBJECT_EXPLORER"];
 					BusinessObject newBo = Service.BusinessObjectFactories[tm.TableName].CreateBusinessObject(tm);
 					newBo["MENU_NLS_KEY"].Value = ((MenuTreeNode)TMTreeView.SelectedNode).ParentPath;
 

@@ -720,12 +720,12 @@ namespace CalnoDor.BOF.GUI
 			( assignedRolesListBox.DataSource as BusinessObjectDisplayList ).Remove( bo );
 			_BO.State = BusinessObjectState.Modified;
 
-			BusinessObject list = Service.BusinessObjectFactories[ "BOF__SYSTEM_USERS" ].CreateBusinessObject(
+			BusinessObject roleUser = Service.BusinessObjectFactories[ "BOF__SYSTEM_USERS" ].CreateBusinessObject(
 				Service.Tables[ "BOF__SYSTEM_USERS" ] );
-			list[ "USER_NAME" ].Value = role;
-			list[ "IS_ROLE" ].Value = true;
-			list[ "USER_ENABLED" ].Value = true;
-			( availableRolesListBox.DataSource as BusinessObjectDisplayList ).Add( list );
+			roleUser[ "USER_NAME" ].Value = role;
+			roleUser[ "IS_ROLE" ].Value = true;
+			roleUser[ "USER_ENABLED" ].Value = true;
+			( availableRolesListBox.DataSource as BusinessObjectDisplayList ).Add( roleUser );
 		}
 
 		private void addRoleButton_Click(object sender, System.EventArgs e)
@@ -856,13 +856,13 @@ namespace CalnoDor.BOF.GUI
 
 		private void addFunctionButton_Click(object sender, System.EventArgs e)
 		{
-			string bo;
+			string functionId;
 			System.Collections.ArrayList al = new System.Collections.ArrayList();
 
 			for( int i = 0; i < availableFunctionsListBox.SelectedIndices.Count; i ++ )
 			{
-				bo = (string) _AvailableFunctions.GetKey( availableFunctionsListBox.SelectedIndices[ i ] );
-				al.Add( bo );
+				functionId = (string) _AvailableFunctions.GetKey( availableFunctionsListBox.SelectedIndices[ i ] );
+				al.Add( functionId );
 			}
 
 			for( int i = 0; i < al.Count; i ++ )
@@ -875,13 +875,13 @@ namespace CalnoDor.BOF.GUI
 
 		private void addAllFunctionsButton_Click(object sender, System.EventArgs e)
 		{
-			string bo;
+			string functionId;
 			System.Collections.ArrayList al = new System.Collections.ArrayList();
 
 			for( int i = 0; i < _AvailableFunctions.Count; i ++ )
 			{
-				bo = (string) _AvailableFunctions.GetKey( i );
-				al.Add( bo );
+				functionId = (string) _AvailableFunctions.GetKey( i );
+				al.Add( functionId );
 			}
 
 			for( int i = 0; i < al.Count; i ++ )
@@ -894,19 +894,19 @@ namespace CalnoDor.BOF.GUI
 
 		private void removeFunctionButton_Click(object sender, System.EventArgs e)
 		{
-			string bo;
-			BusinessObject fbo;
+			string functionId;
+			BusinessObject functionRow;
 			System.Collections.ArrayList al = new System.Collections.ArrayList();
 
 			for( int i = 0; i < assignedFunctionsListBox.SelectedIndices.Count; i ++ )
 			{
-				bo = ( string ) _AssignedFunctionsList.GetKey( assignedFunctionsListBox.SelectedIndices[ i ] );
+				functionId = ( string ) _AssignedFunctionsList.GetKey( assignedFunctionsListBox.SelectedIndices[ i ] );
 
-				int index = _AssignedFunctions.Find( "OBJECT_NAME", bo );
+				int index = _AssignedFunctions.Find( "OBJECT_NAME", functionId );
 				if( index != -1 )
 				{
-					fbo = ( _AssignedFunctions as BusinessObjectDisplayList )[ index ];
-					al.Add( fbo );
+					functionRow = _AssignedFunctions[ index ];
+					al.Add( functionRow );
 				}
 			}
 
@@ -920,19 +920,19 @@ namespace CalnoDor.BOF.GUI
 
 		private void removeAllFunctionsButton_Click(object sender, System.EventArgs e)
 		{
-			string bo;
-			BusinessObject fbo;
+			string functionId;
+			BusinessObject functionRow;
 			System.Collections.ArrayList al = new System.Collections.ArrayList();
 
 			for( int i = 0; i < assignedFunctionsListBox.Items.Count; i ++ )
 			{
-				bo = (string) _AssignedFunctionsList.GetKey( i );
+				functionId = (string) _AssignedFunctionsList.GetKey( i );
 
-				int index = _AssignedFunctions.Find( "OBJECT_NAME", bo );
+				int index = _AssignedFunctions.Find( "OBJECT_NAME", functionId );
 				if( index != -1 )
 				{
-					fbo = ( _AssignedFunctions as BusinessObjectDisplayList )[ index ];
-					al.Add( fbo );
+					functionRow = _AssignedFunctions[ index ];
+					al.Add( functionRow );
 				}
 			}
 
