@@ -29,14 +29,14 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 				// check permissions
 				CheckPermissions();		
 					
-				DMSClassExplorerForm w = new DMSClassExplorerForm();
+				DMSClassExplorerForm explorerForm = new DMSClassExplorerForm();
 				
 				// embed form in a parent container
-				w.MdiParent = (Form) Service.ApplicationMainForm;
+				explorerForm.MdiParent = (Form) Service.ApplicationMainForm;
 				
-				w.Service = Service;
-				w.Initialize();						
-				w.Show();
+				explorerForm.Service = Service;
+				explorerForm.Initialize();						
+				explorerForm.Show();
 				return true;
 			}
 			catch(Exception ex)

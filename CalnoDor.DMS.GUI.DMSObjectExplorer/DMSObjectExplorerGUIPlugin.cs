@@ -112,22 +112,22 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
         {
             BusinessObjectList objectList = _Service.DMSService.BOFService.BLLayers["BOF__OBJECT_EXPLORER"].GetObjectList(_Service.DMSService.BOFService.Tables["BOF__OBJECT_EXPLORER"]);
 
-            BusinessObject folder2 = _Service.DMSService.BOFService.BusinessObjectFactories["BOF__OBJECT_EXPLORER"].CreateBusinessObject(_Service.DMSService.BOFService.Tables["BOF__OBJECT_EXPLORER"]);
+            BusinessObject cubeMasterEntry = _Service.DMSService.BOFService.BusinessObjectFactories["BOF__OBJECT_EXPLORER"].CreateBusinessObject(_Service.DMSService.BOFService.Tables["BOF__OBJECT_EXPLORER"]);
             // ID -1 keeps this record's Id and UniqueName apart from the stored records; it is
             // never saved.
-            folder2["ID"].Value = -1;
-            folder2["OBJECT_NAME"].Value = "BOF__CUBE_MASTER";
-            folder2["OBJECT_TYPE"].Value = 0;
-            folder2["SHOW_SHORTCUT"].Value = false;
-            folder2["USES_GRID_STYLE"].Value = 1;
-            folder2["MENU_NLS_KEY"].Value = "BOF_Configuration";
-            folder2["MENU_ITEM_NLS_KEY"].Value = "Cubes configuration";
+            cubeMasterEntry["ID"].Value = -1;
+            cubeMasterEntry["OBJECT_NAME"].Value = "BOF__CUBE_MASTER";
+            cubeMasterEntry["OBJECT_TYPE"].Value = 0;
+            cubeMasterEntry["SHOW_SHORTCUT"].Value = false;
+            cubeMasterEntry["USES_GRID_STYLE"].Value = 1;
+            cubeMasterEntry["MENU_NLS_KEY"].Value = "BOF_Configuration";
+            cubeMasterEntry["MENU_ITEM_NLS_KEY"].Value = "Cubes configuration";
             // The large order number sorts this entry after the stored entries.
-            folder2["ORDER_NUMBER"].Value = 1000000;
-            folder2["IS_MASTER_DETAIL"].Value = true;
-            folder2["READ_ONLY"].Value = false;
-            folder2["INPLACE_EDIT"].Value = false;
-            objectList.Add(folder2);
+            cubeMasterEntry["ORDER_NUMBER"].Value = 1000000;
+            cubeMasterEntry["IS_MASTER_DETAIL"].Value = true;
+            cubeMasterEntry["READ_ONLY"].Value = false;
+            cubeMasterEntry["INPLACE_EDIT"].Value = false;
+            objectList.Add(cubeMasterEntry);
 
             // The sort happens after the extra record is added, so it takes its place by
             // ORDER_NUMBER too.

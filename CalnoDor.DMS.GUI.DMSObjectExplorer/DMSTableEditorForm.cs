@@ -2018,22 +2018,22 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                 if (success)
                 {
-                    string tmpQuery;
+                    string whereCondition;
                     object[] wParams;
-                    TableMaster.GenerateQueryTagWhereCondition(_QueryTagObject, out tmpQuery, out wParams);
+                    TableMaster.GenerateQueryTagWhereCondition(_QueryTagObject, out whereCondition, out wParams);
                     object[] qParams = new object[wParams.Length];
                     for(int i=0;i<wParams.Length;i++)
                         qParams[i] = wParams[i];
                  
-                    string qTdescr = string.Empty;
-                    ArrayList qfl = _QueryTagObject.TableMaster.GetFieldList();
-                    foreach(FieldMaster fm in qfl) 
+                    string queryTagSummary = string.Empty;
+                    ArrayList queryTagFields = _QueryTagObject.TableMaster.GetFieldList();
+                    foreach(FieldMaster fm in queryTagFields) 
                     {
                         if (fm.EditStyle != FieldEditStyle.NotVisible)
-                            qTdescr += fm.DisplayName + ": " + _QueryTagObject[fm.FieldName].ToString() + " ;   ";
+                            queryTagSummary += fm.DisplayName + ": " + _QueryTagObject[fm.FieldName].ToString() + " ;   ";
                     }
-                    statusPanel1.Text = "Query Tag:  " + qTdescr;
-                    return bizMgr.GetObjectList(TableMaster, true, tmpQuery, qParams);
+                    statusPanel1.Text = "Query Tag:  " + queryTagSummary;
+                    return bizMgr.GetObjectList(TableMaster, true, whereCondition, qParams);
                 }
                 else
                 {
@@ -2154,14 +2154,14 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                             treeView.BuildTreeView(_QueryTagObject);
 
                             if (_QueryTag != null) {
-                                string qTdescr = string.Empty;
-                                ArrayList qfl = _QueryTagObject.TableMaster.GetFieldList();
-                                foreach(FieldMaster fm in qfl) 
+                                string queryTagSummary = string.Empty;
+                                ArrayList queryTagFields = _QueryTagObject.TableMaster.GetFieldList();
+                                foreach(FieldMaster fm in queryTagFields) 
                                 {
                                     if (fm.EditStyle != FieldEditStyle.NotVisible && _QueryTagObject[fm.FieldName].Value != null)
-                                        qTdescr += fm.DisplayName + ": " + _QueryTagObject[fm.FieldName].ToString() + " ;   ";
+                                        queryTagSummary += fm.DisplayName + ": " + _QueryTagObject[fm.FieldName].ToString() + " ;   ";
                                 }
-                                statusPanel1.Text = "Query Tag:  " + qTdescr;
+                                statusPanel1.Text = "Query Tag:  " + queryTagSummary;
                             }
  
                             // A tree with a single root is expanded so its children are visible at
@@ -2600,38 +2600,38 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
               
                 if (ParentObject != null)
                 {
-                    BusinessObjectList _topList = ParentObject.Children;
+                    BusinessObjectList originalChildren = ParentObject.Children;
                     paramRecords.Add(ParentObject);
 
                     TableMaster[] childrenTables = ParentObject.TableMaster.GetChildren(false);
                     IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[ParentObject.TableName];
                     for(int i=0; i< childrenTables.Length; i++)
                     {
-                        TableViewDesc tmd = null;
+                        TableViewDesc tableView = null;
                         int j = 0;
                         while(j < _TableViews.Count)
                         {
-                            if ((TableMaster) ((TableViewDesc) _TableViews[j]).tableMaster == childrenTables[i])
+                            if (((TableViewDesc) _TableViews[j]).tableMaster == childrenTables[i])
                             {
-                                tmd = (TableViewDesc) _TableViews[j];
+                                tableView = (TableViewDesc) _TableViews[j];
                                 break;
                             }
                             j++;
                         }
                         
-                        if (tmd == null || tmd.objectList == null)
+                        if (tableView == null || tableView.objectList == null)
                         {
                             bizMgr.LoadChildren(ParentObject, childrenTables[i]);
                             paramRecords.Add(ParentObject.Children);
                         }
                         else
                         {
-                            paramRecords.Add(tmd.objectList);
+                            paramRecords.Add(tableView.objectList);
                         }
                     }
                     // LoadChildren replaces ParentObject.Children, so the list that was in place
                     // before the loop is put back.
-                    ParentObject.Children = _topList;
+                    ParentObject.Children = originalChildren;
                 }
                 else
                 {

@@ -232,9 +232,9 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 				valueTextBox.Visible = false;
 				dateValuePicker.Visible = false;
 
-				CalnoDor.BOF.BusinessObject list = Service.DMSService.BOFService.BusinessObjectFactories[_TableMaster.TableName].CreateBusinessObject(_TableMaster);
-				this.selectListControl.FieldMaster = (FieldMaster)SelectedField;
-				this.selectListControl.Field = list[SelectedField.FieldName];
+				CalnoDor.BOF.BusinessObject valueHolder = Service.DMSService.BOFService.BusinessObjectFactories[_TableMaster.TableName].CreateBusinessObject(_TableMaster);
+				this.selectListControl.FieldMaster = SelectedField;
+				this.selectListControl.Field = valueHolder[SelectedField.FieldName];
 				this.selectListControl.Visible = true;
 			}
 			else 

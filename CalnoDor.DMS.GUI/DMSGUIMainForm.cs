@@ -64,8 +64,8 @@ namespace CalnoDor.DMS.GUI
 		private DevExpress.XtraBars.BarStaticItem statusBarTextItem;
 		private DMSGUIService _Service;
 		private BarMdiChildrenListItem barMdiChildrenListItem;
-		private Bar _LastShotcutBar = null;
-		private ArrayList _ShortCurBars;
+		private Bar _LastShortcutBar = null;
+		private ArrayList _ShortcutBars;
 
 		#endregion
 		#region Construction and destruction
@@ -74,7 +74,7 @@ namespace CalnoDor.DMS.GUI
 		{
 			InitializeComponent();
 			_ActiveMdiForms = new ArrayList();
-			_ShortCurBars = new ArrayList();
+			_ShortcutBars = new ArrayList();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -876,20 +876,20 @@ namespace CalnoDor.DMS.GUI
         {
             if (Service.UseStandardControls)
             {
-                MainMenu a = new MainMenu();
+                MainMenu newMenu = new MainMenu();
                 Size size = Size;
                 // Window and Help are detached from the old menu before it is replaced.
                 mainMenu.MenuItems.Remove(windowMenuItem);
                 mainMenu.MenuItems.Remove(helpItem);
                 this.Menu = null; // just to trigger repaint
-                mainMenu = a;
+                mainMenu = newMenu;
                 // Buttons and their images are cleared together so new image indexes start at zero
                 // again.
                 ShortcutToolBar.Buttons.Clear();
                 shortcutImageList.Images.Clear();
                 CreateCommandArrayGUI(Service.Commands);
                 // Set once filled: Mono sizes the menu bar when the menu is set.
-                this.Menu = a; // just to trigger repaint                
+                this.Menu = newMenu; // just to trigger repaint                
                 // Mono gives the form its designed client size again when a menu is set.
                 Size = size;
             }
@@ -903,14 +903,14 @@ namespace CalnoDor.DMS.GUI
 				for (int i = 0; i < taskBar.ItemLinks.Count; i++) taskButtons.Add(taskBar.ItemLinks[i].Item);
 
 				// Null makes the first toolbar command of the rebuild create a fresh shortcut bar.
-				_LastShotcutBar = null;
+				_LastShortcutBar = null;
                 // clear all shortcut toolbars
-                for (int i = 0; i < this._ShortCurBars.Count; i++)
+                for (int i = 0; i < this._ShortcutBars.Count; i++)
                 {
-                    (_ShortCurBars[i] as Bar).ItemLinks.Clear();
-                    this.barManager1.Bars.RemoveAt(this.barManager1.Bars.IndexOf((Bar)_ShortCurBars[i]));
+                    (_ShortcutBars[i] as Bar).ItemLinks.Clear();
+                    this.barManager1.Bars.RemoveAt(this.barManager1.Bars.IndexOf((Bar)_ShortcutBars[i]));
                 }
-                _ShortCurBars.Clear();
+                _ShortcutBars.Clear();
                 MainMenuBar.ItemLinks.Clear();
                 MainMenuBar.ClearLinks();
                 MainMenuBar.LinksPersistInfo.Clear();
@@ -1037,9 +1037,9 @@ namespace CalnoDor.DMS.GUI
 			// A separator follows each level that added more than one toolbar button.
 			if (needToolBarSeparator)
 			{
-				ToolBarButton a = new ToolBarButton();
-				a.Style = System.Windows.Forms.ToolBarButtonStyle.Separator;
-				ShortcutToolBar.Buttons.Add(a);
+				ToolBarButton separator = new ToolBarButton();
+				separator.Style = System.Windows.Forms.ToolBarButtonStyle.Separator;
+				ShortcutToolBar.Buttons.Add(separator);
 				needToolBarSeparator = false;
 			}
             buttonCount = 0;
@@ -1160,36 +1160,36 @@ namespace CalnoDor.DMS.GUI
             if (command.ShowOnToolbar)
             {
                 // Note: we cannot add one toolbar for many items so we will create one toolbar for everyone
-                if (needToolBarSeparator || _LastShotcutBar == null)
+                if (needToolBarSeparator || _LastShortcutBar == null)
                 {
-                    _LastShotcutBar = new Bar();                    
-                    _LastShotcutBar.Manager = barManager1;
-                    _LastShotcutBar.DockStyle = BarDockStyle.Top;                    
+                    _LastShortcutBar = new Bar();                    
+                    _LastShortcutBar.Manager = barManager1;
+                    _LastShortcutBar.DockStyle = BarDockStyle.Top;                    
                     // All shortcut bars share row 1, below the main menu.
-                    _LastShotcutBar.DockRow = 1;
+                    _LastShortcutBar.DockRow = 1;
                     // ArrayList.Add returns the new position, so bars are placed left to right in
                     // creation order. The third bar gets DockCol 2 and Offset 2.
-                    _LastShotcutBar.DockCol = this._ShortCurBars.Add(_LastShotcutBar);                        
-                    _LastShotcutBar.Offset = _LastShotcutBar.DockCol;
+                    _LastShortcutBar.DockCol = this._ShortcutBars.Add(_LastShortcutBar);                        
+                    _LastShortcutBar.Offset = _LastShortcutBar.DockCol;
 
                     // A bar is named after the parent command of its first button, or "Short Cuts"
                     // at top level.
                     if (parentMenuItem != null)
                     {
                         AbstractCommand parentCommand = (AbstractCommand)parentMenuItem.Tag;
-                        _LastShotcutBar.Text = parentCommand.Caption;
-                        _LastShotcutBar.BarName = parentCommand.Name;
+                        _LastShortcutBar.Text = parentCommand.Caption;
+                        _LastShortcutBar.BarName = parentCommand.Name;
                     }
                     else
                     {
-                        _LastShotcutBar.Text = "Short Cuts";                        
-                        _LastShotcutBar.BarName = "ShortCuts";
+                        _LastShortcutBar.Text = "Short Cuts";                        
+                        _LastShortcutBar.BarName = "ShortCuts";
                     }
                     needToolBarSeparator = false;
                     // The count restarts for each new bar.
                     buttonCount = 0;
                 }
-                _LastShotcutBar.ItemLinks.Add(menuItem);
+                _LastShortcutBar.ItemLinks.Add(menuItem);
 
                 buttonCount++;
             }

@@ -230,11 +230,11 @@ namespace CalnoDor.DMS.GUI
             LogonForm loginForm = new LogonForm();
             loginForm.Service = service;
             loginForm.Localize();
-            string useName = service.DMSService.BOFService.SecurityInformation.UserName;
+            string userName = service.DMSService.BOFService.SecurityInformation.UserName;
             // The name is filled in before any radio button is checked. If Trusted is checked
             // below, its handler saves this text as oldUserName, so unchecking Trusted later
             // restores the prefilled name.
-            loginForm.userNameText.Text = useName;
+            loginForm.userNameText.Text = userName;
             loginForm._CreateRepositoryMode = createRepositoryMode;
             switch(service.ActiveDataSource.AuthorizationType)
             {
