@@ -16,7 +16,7 @@ namespace Talvoria.Scintilla
         // Contains the full text name
         private NameValueCollection m_Props = new NameValueCollection();
 
-        private const char s_HexSymbol = '#';
+        private const char s_CommentSymbol = '#';
         private const char s_NextLineSymbol = '\\';
         private const char s_EqualSymbol = '=';
 
@@ -35,27 +35,27 @@ namespace Talvoria.Scintilla
                 while(sr.Peek() != -1)
                 {
                     // Read a line
-                    string lin = sr.ReadLine();
+                    string line = sr.ReadLine();
 
                     // Trim the spaces
-                    lin = lin.Trim(s_Spaces);
+                    line = line.Trim(s_Spaces);
 
                     // if the line is empty or a comment the loop again
-                    if(lin.Length == 0 || lin[0] == s_HexSymbol) continue;
+                    if(line.Length == 0 || line[0] == s_CommentSymbol) continue;
 
                     // split on first equal symbol
-                    string[] CoupleProp = lin.Split(new char[]{s_EqualSymbol}, 2);
+                    string[] keyAndValue = line.Split(new char[]{s_EqualSymbol}, 2);
 
                     // a line without an equal symbol has no value part, so skip it
-                    if(CoupleProp.Length < 2) continue;
+                    if(keyAndValue.Length < 2) continue;
 		
                     // if multi-line configuration loop through them
-                    if(lin[lin.Length - 1] == s_NextLineSymbol)
+                    if(line[line.Length - 1] == s_NextLineSymbol)
                     {
                         // read the couple values
-                        StringBuilder sb = new StringBuilder(CoupleProp[1].Trim(s_NextLineSymbol));
+                        StringBuilder sb = new StringBuilder(keyAndValue[1].Trim(s_NextLineSymbol));
 
-                        string lin1 ;
+                        string continuationLine ;
 
                         // A trailing backslash continues the value on the following lines.
                         // Backslashes at both ends of each part are dropped and parts are joined
@@ -64,23 +64,23 @@ namespace Talvoria.Scintilla
                         while(sr.Peek() != -1)
                         {
                             // Read the other lines
-                            lin1 = sr.ReadLine();
+                            continuationLine = sr.ReadLine();
 
                             // trim the spaces
-                            lin1 = lin1.Trim(s_Spaces);
+                            continuationLine = continuationLine.Trim(s_Spaces);
 
                             // Read the value from the line
-                            sb.Append(lin1.Trim(s_NextLineSymbol));
+                            sb.Append(continuationLine.Trim(s_NextLineSymbol));
 
                             // if the block stop
-                            if(lin1.Length == 0 || lin1[lin1.Length -1] !=  s_NextLineSymbol) break;
+                            if(continuationLine.Length == 0 || continuationLine[continuationLine.Length -1] !=  s_NextLineSymbol) break;
                         }
 
-                        CoupleProp[1] = sb.ToString();
+                        keyAndValue[1] = sb.ToString();
                     }
 
                     // Add the property to the collection
-                    m_Props.Add(CoupleProp[0].TrimEnd(s_Spaces), CoupleProp[1].TrimStart(s_Spaces));
+                    m_Props.Add(keyAndValue[0].TrimEnd(s_Spaces), keyAndValue[1].TrimStart(s_Spaces));
                 }
             }
             finally
