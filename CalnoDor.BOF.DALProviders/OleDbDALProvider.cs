@@ -823,7 +823,7 @@ namespace CalnoDor.BOF.DALProviders
 							{
 								if(dt.Rows[i]["COLUMN_NAME"].ToString() == identity)
 								{
-									dt.Rows[i]["COLUMN_FLAGS"] = Convert.ToInt32(dt.Rows[i]["COLUMN_FLAGS"]) | 16384;
+									dt.Rows[i]["COLUMN_FLAGS"] = Convert.ToInt32(dt.Rows[i]["COLUMN_FLAGS"]) | (int)DBCOLUMNFLAGSENUM.DBCOLUMNFLAGS_IDENTITY;
 									break;
 								}
 							}

@@ -345,19 +345,19 @@ namespace CalnoDor.BOF.GUI
             
             switch (dbType)
             {
-                case 200: // varchar
-                case 129: // char
+                case (int)DBTYPEENUM.DBTYPE_VARCHAR: // varchar
+                case (int)DBTYPEENUM.DBTYPE_STR: // char
                     returnType =  "VARCHAR";
                     break;
-                case 8:
-                case 202: // nvarchar
-                case 130: // nchar
+                case (int)DBTYPEENUM.DBTYPE_BSTR:
+                case (int)DBTYPEENUM.DBTYPE_NVARCHAR: // nvarchar
+                case (int)DBTYPEENUM.DBTYPE_WSTR: // nchar
                     returnType =  "NVARCHAR";
                     break;
-                case 128: // binary
-                case 205: // image
-                case 4096:
-                case 8192:
+                case (int)DBTYPEENUM.DBTYPE_BYTES: // binary
+                case (int)DBTYPEENUM.DBTYPE_BLOB: // image
+                case (int)DBTYPEENUM.DBTYPE_VECTOR:
+                case (int)DBTYPEENUM.DBTYPE_ARRAY:
                     returnType =  "BLOB";
                     break;
                 default:

@@ -50,11 +50,11 @@ namespace CalnoDor.BOF.GUI
             }
             // Type 0 opens the builder on a table and type 2 on a joined table. Every other type
             // goes to the picker instead.
-            if (Convert.ToInt32(_MenuItem["OBJECT_TYPE"].Value) == 0 || Convert.ToInt32(_MenuItem["OBJECT_TYPE"].Value) == 2)
+            if (Convert.ToInt32(_MenuItem["OBJECT_TYPE"].Value) == (int)OBJECT_TYPE.DBObject || Convert.ToInt32(_MenuItem["OBJECT_TYPE"].Value) == 2)
             {
                 TableMaster queryTagTable = _Service.Tables["BOF__QUERY_TAGS"];
                 IBusinessObjectBLL queryTagBll = _Service.BLLayers["BOF__QUERY_TAGS"];
-                TableMasterType tableMasterType = Convert.ToInt32(_MenuItem["OBJECT_TYPE"].Value) == 0 ? TableMasterType.Table : TableMasterType.JoinTable;
+                TableMasterType tableMasterType = Convert.ToInt32(_MenuItem["OBJECT_TYPE"].Value) == (int)OBJECT_TYPE.DBObject ? TableMasterType.Table : TableMasterType.JoinTable;
                 // Reuse the linked query tag when present so unsaved edits carry into the builder;
                 // otherwise load it by the stored key. No key means the builder starts without a
                 // tag.

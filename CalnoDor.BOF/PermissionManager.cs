@@ -293,7 +293,7 @@ namespace CalnoDor.BOF
 				WindowsPrincipal p = (WindowsPrincipal)Thread.CurrentPrincipal;
 				foreach(BusinessObject u in _Users)
 				{
-					if ((int)u["IS_ROLE"].Value == 3 && // 3 means windows security role
+					if ((int)u["IS_ROLE"].Value == (int)BOFUserType.AuthenticatedUser &&
 						p.IsInRole((string)u["USER_NAME"].Value))
 					{
 						BusinessObjectPermission obp = MapPermission(

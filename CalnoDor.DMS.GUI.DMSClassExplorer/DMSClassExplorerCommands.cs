@@ -82,7 +82,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 						// create new BusinessObject in BOF__OBJECT_EXPLORER table
 						BusinessObject bo = new BusinessObject(Service.DMSService.BOFService.Tables["BOF__OBJECT_EXPLORER"]);
 						bo["OBJECT_NAME"].Value = tableName;
-						bo["OBJECT_TYPE"].Value = 0;
+						bo["OBJECT_TYPE"].Value = (int)OBJECT_TYPE.DBObject;
 						bo["SHOW_SHORTCUT"].Value = 0;
 						bo["USES_GRID_STYLE"].Value = 1;
 						bo["INPLACE_EDIT"].Value = false;
@@ -334,7 +334,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 							}
 						}
 
-						fieldMaster["EDITOR_TYPE"].Value = 1;
+						fieldMaster["EDITOR_TYPE"].Value = (int)FieldEditControlType.ListDialog;
 						fieldMasterList.Add(fieldMaster);
 						// With no primary key, the first column becomes the display field, but
 						// only if column 0 itself was not skipped for an unsupported type.

@@ -117,7 +117,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             // never saved.
             cubeMasterEntry["ID"].Value = -1;
             cubeMasterEntry["OBJECT_NAME"].Value = "BOF__CUBE_MASTER";
-            cubeMasterEntry["OBJECT_TYPE"].Value = 0;
+            cubeMasterEntry["OBJECT_TYPE"].Value = (int)OBJECT_TYPE.DBObject;
             cubeMasterEntry["SHOW_SHORTCUT"].Value = false;
             cubeMasterEntry["USES_GRID_STYLE"].Value = 1;
             cubeMasterEntry["MENU_NLS_KEY"].Value = "BOF_Configuration";
@@ -141,14 +141,14 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     TableMaster table				= _Service.DMSService.BOFService.Tables[(string)bo["OBJECT_NAME"].Value];
                     // Table editor records whose table is unknown are skipped; other types go on
                     // without a table.
-                    if (table == null && Convert.ToInt32(bo["OBJECT_TYPE"].Value) == 0)//not OLAP
+                    if (table == null && Convert.ToInt32(bo["OBJECT_TYPE"].Value) == (int)OBJECT_TYPE.DBObject)//not OLAP
                         continue;
                     // An empty or null MENU_NLS_KEY puts the command under "TE_DocumentItem.Text".
                     string rootName					= bo["MENU_NLS_KEY"].Value != null && bo["MENU_NLS_KEY"].Value.ToString().Length > 0?bo["MENU_NLS_KEY"].Value.ToString():"TE_DocumentItem.Text";
                     AbstractCommand folder			= CreateCommandFoldersMenu(rootName);
                     TableItemDesc item				= new TableItemDesc();
 
-                    if (Convert.ToInt32(bo["OBJECT_TYPE"].Value) == 0)
+                    if (Convert.ToInt32(bo["OBJECT_TYPE"].Value) == (int)OBJECT_TYPE.DBObject)
                         item.tableName				= table.TableName;
                     else
                         item.tableName				= (string)bo["OBJECT_NAME"].Value;
@@ -197,7 +197,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     item.listViewStyle				= bo["USES_GRID_STYLE"].Value == null?ListViewStyle.Detail:(ListViewStyle)Convert.ToInt32(bo["USES_GRID_STYLE"].Value);
                     AbstractCommand command			= null;
                     string caption					= string.Empty;
-                    if (Convert.ToInt32(bo["OBJECT_TYPE"].Value) == 0)
+                    if (Convert.ToInt32(bo["OBJECT_TYPE"].Value) == (int)OBJECT_TYPE.DBObject)
                     {
                         command						= new TableEditorCommand();
                         command.Name				= bo["MENU_ITEM_NLS_KEY"].Value != null && bo["MENU_ITEM_NLS_KEY"].Value.ToString().Length > 0?(string)bo["MENU_ITEM_NLS_KEY"].Value:table.TableName;

@@ -712,7 +712,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 // Only ITEM_TYPE 0, 2, 4 and 6 come from this list. Types 2 and 6 become Print
                 // entries and types 0 and 4 become Actions entries; every other type is ignored
                 // here.
-                if (add && (itemType == 0 || itemType == 2 || itemType == 4|| itemType == 6))
+                if (add && (itemType == (int)ESubroutineItemType.TABLE_ITEM || itemType == (int)ESubroutineItemType.PRINT_ITEM || itemType == 4|| itemType == (int)ESubroutineItemType.GRID_ITEM))
                 {
                     System.Windows.Forms.MenuItem menuItem;
                     menuItem = new System.Windows.Forms.MenuItem();
@@ -721,7 +721,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     // it when the button itself is clicked instead of its drop-down.
                     menuItem.DefaultItem = ((int) subroutine["ORDER_NUMBER"].Value == 0);
 
-                    if (itemType == 2 || itemType == 6)
+                    if (itemType == (int)ESubroutineItemType.PRINT_ITEM || itemType == (int)ESubroutineItemType.GRID_ITEM)
                     {
                         PrintMenu.MenuItems.Add(menuItem);
                         menuItem.Click += new System.EventHandler(this.PrintItem_Click);   
@@ -752,7 +752,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                         defaultItems++;
                     }
 
-                    if (itemType == 2 || itemType == 6)
+                    if (itemType == (int)ESubroutineItemType.PRINT_ITEM || itemType == (int)ESubroutineItemType.GRID_ITEM)
                     {
                         PrintPopupMenu.AddItem(barButtonItem);
                         barButtonItem.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.PrintItem_ItemClick);

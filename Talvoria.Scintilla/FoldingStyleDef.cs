@@ -39,7 +39,7 @@ namespace Talvoria.Scintilla
         {
             // Marker types are numbered from 25, so type 25 reads slot 0 and 26 reads slot 1. A
             // value below 25 or past the array throws IndexOutOfRangeException.
-            get {return _Markers[(int)type - 25];}
+            get {return _Markers[(int)type - (int)FoldingMarkersType.FolderEnd];}
         }
 
         /// <summary>

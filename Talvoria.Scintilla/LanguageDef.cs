@@ -231,7 +231,7 @@ namespace Talvoria.Scintilla
         {
             if(propValue == null)
             {
-                return new StyleAndWords(0x20, new string[0]);
+                return new StyleAndWords((int)PredefinedStyle.Default, new string[0]);
             }
 
             // Split on single spaces: "5 { }" gives style 5 and the words "{" and "}". Two spaces
