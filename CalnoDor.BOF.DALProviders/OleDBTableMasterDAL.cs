@@ -56,7 +56,7 @@ namespace CalnoDor.BOF.DALProviders
 			// This lookup ends the recursion when links are circular, because every table is added
 			// to the list before its fields are read.
 			if(tml.ContainsKey(ATableName)) 
-				return ((TableMasterList)tml)[ATableName];
+				return tml[ATableName];
 			OleDbCommand LCommand = _Provider.CreateCommand();
 			LCommand.CommandType = CommandType.Text;
 			LCommand.CommandText = "SELECT * FROM " + ObjectSpacesRepository.GetRepositorySchemaPrefix() + "BOF__CLASS_MASTER WHERE TABLE_NAME=?";

@@ -41,7 +41,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 			}
 			catch(Exception ex)
 			{
-				ExceptionForm.ShowException(ex, (string) this._Service.NLSManager["nls_Error"]);
+				ExceptionForm.ShowException(ex, this._Service.NLSManager["nls_Error"]);
 				return false;
 			}
 		}
@@ -106,7 +106,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 			}
 			catch(Exception ex)
 			{
-				ExceptionForm.ShowException(ex, (string)this._Service.NLSManager["nls_Error"]);
+				ExceptionForm.ShowException(ex, this._Service.NLSManager["nls_Error"]);
 				return false;
 			}
 		}
@@ -139,7 +139,7 @@ namespace CalnoDor.DMS.GUI.DMSClassExplorer
 			}
 			catch(Exception ex)
 			{
-				ExceptionForm.ShowException(ex, (string)this._Service.NLSManager["nls_Error"]);
+				ExceptionForm.ShowException(ex, this._Service.NLSManager["nls_Error"]);
 				return false;
 			}
 		}

@@ -228,7 +228,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                     BusinessObjectPermission permission = Service.DMSService.BOFService.PermissionManager.GetPermission("SYSTEM_FUNCTIONS", Service.DMSService.BOFService.SecurityInformation.UserName, command.Id);
                     item.permission					= permission;
-                    command.Service					= (AbstractGUIService)Service;
+                    command.Service					= Service;
                     command.Tag						= item;
 
                     item.command					= command;
@@ -298,8 +298,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 					string description				  = (string)bo["DESCRIPTION"].Value;
 					macro.Name							  = (string)bo["NAME"].Value;
 					// An empty description uses the macro name as the translation key.
-					macro.Caption						  = description == null || description.Length == 0?((AbstractGUIService)Service).NLSManager[(string)bo["NAME"].Value]:((AbstractGUIService)Service).NLSManager[description];
-					macro.Service			  = (AbstractGUIService)Service;
+					macro.Caption						  = description == null || description.Length == 0?Service.NLSManager[(string)bo["NAME"].Value]:Service.NLSManager[description];
+					macro.Service			  = Service;
 					// The macro command gets the whole business object as its tag.
 					macro.Tag							  = bo;
 					macro.ShowOnToolbar					  = bo["SHOW_SHORTCUT"].Value == null?false:(bool)bo["SHOW_SHORTCUT"].Value;

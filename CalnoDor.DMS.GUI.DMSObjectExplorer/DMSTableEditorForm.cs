@@ -288,55 +288,55 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
         public void Localize()
         {
-            NewObjectContextItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.NewObjectButton.Text"] + "  ";
-            NewObjectButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.NewObjectButton.Text"];
-            EditObjectButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.EditObjectButton.Text"];
-            DeleteObjectButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.DeleteObjectButton.Text"];
-            SaveButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.SaveButton.Text"];
-            CopyButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.CopyButton.Text"];
-            RefreshButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.RefreshButton.Text"];
-            PrintButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.PrintButton.Text"];
-            ActionsButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ActionsButton.Text"];
+            NewObjectContextItem.Text = Service.NLSManager["DMSTableEditorForm.NewObjectButton.Text"] + "  ";
+            NewObjectButton.Text = Service.NLSManager["DMSTableEditorForm.NewObjectButton.Text"];
+            EditObjectButton.Text = Service.NLSManager["DMSTableEditorForm.EditObjectButton.Text"];
+            DeleteObjectButton.Text = Service.NLSManager["DMSTableEditorForm.DeleteObjectButton.Text"];
+            SaveButton.Text = Service.NLSManager["DMSTableEditorForm.SaveButton.Text"];
+            CopyButton.Text = Service.NLSManager["DMSTableEditorForm.CopyButton.Text"];
+            RefreshButton.Text = Service.NLSManager["DMSTableEditorForm.RefreshButton.Text"];
+            PrintButton.Text = Service.NLSManager["DMSTableEditorForm.PrintButton.Text"];
+            ActionsButton.Text = Service.NLSManager["DMSTableEditorForm.ActionsButton.Text"];
 
-            OpenObjectContextItem.Text = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.OpenObjectContextItem.Text"];
-            PropertiesContextItem.Text = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.PropertiesContextItem.Text"];
-            OpenObjectNewWindowItem.Text = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.OpenObjectNewWindowItem.Text"];
-            OpenButton.Text = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.OpenButton.Text"];
-            UpLevelButton.Text = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.UpLevelButton.Text"];
+            OpenObjectContextItem.Text = _Service.NLSManager["DMSTableEditorForm.OpenObjectContextItem.Text"];
+            PropertiesContextItem.Text = _Service.NLSManager["DMSTableEditorForm.PropertiesContextItem.Text"];
+            OpenObjectNewWindowItem.Text = _Service.NLSManager["DMSTableEditorForm.OpenObjectNewWindowItem.Text"];
+            OpenButton.Text = _Service.NLSManager["DMSTableEditorForm.OpenButton.Text"];
+            UpLevelButton.Text = _Service.NLSManager["DMSTableEditorForm.UpLevelButton.Text"];
 
-            cloneObjectItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.cloneObjectItem.Text"];
-            newObjectItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.newObjectItem.Text"];
-            ExportListItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ExportListItem.Text"];
-            ExportObjectItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ExportObjectItem.Text"];
-            ImportObjectItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ImportObjectItem.Text"];
+            cloneObjectItem.Text = Service.NLSManager["DMSTableEditorForm.cloneObjectItem.Text"];
+            newObjectItem.Text = Service.NLSManager["DMSTableEditorForm.newObjectItem.Text"];
+            ExportListItem.Text = Service.NLSManager["DMSTableEditorForm.ExportListItem.Text"];
+            ExportObjectItem.Text = Service.NLSManager["DMSTableEditorForm.ExportObjectItem.Text"];
+            ImportObjectItem.Text = Service.NLSManager["DMSTableEditorForm.ImportObjectItem.Text"];
             
-            ExportImportButton.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ExportImportButton.Text"];
-            cloneEntireObjectItem.Text = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.cloneEntireObjectItem.Text"];
+            ExportImportButton.Text = Service.NLSManager["DMSTableEditorForm.ExportImportButton.Text"];
+            cloneEntireObjectItem.Text = Service.NLSManager["DMSTableEditorForm.cloneEntireObjectItem.Text"];
 
-            NewPopupItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.NewObjectButton.Text"] + "  ";
-            NewObjectBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.NewObjectButton.Text"] + "  ";
-            EditObjectBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.EditObjectButton.Text"];
-            DeleteObjectBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.DeleteObjectButton.Text"];
-            SaveObjectBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.SaveButton.Text"];
-            CopyBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.CopyButton.Text"];
-            RefreshBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.RefreshButton.Text"];
-            PrintBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.PrintButton.Text"] + "  ";
-            ActionsBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ActionsButton.Text"] + "  ";
+            NewPopupItem.Caption = Service.NLSManager["DMSTableEditorForm.NewObjectButton.Text"] + "  ";
+            NewObjectBarButton.Caption = Service.NLSManager["DMSTableEditorForm.NewObjectButton.Text"] + "  ";
+            EditObjectBarButton.Caption = Service.NLSManager["DMSTableEditorForm.EditObjectButton.Text"];
+            DeleteObjectBarButton.Caption = Service.NLSManager["DMSTableEditorForm.DeleteObjectButton.Text"];
+            SaveObjectBarButton.Caption = Service.NLSManager["DMSTableEditorForm.SaveButton.Text"];
+            CopyBarButton.Caption = Service.NLSManager["DMSTableEditorForm.CopyButton.Text"];
+            RefreshBarButton.Caption = Service.NLSManager["DMSTableEditorForm.RefreshButton.Text"];
+            PrintBarButton.Caption = Service.NLSManager["DMSTableEditorForm.PrintButton.Text"] + "  ";
+            ActionsBarButton.Caption = Service.NLSManager["DMSTableEditorForm.ActionsButton.Text"] + "  ";
 
-            OpenPopupItem.Caption = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.OpenObjectContextItem.Text"] + "  ";
-            PropertiesPopupItem.Caption = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.PropertiesContextItem.Text"];
-            OpenNewWindowPopupItem.Caption = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.OpenObjectNewWindowItem.Text"];
-            OpenBarButton.Caption = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.OpenButton.Text"];
-            UpLevelBarButton.Caption = ((AbstractGUIService) _Service).NLSManager["DMSTableEditorForm.UpLevelButton.Text"];
+            OpenPopupItem.Caption = _Service.NLSManager["DMSTableEditorForm.OpenObjectContextItem.Text"] + "  ";
+            PropertiesPopupItem.Caption = _Service.NLSManager["DMSTableEditorForm.PropertiesContextItem.Text"];
+            OpenNewWindowPopupItem.Caption = _Service.NLSManager["DMSTableEditorForm.OpenObjectNewWindowItem.Text"];
+            OpenBarButton.Caption = _Service.NLSManager["DMSTableEditorForm.OpenButton.Text"];
+            UpLevelBarButton.Caption = _Service.NLSManager["DMSTableEditorForm.UpLevelButton.Text"];
             
-            cloneObjectPopupItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.cloneObjectItem.Text"];
-            newObjectPopupItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.newObjectItem.Text"];
-            ExportListBarItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ExportListItem.Text"];
-            ExportObjectBarItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ExportObjectItem.Text"];
-            ImportObjectBarItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ImportObjectItem.Text"];
+            cloneObjectPopupItem.Caption = Service.NLSManager["DMSTableEditorForm.cloneObjectItem.Text"];
+            newObjectPopupItem.Caption = Service.NLSManager["DMSTableEditorForm.newObjectItem.Text"];
+            ExportListBarItem.Caption = Service.NLSManager["DMSTableEditorForm.ExportListItem.Text"];
+            ExportObjectBarItem.Caption = Service.NLSManager["DMSTableEditorForm.ExportObjectItem.Text"];
+            ImportObjectBarItem.Caption = Service.NLSManager["DMSTableEditorForm.ImportObjectItem.Text"];
 
-            ExportImportBarButton.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.ExportImportButton.Text"];
-            fullCloneObjectPopupItem.Caption = ((AbstractGUIService) Service).NLSManager["DMSTableEditorForm.cloneEntireObjectItem.Text"];
+            ExportImportBarButton.Caption = Service.NLSManager["DMSTableEditorForm.ExportImportButton.Text"];
+            fullCloneObjectPopupItem.Caption = Service.NLSManager["DMSTableEditorForm.cloneEntireObjectItem.Text"];
         }
         public bool ReadOnly
         {
@@ -410,7 +410,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             try
             {
                 TableMaster tableMaster;
-                tableMaster = ((AbstractGUIService) _Service).DMSService.BOFService.Tables[tableItem.tableName];
+                tableMaster = _Service.DMSService.BOFService.Tables[tableItem.tableName];
 
                 OriginalWindowText = tableItem.caption;
 
@@ -442,7 +442,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, _Service.NLSManager["nls_Error"]);
             }
             return true;
         }
@@ -488,7 +488,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, _Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -588,7 +588,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             // A null permission means the permission manager is asked for this table.
             if (permission == null)
             {
-                tableViewDesc.permission = ((AbstractGUIService) Service).DMSService.BOFService.PermissionManager.GetPermission(tableMaster);
+                tableViewDesc.permission = Service.DMSService.BOFService.PermissionManager.GetPermission(tableMaster);
             }
             else
             {
@@ -685,7 +685,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
         /// </summary>
         public void RebuildMenus()
         {
-            BusinessObjectList subroutines = ((AbstractGUIService) _Service).DMSService.BOFService.Subroutines;
+            BusinessObjectList subroutines = _Service.DMSService.BOFService.Subroutines;
 
             // The menus and the handle lookup table are cleared first. Hashtable.Add throws on a
             // repeated key, so stale entries from a previous call would break the rebuild.
@@ -770,7 +770,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
             // ITEM_TYPE 1 and 5 are reports. They are read directly from the table and always go
             // to the Print menu, where they open through PrintReport rather than RunSubroutine.
-            DataSet ds = ((AbstractGUIService) Service).DMSService.BOFService.DALProvider.ExecuteDataSet
+            DataSet ds = Service.DMSService.BOFService.DALProvider.ExecuteDataSet
                 ("SELECT NAME,DESCRIPTION,ORDER_NUMBER,ITEM_TYPE,TABLE_NAME FROM BOF__SUBROUTINE WHERE ITEM_TYPE=1 OR ITEM_TYPE=5",
                  new object[0] {});
 
@@ -822,13 +822,13 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 {
                     System.Windows.Forms.MenuItem gridMenuItem;
                     gridMenuItem = new System.Windows.Forms.MenuItem();
-                    gridMenuItem.Text = ((AbstractGUIService) Service).NLSManager["nls_Print"];
+                    gridMenuItem.Text = Service.NLSManager["nls_Print"];
                     PrintMenu.MenuItems.Add(gridMenuItem);
                     gridMenuItem.Click += new System.EventHandler(this.GridPrintItem_Click);
 
                     SubroutineItemDesc gridSubroutineDesc = new SubroutineItemDesc();
                     
-                    DevExpress.XtraBars.BarButtonItem gridBarButtonItem = new DevExpress.XtraBars.BarButtonItem(barManager1, ((AbstractGUIService) Service).NLSManager["nls_Print"]);
+                    DevExpress.XtraBars.BarButtonItem gridBarButtonItem = new DevExpress.XtraBars.BarButtonItem(barManager1, Service.NLSManager["nls_Print"]);
                     gridBarButtonItem.Tag = gridSubroutineDesc;
 
                     if (defaultItems == 0)
@@ -1622,19 +1622,19 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                     if (inplaceEdit)
                     {
-                        success = configDialog.ExecuteWithSave(bo, ((AbstractGUIService) Service).NLSManager["nls_EditBO"] + " "
+                        success = configDialog.ExecuteWithSave(bo, Service.NLSManager["nls_EditBO"] + " "
                             + bo[TableMaster.DisplayField].ToString());
                     }
                     else
                     {
-                        success = configDialog.Execute(bo, ((AbstractGUIService) Service).NLSManager["nls_EditBO"] + " "
+                        success = configDialog.Execute(bo, Service.NLSManager["nls_EditBO"] + " "
                             + bo[TableMaster.DisplayField].ToString());
                     }
 
 
                     if (success)
                     {
-                        IBusinessObjectBLL bizMgr = ((AbstractGUIService) _Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+                        IBusinessObjectBLL bizMgr = _Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
                         if (inplaceEdit)
                         {
                             try
@@ -1690,7 +1690,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -1711,8 +1711,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 BusinessObject bo = SelectedObject;
 
                 if (bo != null
-                    && MessageBox.Show(null, ((AbstractGUIService)Service).NLSManager["nls_DeleteBOPrompt"],
-                    ((AbstractGUIService)Service).NLSManager["nls_DeleteDialogCaption"],
+                    && MessageBox.Show(null, Service.NLSManager["nls_DeleteBOPrompt"],
+                    Service.NLSManager["nls_DeleteDialogCaption"],
                                        MessageBoxButtons.YesNo,
                                        MessageBoxIcon.Question) == DialogResult.Yes)
                 {
@@ -1728,7 +1728,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     }
                     else
                     {
-                        IBusinessObjectBLL bizMgr = ((AbstractGUIService) _Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+                        IBusinessObjectBLL bizMgr = _Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
                         bizMgr.Delete(bo);
 
                         if (ListViewStyle == ListViewStyle.TreeView)
@@ -1753,7 +1753,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -1782,13 +1782,13 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 if (SelectedObject == null) 
                     return;
 
-                IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+                IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
                 bizMgr.LoadChildrenRecursively(SelectedObject);
                 NewObject(true);
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -1819,7 +1819,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                         bo.SetCreated();
                     }
                     else
-                        bo = ((AbstractGUIService) _Service).DMSService.BOFService.BusinessObjectFactories[TableMaster.TableName].CreateBusinessObject(TableMaster);
+                        bo = _Service.DMSService.BOFService.BusinessObjectFactories[TableMaster.TableName].CreateBusinessObject(TableMaster);
 
                     bo.Parent = ParentObject;
                      
@@ -1842,7 +1842,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                         bo.SetCreated();
                     }
                     else
-                        bo = ((AbstractGUIService) _Service).DMSService.BOFService.BusinessObjectFactories[TableMaster.TableName].CreateBusinessObject(TableMaster);
+                        bo = _Service.DMSService.BOFService.BusinessObjectFactories[TableMaster.TableName].CreateBusinessObject(TableMaster);
 
                     bo.Parent = parentBo;
 
@@ -1889,17 +1889,17 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     bool success;
                     if (inplaceEdit)
                     {
-                        success = configDialog.ExecuteWithSave(bo, ((AbstractGUIService) Service).NLSManager["nls_NewBO"] + " "
+                        success = configDialog.ExecuteWithSave(bo, Service.NLSManager["nls_NewBO"] + " "
                             + bo.TableMaster.DisplayName);
                     }
                     else
                     {
-                        success = configDialog.Execute(bo, ((AbstractGUIService) Service).NLSManager["nls_NewBO"] + " "
+                        success = configDialog.Execute(bo, Service.NLSManager["nls_NewBO"] + " "
                             + bo.TableMaster.DisplayName);
                     }
                     if (success)
                     {
-                        IBusinessObjectBLL bizMgr = ((AbstractGUIService) _Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+                        IBusinessObjectBLL bizMgr = _Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
                         if (inplaceEdit)
                         {
                             if (bo.State != BusinessObjectState.NotModified)
@@ -1940,7 +1940,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -1965,7 +1965,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 if(configureDialogType != null) 
                 {
                     object ret = Activator.CreateInstance(configureDialogType);
-                    (ret as IConfigureDialog).Service = ((AbstractGUIService) _Service).DMSService.BOFService;
+                    (ret as IConfigureDialog).Service = _Service.DMSService.BOFService;
                     return (IConfigureDialog) ret;
                 }
                 else
@@ -1974,7 +1974,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             else 
             {
                 IConfigureDialog ret = new BOEditDialog();
-                ret.Service = ((AbstractGUIService) _Service).DMSService.BOFService;
+                ret.Service = _Service.DMSService.BOFService;
                 return ret;
             }
         }
@@ -2007,7 +2007,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
         /// </summary>
         private BusinessObjectList PrepareObjectList(bool needExecuteQueryTag)
         {
-            IBusinessObjectBLL bizMgr = ((AbstractGUIService) _Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+            IBusinessObjectBLL bizMgr = _Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
             if(_QueryTag != null) 
             {
                 bool success = true;
@@ -2092,7 +2092,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 }
                 else 
                 {
-                    IBusinessObjectBLL bizMgr = ((AbstractGUIService) _Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+                    IBusinessObjectBLL bizMgr = _Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
 
                     // Below the top level, list and grid views show the parent's children for this
                     // table. At the top level they run the table query.
@@ -2186,7 +2186,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
             return success;
         }
@@ -2362,7 +2362,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     }
                 }
 
-				IBusinessObjectBLL bizMgr = ((AbstractGUIService) _Service).DMSService.BOFService.BLLayers[TableMaster.TableName];
+				IBusinessObjectBLL bizMgr = _Service.DMSService.BOFService.BLLayers[TableMaster.TableName];
 				bizMgr.UpdateObjectList(this.objectList);   
                 if (ParentObject != null)
                 {
@@ -2371,7 +2371,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
 			 catch (Exception e)
 			 {
-				 ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+				 ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
 			 }
 		 }
 
@@ -2422,7 +2422,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -2445,8 +2445,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 				DialogResult ret;
 				if (objectList != null && objectList.IsModified() && ListViewStyle == ListViewStyle.DataGrid && TableMasterDescriptor.inplaceEdit)
 				{
-					ret = MessageBox.Show(this, ((AbstractGUIService) _Service).NLSManager["nls_SavePrompt"],
-						((AbstractGUIService) _Service).NLSManager["nls_SaveDialogCaption"],
+					ret = MessageBox.Show(this, _Service.NLSManager["nls_SavePrompt"],
+						_Service.NLSManager["nls_SaveDialogCaption"],
 						MessageBoxButtons.YesNoCancel,
 						MessageBoxIcon.Question);
 					// On Yes, a failed save is shown but Yes is still returned, so the caller goes
@@ -2459,7 +2459,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 						}
 						catch (Exception ex)
 						{
-							ExceptionForm.ShowException(ex, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+							ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
 						}
 					}
                     else if (ret == DialogResult.No)
@@ -2489,7 +2489,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 			}
 			catch (Exception e)
 			{
-				ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+				ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
 				return DialogResult.Cancel;
 			}
 		}
@@ -2516,7 +2516,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 			 }
 			 catch (Exception ex)
 			 {
-				 ExceptionForm.ShowException(ex, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+				 ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
 			 }
 
 
@@ -2530,7 +2530,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService)Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
             }
 
 
@@ -2546,13 +2546,13 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 			 {
                 string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[sender]).subroutineName;
                  
-				 ((AbstractGUIService) _Service).DMSService.BOFService.RunSubroutine(moduleName, "Run",
+				 _Service.DMSService.BOFService.RunSubroutine(moduleName, "Run",
 					 SelectedObject, objectList, _QueryTagObject);
 				 
 			 }
 			 catch (Exception ex)
 			 {
-				 ExceptionForm.ShowException(ex, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+				 ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
 			 }
         }
 
@@ -2562,13 +2562,13 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             {
                 string moduleName = ((SubroutineItemDesc)e.Item.Tag).subroutineName;
                   
-                ((AbstractGUIService)_Service).DMSService.BOFService.RunSubroutine(moduleName, "Run",
+                _Service.DMSService.BOFService.RunSubroutine(moduleName, "Run",
                     SelectedObject, objectList, _QueryTagObject);
 
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService)Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -2604,7 +2604,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     paramRecords.Add(ParentObject);
 
                     TableMaster[] childrenTables = ParentObject.TableMaster.GetChildren(false);
-                    IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[ParentObject.TableName];
+                    IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[ParentObject.TableName];
                     for(int i=0; i< childrenTables.Length; i++)
                     {
                         TableViewDesc tableView = null;
@@ -2646,7 +2646,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     if(objectList != null)
                     {
                         TableMaster[] childrenTables = objectList.TableMaster.GetChildren();
-                        IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[objectList.TableMaster.TableName];
+                        IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[objectList.TableMaster.TableName];
                         if (childrenTables != null && childrenTables.Length > 0 && childrenTables[0] != null)
                         {
                             for (int i = 0; i < objectList.Count; i++)
@@ -2669,7 +2669,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
             }
            
         }
@@ -2683,13 +2683,13 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 			 {
                 string moduleName = ((SubroutineItemDesc)_SubroutineMenuHash[sender]).subroutineName;
 
-				 ((AbstractGUIService) _Service).DMSService.BOFService.RunSubroutine(moduleName, "Run",
+				 _Service.DMSService.BOFService.RunSubroutine(moduleName, "Run",
                      SelectedObject, objectList, _QueryTagObject);
 				 
 			 }
 			 catch (Exception ex)
 			 {
-				 ExceptionForm.ShowException(ex, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+				 ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
 			 }
         }
 
@@ -2699,13 +2699,13 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             {
                 string moduleName = ((SubroutineItemDesc)e.Item.Tag).subroutineName;
 
-                ((AbstractGUIService)_Service).DMSService.BOFService.RunSubroutine(moduleName, "Run",
+                _Service.DMSService.BOFService.RunSubroutine(moduleName, "Run",
                     SelectedObject, objectList, _QueryTagObject);
 
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService)Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, Service.NLSManager["nls_Error"]);
             }
         }
         #endregion
@@ -2846,7 +2846,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, _Service.NLSManager["nls_Error"]);
             }
             _TabChangeEnabled = true;
             LoadGridLayout();
@@ -2929,7 +2929,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, _Service.NLSManager["nls_Error"]);
             }
             _TabChangeEnabled = true;
         }
@@ -3186,7 +3186,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, _Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -3198,7 +3198,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, _Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -3231,7 +3231,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception ex)
             {
-                ExceptionForm.ShowException(ex, ((AbstractGUIService) _Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(ex, _Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -3279,12 +3279,12 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                 if (o is BusinessObject)
                 {
-                    saveFileDialog.Title = ((AbstractGUIService) Service).NLSManager["nls_ExportObject"];
+                    saveFileDialog.Title = Service.NLSManager["nls_ExportObject"];
                     saveFileDialog.Filter = "Business Objects files (*.obj)|*.obj";
                 }
                 else if (o is BusinessObjectList)
                 {
-                    saveFileDialog.Title = ((AbstractGUIService) Service).NLSManager["nls_ExportList"];
+                    saveFileDialog.Title = Service.NLSManager["nls_ExportList"];
                     saveFileDialog.Filter = "Object list files (*.bol)|*.bol";
                 }
 
@@ -3295,7 +3295,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     if (o is BusinessObject)
                     {
                         BusinessObject bo = (BusinessObject) o;
-                        IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[bo.TableName];
+                        IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[bo.TableName];
                         bizMgr.LoadChildrenRecursively(bo);
 
                         using (FileStream stream = new FileStream(saveFileDialog.FileName, FileMode.Create, FileAccess.Write, FileShare.Read))
@@ -3306,7 +3306,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                     else if (o is BusinessObjectList)
                     {
                         BusinessObjectList boList = (BusinessObjectList) o;
-                        IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[boList.TableMaster.TableName];
+                        IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[boList.TableMaster.TableName];
                         for (int i = 0; i < boList.Count; i++)
                         {
                             bizMgr.LoadChildrenRecursively(boList[i]);
@@ -3324,7 +3324,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             catch (Exception e)
             {
                 this.Cursor = Cursors.Default;
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
         }
         /// <summary>
@@ -3338,12 +3338,12 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 if (SavePrompt(false) == DialogResult.Cancel) return;
 
             
-                openFileDialog.Title = ((AbstractGUIService) Service).NLSManager["nls_ImportObject"];
+                openFileDialog.Title = Service.NLSManager["nls_ImportObject"];
                 
                 if (openFileDialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    if (MessageBox.Show(this, ((AbstractGUIService) Service).NLSManager["nls_OverWriteObjectsPrompt"], 
-                        ((AbstractGUIService) Service).NLSManager["nls_ImportSchema"],    
+                    if (MessageBox.Show(this, Service.NLSManager["nls_OverWriteObjectsPrompt"], 
+                        Service.NLSManager["nls_ImportSchema"],    
                         MessageBoxButtons.YesNo, 
                         MessageBoxIcon.Warning) == DialogResult.Yes)
                     {
@@ -3372,14 +3372,14 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                         if (obj is BusinessObject)
                         {
                             BusinessObject bo = (BusinessObject) obj;
-                            IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[bo.TableName];
+                            IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[bo.TableName];
 
                             // An object or list from another table is rejected with a message
                             // rather than replacing rows.
                             if (TableMaster.TableName != bo.TableName)
                             {
-                                MessageBox.Show(this, ((AbstractGUIService) Service).NLSManager["nls_ImportObjectWrongTable"],
-                    ((AbstractGUIService) Service).NLSManager["nls_Error"],    
+                                MessageBox.Show(this, Service.NLSManager["nls_ImportObjectWrongTable"],
+                    Service.NLSManager["nls_Error"],    
                     MessageBoxButtons.OK, 
                     MessageBoxIcon.Error);
                             }
@@ -3392,12 +3392,12 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                         else if (obj is BusinessObjectList)
                         {
                             BusinessObjectList boList = (BusinessObjectList) obj;
-                            IBusinessObjectBLL bizMgr = ((AbstractGUIService) Service).DMSService.BOFService.BLLayers[boList.TableMaster.TableName];
+                            IBusinessObjectBLL bizMgr = Service.DMSService.BOFService.BLLayers[boList.TableMaster.TableName];
 
                             if (TableMaster.TableName != boList.TableMaster.TableName)
                             {
-                                MessageBox.Show(this, ((AbstractGUIService) Service).NLSManager["nls_ImportObjectWrongTable"],
-                                    ((AbstractGUIService) Service).NLSManager["nls_Error"],    
+                                MessageBox.Show(this, Service.NLSManager["nls_ImportObjectWrongTable"],
+                                    Service.NLSManager["nls_Error"],    
                                     MessageBoxButtons.OK, 
                                     MessageBoxIcon.Error);
                             }
@@ -3415,7 +3415,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             catch (Exception e)
             {
                 this.Cursor = Cursors.Default;
-                ExceptionForm.ShowException(e, ((AbstractGUIService) Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, Service.NLSManager["nls_Error"]);
             }
         }
 
@@ -3547,7 +3547,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             {
                 if (!Service.StoreGridLayout) return;
                 string registryKey = "HKEY_CURRENT_USER\\Software\\DM Automation\\Business Applications Architect\\"
-                             + ((AbstractGUIService) Service).DMSService.BOFService.Configuration.ApplicationName
+                             + Service.DMSService.BOFService.Configuration.ApplicationName
                              + "\\DMSTableEditor\\";
                 if(_TableItemDesc.command != null)
                     registryKey += _TableItemDesc.command.UniqueName;
@@ -3586,7 +3586,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService)_Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, _Service.NLSManager["nls_Error"]);
             }
         }
         /// <summary>
@@ -3600,7 +3600,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 if (!Service.StoreGridLayout) return;
 
                 string registryKey = "HKEY_CURRENT_USER\\Software\\DM Automation\\Business Applications Architect\\"
-                    + ((AbstractGUIService)Service).DMSService.BOFService.Configuration.ApplicationName
+                    + Service.DMSService.BOFService.Configuration.ApplicationName
                     + "\\DMSTableEditor\\";
                 if (_TableItemDesc.command != null)
                     registryKey += _TableItemDesc.command.UniqueName;
@@ -3635,7 +3635,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             catch (Exception e)
             {
-                ExceptionForm.ShowException(e, ((AbstractGUIService)_Service).NLSManager["nls_Error"]);
+                ExceptionForm.ShowException(e, _Service.NLSManager["nls_Error"]);
             }
         }
       

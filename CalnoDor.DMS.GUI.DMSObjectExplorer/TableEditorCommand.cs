@@ -94,7 +94,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                 // The Tag must be a BusinessObject. Its NAME field names the subroutine to run.
                 BOF.BusinessObject bo = (BOF.BusinessObject)Tag;
-                ((AbstractGUIService)Service).DMSService.BOFService.RunSubroutine((string)bo["NAME"].Value, "Run");
+                Service.DMSService.BOFService.RunSubroutine((string)bo["NAME"].Value, "Run");
             }
             catch (Exception ex)
             {
@@ -197,7 +197,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
                 DMSTableEditorForm te = new DMSTableEditorForm();
                 te.Service = Service;
-                IDMSOlapService olap = (IDMSOlapService)((Service as AbstractGUIService).DMSService.Modules["DMSOLAP"].GetPlugin());
+                IDMSOlapService olap = (IDMSOlapService)(Service.DMSService.Modules["DMSOLAP"].GetPlugin());
                 // A null queryTagObject means the cube has no query tag, so the data is fetched
                 // without a filter.
                 BusinessObjectList bol =olap.GetData(tid.tableName,null, queryTagObject);
@@ -265,7 +265,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
                 if (!BOEditDialog.Execute(queryTagObject))
                     return null;
 
-            IDMSOlapService olap = (IDMSOlapService)((Service as AbstractGUIService).DMSService.Modules["DMSOLAP"].GetPlugin());
+            IDMSOlapService olap = (IDMSOlapService)(Service.DMSService.Modules["DMSOLAP"].GetPlugin());
             BusinessObjectList bol= olap.GetData (tid.tableName , null, queryTagObject);
 
             if (queryTagObject != null)
