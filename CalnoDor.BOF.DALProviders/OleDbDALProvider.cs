@@ -1154,7 +1154,7 @@ namespace CalnoDor.BOF.DALProviders
 					repositoryScriptFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, repositoryScriptFile);
 					result = this.ExecuteScriptFromFile(repositoryScriptFile, out results);
 				}
-				// The version is read again after the step-2 script, so a repository that was at
+				// The version is read again after the version-2 upgrade script, so a repository that was at
 				// version 1 can go through both upgrades in one call.
 				if(this.RepositoryVersion < 3)
 				{

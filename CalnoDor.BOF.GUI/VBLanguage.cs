@@ -44,7 +44,7 @@ namespace CalnoDor.BOF.GUI
 		private TextStyleCollection     _TextStyleCollection;
 
 		/// <summary>
-		/// Initializes the VPScript language definition
+		/// Initializes the VBScript language definition
 		/// </summary>
 		public VBLanguage()
 		{

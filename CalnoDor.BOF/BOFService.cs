@@ -121,7 +121,7 @@ namespace CalnoDor.BOF
 		private TableMasterList _QueryTags;
 		
 		/// <summary>
-		/// Holds a collection of ScriptEngine instances for each table and field of each table.
+		/// Holds a collection of ScriptSite instances for each table and field of each table.
 		/// </summary>
 		private ScriptSiteList _ScriptSites;
 

@@ -981,7 +981,6 @@ namespace CalnoDor.BOF {
         /// <param name="queryTag">A BusinessObject of a QueryTag.  Where conditions are generated based on the raw values after data conversions.  Get the values from the user interface and try to put them into the QueryTag, this will always generate valid SQL.</param>
         /// <param name="whereStatement">Where conditions based on the QueryTag values are generated based on the raw values after data conversions.  Just get the values from the user interface and try to put them into the QueryTag, this will always generate valid SQL.</param>
         /// <param name="whereParameters">The paraeters to go with the Where statement.  This is in case there are ? placeholders in the generated where condition.</param>
-        /// <see cref="ISQLService.Query(string, string, object[])"/>
         public static void GenerateQueryTagWhereCondition(BusinessObject queryTag, out string whereStatement, out object[] whereParameters) {
             whereStatement = "";
             ArrayList values = new ArrayList();

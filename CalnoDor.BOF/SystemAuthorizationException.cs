@@ -3,7 +3,7 @@ namespace CalnoDor.BOF
 	using System;
 
 	/// <summary>
-	/// Current <see cref="IBusinessLogicFramework"/> has not permission to do insert/update Item
+	/// Current <see cref="IBOFService"/> has not permission to do insert/update Item
 	/// </summary>
 	public class SystemAuthorizationException : System.Exception 
 	{
