@@ -1050,8 +1050,7 @@ namespace CalnoDor.BOF.DALProviders
 			{
 				string script = reader.ReadToEnd();
 				reader.Close();
-				bool result = this.ExecuteScript(script, out results);
-				return result;
+				return this.ExecuteScript(script, out results);
 			}
 		}
 		

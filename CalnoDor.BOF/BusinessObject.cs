@@ -541,8 +541,7 @@ namespace CalnoDor.BOF
 				!_InCancelEdit)
 			{
 				ScriptSite script = TableMaster.Service.GetScriptSite(TableMaster);
-				object result = script.Run(this, eventName, Parameters);
-				return result;
+				return script.Run(this, eventName, Parameters);
 			}
 			return null;
 		}

@@ -742,8 +742,7 @@ namespace CalnoDor.BOF
 
             // The parent is matched by its first key field only; the filter's single placeholder
             // receives that value.
-            BusinessObjectList childrenList = _Service.BLLayers[childrenTableMaster.TableName].GetObjectList(childrenTableMaster, filterExpression, parentObject[parentObject.TableMaster.ParseKeyFields()[0]].Value);
-            return childrenList;
+            return _Service.BLLayers[childrenTableMaster.TableName].GetObjectList(childrenTableMaster, filterExpression, parentObject[parentObject.TableMaster.ParseKeyFields()[0]].Value);
         }
 
         #endregion

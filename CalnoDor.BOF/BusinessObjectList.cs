@@ -917,9 +917,7 @@ namespace CalnoDor.BOF
 				properties[i] = PD;
 			}
 
-			PropertyDescriptorCollection returnValue = new PropertyDescriptorCollection(properties);
-
-			return returnValue;
+			return new PropertyDescriptorCollection(properties);
 		}
 
 		public string GetListName(PropertyDescriptor[] listAccessors)
@@ -1098,8 +1096,7 @@ namespace CalnoDor.BOF
 
 		public object Clone()
 		{
-			BusinessObjectDisplayList Clone = new BusinessObjectDisplayList(_MasterList);
-			return Clone;
+			return new BusinessObjectDisplayList(_MasterList);
 		}
 
 		#endregion

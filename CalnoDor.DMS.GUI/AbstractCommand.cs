@@ -182,8 +182,7 @@ namespace CalnoDor.DMS.GUI
 		}
 		public override int GetHashCode()
 		{
-			int hashCode=UniqueName.GetHashCode();
-			return hashCode;
+			return UniqueName.GetHashCode();
 		}
 	}
 }

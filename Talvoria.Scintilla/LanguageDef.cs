@@ -338,8 +338,7 @@ namespace Talvoria.Scintilla
                     size = float.Parse(c[1], NumberStyles.Float, CultureInfo.InvariantCulture);
             }
 
-            Font r = new Font(typeface,size);
-            return r;
+            return new Font(typeface,size);
         }
     }
 }
