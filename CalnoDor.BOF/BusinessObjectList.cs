@@ -309,38 +309,28 @@ namespace CalnoDor.BOF
 				if(_PrimaryKeys.ContainsKey(keyHash))
 				{
 					object result = _PrimaryKeys[keyHash];
-					if(!(result is ArrayList))
-					{
-						ArrayList single = new ArrayList(1);
-						single.Add(result);
-						result = single;
-					}
 					// Each candidate's key values are compared against Parameters, so an object
-					// whose hash merely collides is not returned.
-					if(result is ArrayList)
+					// whose hash merely collides is not returned. A hash held by one object alone
+					// keeps that object instead of a list.
+					IList results = (result is ArrayList) ? (IList)result : new object[] { result };
+					for(int i = 0 ; i < results.Count ; i++)
 					{
-						ArrayList results = result as ArrayList;
-						for(int i = 0 ; i < results.Count ; i++)
+						bool match = true;
+						BusinessObject candidate = results[i] as BusinessObject;
+						StringCollection foundParsedKeyFields = candidate.TableMaster.ParseKeyFields();
+						for(int j = 0 ; j < foundParsedKeyFields.Count ; j++)
 						{
-							bool match = true;
-							BusinessObject candidate = results[i] as BusinessObject;
-							StringCollection foundParsedKeyFields = candidate.TableMaster.ParseKeyFields();
-							for(int j = 0 ; j < foundParsedKeyFields.Count ; j++)
+							if(candidate.Fields.ContainsKey(foundParsedKeyFields[j]))
 							{
-								if(candidate.Fields.ContainsKey(foundParsedKeyFields[j]))
-								{
-									match = match && object.Equals(candidate[foundParsedKeyFields[j]].Value, Parameters[j]);
-								}
-								else
-									return null;
+								match = match && object.Equals(candidate[foundParsedKeyFields[j]].Value, Parameters[j]);
 							}
-							if(match)
-								return candidate;
+							else
+								return null;
 						}
-						return null;
+						if(match)
+							return candidate;
 					}
-					else
-						return result as BusinessObject;
+					return null;
 				}
 				else
 					return null;
@@ -673,7 +663,6 @@ namespace CalnoDor.BOF
 		private ArrayList _InnerList;
 		private TableMaster _TableMaster = null;
 		private BusinessObjectList _MasterList;
-		private BusinessObjectDisplayList _SaveList;
 		private PropertyDescriptor _SortProperty;
 		private ListSortDirection _SortDirection;
 
@@ -1064,7 +1053,6 @@ namespace CalnoDor.BOF
 		{
 			if(_MasterList != null)
 				_MasterList.EndEdit();
-			_SaveList = null;
 		}
 
 		/// <summary>
@@ -1075,7 +1063,6 @@ namespace CalnoDor.BOF
 		{
 			if((_MasterList != null) && (_MasterList._Status == BusinessObjectStatus.Editing))
 			{
-				_SaveList = null;
 				_MasterList.CancelEdit();
 				_InnerList = new BusinessObjectDisplayList(_MasterList)._InnerList;
 			}
@@ -1083,11 +1070,10 @@ namespace CalnoDor.BOF
 
 		public void BeginEdit()
 		{
-			// The master is put into editing first. The view then snapshots its current rows.
+			// The master is put into editing; CancelEdit rebuilds the view from it.
 			if(_MasterList != null && _MasterList._Status == BusinessObjectStatus.Normal)
 			{
 				_MasterList.BeginEdit();
-				_SaveList = (BusinessObjectDisplayList) Clone();
 			}
 		}
 		#endregion
