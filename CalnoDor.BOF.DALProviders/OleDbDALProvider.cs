@@ -104,6 +104,18 @@ namespace CalnoDor.BOF.DALProviders
 			}
 		}
 
+		/// <summary>
+		/// In pooling mode a command outside a transaction runs on a connection of its own, made by
+		/// CreateCommand; it is closed once the command has run.
+		/// </summary>
+		private void CloseOwnConnection(IDbCommand cmd)
+		{
+			if(_ConnectionPooling && cmd.Transaction == null)
+			{
+				cmd.Connection.Close();
+			}
+		}
+
 		private void CheckCreatePoolForThreadID()
 		{			
 			lock(_ConnectionPool.SyncRoot)
@@ -266,10 +278,7 @@ namespace CalnoDor.BOF.DALProviders
 			}
 			finally
 			{
-				if(_ConnectionPooling && cmd.Transaction == null)
-				{
-					cmd.Connection.Close();
-				}
+				CloseOwnConnection(cmd);
 			}
 		}
 
@@ -309,10 +318,7 @@ namespace CalnoDor.BOF.DALProviders
 			}
 			finally
 			{
-				if(_ConnectionPooling && cmd.Transaction == null)
-				{
-					cmd.Connection.Close();
-				}
+				CloseOwnConnection(cmd);
 			}
 		}
 
@@ -353,10 +359,7 @@ namespace CalnoDor.BOF.DALProviders
 			}
 			finally
 			{
-				if(_ConnectionPooling && cmd.Transaction == null)
-				{
-					cmd.Connection.Close();
-				}
+				CloseOwnConnection(cmd);
 			}
 			return ds;
 		}
