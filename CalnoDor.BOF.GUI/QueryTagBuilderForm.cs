@@ -339,7 +339,7 @@ namespace CalnoDor.BOF.GUI {
 
 		public string GenerateConditionSQL( BusinessObject field ) {
 			string ret;
-			if( ( (bool)field["MULTISELECT"].Value ) || ( ( field["QUERY_OPERATION"].Value ).ToString().ToUpper().IndexOf( "IN" ) > -1 ) ) {
+			if( ( (bool)field["MULTISELECT"].Value ) || ( Convert.ToString( field["QUERY_OPERATION"].Value ).ToUpper().IndexOf( "IN" ) > -1 ) ) {
 				string condition;
 				int paramCount;
 

@@ -253,13 +253,13 @@ namespace CalnoDor.BOF.GUI
               BusinessObject bo = new BusinessObject(TableMaster.Service.QueryTags[TableMaster.DisplayQueryTagName]);
               object returnObj = bo.RunEventScript("BeforeDisplayConfigureDialog");
               bool dialogResult;
-              // A null or non-bool script result counts as true. False skips the query dialog and
-              // leaves the grid without data, but CreateGrid still reports success.
+              // A null or non-bool script result counts as true. False cancels, as the query
+              // dialog's Cancel does.
               if (returnObj != null && returnObj is bool)
                 dialogResult = (bool)returnObj;
               else
                 dialogResult = true;
-              if (!dialogResult) return true;
+              if (!dialogResult) return false;
               if (BOEditDialog.Execute(bo))
               {
                 string whereConditions;
@@ -348,14 +348,17 @@ namespace CalnoDor.BOF.GUI
       // In multi-select, OldValue must be an object[] of key values; the cast throws otherwise.
       if (MultiSelect) // Multi select display, OldValue is an array of key values
       {
+        if (_ListDisplayMode == ListDisplayMode.DataTable)
+        {
+          KeyFieldIndex = TableMaster == null ? 0 : DataTable.Columns.IndexOf(TableMaster.KeyFields);
+          // Without a TableMaster, a one-column table uses column 0 for both key and display.
+          DisplayFieldIndex = TableMaster == null ? (DataTable.Columns.Count > 1 ? 1 : 0) : DataTable.Columns.IndexOf(TableMaster.DisplayField);
+        }
         if (OldValue != null)
         {
           object[] oldValues = (object[])OldValue;
           if (_ListDisplayMode == ListDisplayMode.DataTable)
           {
-            KeyFieldIndex = TableMaster == null ? 0 : DataTable.Columns.IndexOf(TableMaster.KeyFields);
-            // Without a TableMaster, a one-column table uses column 0 for both key and display.
-            DisplayFieldIndex = TableMaster == null ? (DataTable.Columns.Count > 1 ? 1 : 0) : DataTable.Columns.IndexOf(TableMaster.DisplayField);
             bool firstItem = true; 
             (grid.MainView as DevExpress.XtraGrid.Views.Grid.GridView).ClearSelection();
             for (int i = 0; i < oldValues.Length; i++)
@@ -670,7 +673,7 @@ namespace CalnoDor.BOF.GUI
       {
         // The trailing * makes this a prefix match on the display column. An empty search text
         // matches every row.
-        DataRow[] foundRows = _DataTable.Select((_DataTable.Columns[DisplayFieldIndex]).ColumnName +" like '"+EscapeLikeValue(filterStr)+"*'"); 
+        DataRow[] foundRows = _DataTable.Select("["+(_DataTable.Columns[DisplayFieldIndex]).ColumnName +"] like '"+EscapeLikeValue(filterStr)+"*'"); 
         if (foundRows.Length >0) 
         {
           int index = 0;

@@ -1035,7 +1035,7 @@ namespace CalnoDor.BOF {
         /// <summary>
         /// Adds the items of a comma separated list value as parameters and returns the matching ? placeholders.
         /// </summary>
-        private static string BindListValues(object value, ArrayList values) {
+        public static string BindListValues(object value, ArrayList values) {
             // A non-string value is bound as a single parameter.
             string text = value as string;
             if (text == null) {

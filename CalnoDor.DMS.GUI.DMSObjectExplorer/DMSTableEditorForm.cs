@@ -778,9 +778,9 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             {
                 bool add;
                 if (_IsCubeData)
-                    add = ((string)subroutine["TABLE_NAME"] == _CubeName);
+                    add = (subroutine["TABLE_NAME"] as string == _CubeName);
                 else
-                    add = ((string)subroutine["TABLE_NAME"] == TableMaster.TableName);
+                    add = (subroutine["TABLE_NAME"] as string == TableMaster.TableName);
 
 
                 if (add)
@@ -2214,7 +2214,8 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 
         /// <summary>
         /// Copies the current list or grid to the clipboard as an HTML table: a header row of
-        /// display names, then one row per record. The window caption is used as the title.
+        /// display names, then one row per record. The window caption is used as the title. A tree
+        /// has no list to copy.
         /// </summary>
         public void CopyList()
         {
@@ -2225,7 +2226,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
             }
             else
             {
-                _List = listView.ObjectList;
+                _List = listView == null ? null : listView.ObjectList;
             }
 
             
@@ -2295,7 +2296,7 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 			// Offsets are counted in UTF-8 bytes, not characters, because readers of this format
 			// seek by byte. Any non-ASCII text in the title or cells makes the two counts differ.
 			// For example, "Über" is 4 characters but 5 bytes.
-			int ClipBoardDataFormatByteCount = enc.GetByteCount (clipBoardDataFormat);
+			int ClipBoardDataFormatByteCount = enc.GetByteCount (string.Format (clipBoardDataFormat, 0, 0, 0, 0));
 			int CFHTMLHeaderByteCount = enc.GetByteCount (CFHTMLHeader);
 			int htmlByteCount = enc.GetByteCount (html);
 			int footerByteCount = enc.GetByteCount (CFHTMLFooter);

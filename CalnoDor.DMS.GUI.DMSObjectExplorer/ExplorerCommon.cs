@@ -67,11 +67,12 @@ namespace CalnoDor.DMS.GUI.DMSObjectExplorer
 	    
 	    /// <summary>
 	    /// Renders the condition with one positional "?" placeholder, so the caller must bind value
-	    /// as the parameter. A null value still yields "= ?", unlike ToPlainSQL.
+	    /// as the parameter. A null value becomes "is null", as in ToPlainSQL; its placeholder
+	    /// then tests only the bound null, which keeps the parameters in condition order.
 	    /// </summary>
 	    internal string ToSQL()
 	    {
-	        return fieldName + " " + operation + " ?";
+	        return fieldName + (value != null ? " " + operation + " ?" : " is null and ? is null");
 	    }
 	    
 	    /// <summary>

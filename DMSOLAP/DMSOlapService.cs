@@ -550,7 +550,9 @@ namespace CalnoDor.DMS
 						}
 						if(fld.FieldMaster.QueryOperation.ToUpper().IndexOf("IN") > -1)
 						{
-							conditionFormula += fld.FieldMaster.QueryField +" " + fld.FieldMaster.QueryOperation + fld.Value.ToString() + " AND ";
+							// The items of a list such as "(1, 2)" are bound one by one; a value that isn't text is bound as it is
+							object list = fld.Value is string ? (object)((string)fld.Value).Trim().TrimStart('(').TrimEnd(')') : fld;
+							conditionFormula += fld.FieldMaster.QueryField +" " + fld.FieldMaster.QueryOperation + " (" + TableMaster.BindListValues(list, sqlParameters) + ") AND ";
 						}
 						else
 						{

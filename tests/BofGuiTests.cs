@@ -178,6 +178,58 @@ namespace CalnoDor.Tests
 		}
 
 		/// <summary>
+		/// A table's list asks its display query first: the query's script can cancel it.
+		/// </summary>
+		[Fact]
+		public void SelectListItemForm_IsCancelledByTheDisplayQuerysScript()
+		{
+			TableMaster customers = _Service.Tables["CUSTOMERS"];
+			TableMaster tag = _Service.QueryTags["qt_customers"];
+			ScriptSite site = _Service.GetScriptSite(tag);
+			tag.Script = "Imports CalnoDor.BOF\n" +
+				"Module _qt_customers\n" +
+				"	Public Function BeforeDisplayConfigureDialog(CurrentObject As BusinessObject) As Object\n" +
+				"		Return False\n" +
+				"	End Function\n" +
+				"End Module\n";
+			site.AddScript("_qt_customers", tag.Script);
+			site.UpdateScript(true);
+			customers.DisplayQueryTagName = "qt_customers";
+			try
+			{
+				Ui.Run(() => Assert.Empty(Ui.Answering(() => Assert.False(new SelectListItemForm().Execute(customers, null, "Customers", "")))));
+			}
+			finally
+			{
+				customers.DisplayQueryTagName = "";
+				tag.Script = null;
+				site.ClearScript();
+				site.UpdateScript(true);
+			}
+		}
+
+		/// <summary>
+		/// Typing in the search box of a one-column table goes to the first row that starts with
+		/// the text, also when the column's name has a space.
+		/// </summary>
+		[Fact]
+		public void SelectListItemForm_SearchesAOneColumnTable()
+		{
+			System.Data.DataTable names = new System.Data.DataTable();
+			names.Columns.Add("Full name");
+			names.Rows.Add("Alpha");
+			names.Rows.Add("Beta");
+			int position = -1;
+			Ui.Run(() => Ui.Answering(() => new SelectListItemForm { MultiSelect = true }.Execute(names, null, "Names", "Be"), delegate (Form f)
+			{
+				DevExpress.XtraGrid.GridControl grid = Ui.Find<DevExpress.XtraGrid.GridControl>(f).Single();
+				position = grid.BindingContext[grid.DataSource].Position;
+				Ui.Ok(f);
+			}));
+			Assert.Equal(1, position);
+		}
+
+		/// <summary>
 		/// The inspector takes a text when its box loses the focus.
 		/// </summary>
 		static void Type(Form f, string field, string text)

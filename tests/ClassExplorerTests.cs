@@ -514,6 +514,13 @@ namespace CalnoDor.Tests
 		{
 			Save("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "CUSTOMERS", "OBJECT_TYPE", 0, "MENU_NLS_KEY", "CE_Filtered", "ORDER_NUMBER", 1);
 			Save("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "CUSTOMERS", "OBJECT_TYPE", 0, "MENU_NLS_KEY", "CE_Typed", "ORDER_NUMBER", 2);
+			// A tag whose condition has no operation yet.
+			BusinessObject loose = _Window.Database.New("BOF__QUERY_TAGS", "TABLE_NAME", "qt_loose", "DISPLAY_NAME", "Loose");
+			loose.Children = new BusinessObjectList(_Window.Database.Service.Tables["BOF__QUERY_TAGS_PROPS"]);
+			loose.Children.Add(_Window.Database.New("BOF__QUERY_TAGS_PROPS", "TABLE_NAME", "qt_loose", "FIELD_NAME", "NAME", "DATATYPE", "NVARCHAR",
+				"QUERY_FIELD", "NAME", "MULTISELECT", false));
+			_Window.Database.Service.BLLayers["BOF__QUERY_TAGS"].Save(loose);
+			Save("BOF__OBJECT_EXPLORER", "OBJECT_NAME", "CUSTOMERS", "OBJECT_TYPE", 0, "MENU_NLS_KEY", "CE_Loose", "ORDER_NUMBER", 3, "QUERY_TAG", "qt_loose");
 			Explore(delegate (DMSClassExplorerForm form, TableMasterExplorer explorer)
 			{
 				TreeNode folder = Select(explorer, "Explorer menu", null).Nodes.Cast<TreeNode>().Single(n => n.Text == "CE_Filtered");
@@ -533,6 +540,8 @@ namespace CalnoDor.Tests
 					Ui.Find<Talvoria.Scintilla.ScintillaEditor>(builder).Single(e => e.Name == "queryEditor").Text = "NAME LIKE 'B%'";
 					Click(builder, "OKBtn");
 				}));
+				explorer.TMTreeView.SelectedNode = Select(explorer, "Explorer menu", null).Nodes.Cast<TreeNode>().Single(n => n.Text == "CE_Loose").Nodes[0];
+				Assert.Equal("QueryTagBuilderForm;MessageBoxForm", ConfigureAndSave(form, explorer, builder => Click(builder, "OKBtn")));
 			});
 			string tag = (string)Scalar("SELECT QUERY_TAG FROM BOF__OBJECT_EXPLORER WHERE MENU_NLS_KEY=?", "CE_Filtered");
 			Assert.Equal("A%", Scalar("SELECT DEFAULT_VALUE FROM BOF__FIELD_MASTER WHERE TABLE_NAME=?", tag));

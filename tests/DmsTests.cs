@@ -10,8 +10,9 @@ namespace CalnoDor.Tests
 {
 	/// <summary>
 	/// The repository of the DAL tests with orders of two active customers and an inactive one,
-	/// the cube SALES over ORDERS joined to CUSTOMERS with the cache table SALES_CACHE, and a
-	/// DMSService started from the shipped DMS.config and logged on to it.
+	/// the cube SALES over ORDERS joined to CUSTOMERS with the cache table SALES_CACHE, the query
+	/// tag qt_sales that lists customers, and a DMSService started from the shipped DMS.config and
+	/// logged on to it.
 	/// </summary>
 	public class DmsDatabase : RepositoryDatabase
 	{
@@ -37,6 +38,12 @@ namespace CalnoDor.Tests
 				CubeField(table, "CUSTOMER_ID", 1, 0, null);
 				CubeField(table, "AMOUNT", 2, 1, "SUM");
 			}
+
+			BusinessObject tag = New("BOF__QUERY_TAGS", "TABLE_NAME", "qt_sales", "DISPLAY_NAME", "Sales filter");
+			tag.Children = new BusinessObjectList(Service.Tables["BOF__QUERY_TAGS_PROPS"]);
+			tag.Children.Add(New("BOF__QUERY_TAGS_PROPS", "TABLE_NAME", "qt_sales", "FIELD_NAME", "CUSTOMER_ID", "DATATYPE", "NVARCHAR",
+				"QUERY_FIELD", "CUSTOMER_ID", "QUERY_OPERATION", "in"));
+			Service.BLLayers["BOF__QUERY_TAGS"].Save(tag);
 
 			DMSService.ServiceBaseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 			DMSService.Initialize();
@@ -137,6 +144,18 @@ namespace CalnoDor.Tests
 			// Only sums asked for: one row of totals.
 			BusinessObjectList totals = _Olap.GetData("SALES", new string[] { "AMOUNT" }, null);
 			Assert.Equal(new object[] { 1, 22m }, new object[] { totals.Count, totals[0]["AMOUNT"].Value });
+		}
+
+		[Fact]
+		public void GetData_KeepsTheRowsInTheTagsList_AndNoneForAnEmptyList()
+		{
+			BusinessObject tag = new BusinessObject(_Database.DMSService.BOFService.QueryTags["qt_sales"]);
+			tag["CUSTOMER_ID"].Value = "(" + _Database.CustomerIds[0] + ", " + _Database.CustomerIds[2] + ")";
+			BusinessObjectList rows = _Olap.GetData("SALES", null, tag);
+			Assert.Equal(new object[] { 1, _Database.CustomerIds[0] }, new object[] { rows.Count, rows[0]["CUSTOMER_ID"].Value });
+
+			tag["CUSTOMER_ID"].Value = null;
+			Assert.Equal(0, _Olap.GetData("SALES", null, tag).Count);
 		}
 
 		[Fact]

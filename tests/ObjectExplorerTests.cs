@@ -16,7 +16,7 @@ namespace CalnoDor.Tests
 	/// been added and the service reloaded: customers with orders, a self-referencing table, the
 	/// cube SALES with its cache table, menu entries for a list, a grid, a tree, a stored query,
 	/// SALES and the cube TOTALS that a test defines, and print, action, report and macro
-	/// subroutines.
+	/// subroutines, one report of no table among them.
 	/// </summary>
 	public class ObjectExplorerWindow : MainWindow
 	{
@@ -58,6 +58,7 @@ namespace CalnoDor.Tests
 			NineRays.Reporting.Parsers.TemplateSerializer.Save(template, stream);
 			Subroutine("CUSTOMERS_REPORT", 1, "CUSTOMERS", Convert.ToBase64String(stream.ToArray()));
 			Subroutine("ORDERS_REPORT", 1, "ORDERS", Convert.ToBase64String(stream.ToArray()));
+			Subroutine("LOOSE_REPORT", 1, null, Convert.ToBase64String(stream.ToArray()));
 
 			Ui.Run(() => Assert.Empty(Ui.Answering(Service.ReloadService)));
 		}
@@ -238,6 +239,10 @@ namespace CalnoDor.Tests
 
 				Quiet(editor.CopyList);
 				string html = new System.IO.StreamReader((System.IO.Stream)Clipboard.GetData(DataFormats.Html)).ReadToEnd();
+				// The offsets in the header mark the fragment.
+				int start = int.Parse(System.Text.RegularExpressions.Regex.Match(html, "StartFragment:(\\d+)").Groups[1].Value);
+				int end = int.Parse(System.Text.RegularExpressions.Regex.Match(html, "EndFragment:(\\d+)").Groups[1].Value);
+				Assert.Matches("^<HTML>.*</TR>$", html.Substring(start, end - start));
 				Assert.Contains("<TD>Mia</TD>", html);
 				Assert.Contains("<TD>Mia</TD>", Clipboard.GetText());
 				Assert.Equal("BOEditDialog", Shown(() => Key(editor, Keys.F5), Edit("NAME", "Mi%")));
@@ -295,6 +300,8 @@ namespace CalnoDor.Tests
 				root.Expanded = true;
 				Assert.Equal("Docs", ((BusinessObject)root.Tag)["NAME"].Value);
 				Assert.Equal("Letters", ((BusinessObject)root.Nodes[0].Tag)["NAME"].Value);
+				// A tree has no list to copy.
+				Quiet(editor.CopyList);
 				Quiet(editor.Close);
 			});
 		}
@@ -368,20 +375,25 @@ namespace CalnoDor.Tests
 		[Fact]
 		public void QueryBuilder_OpensTheTableWithConditionsThenWithSql()
 		{
-			Action<Form> chooseCustomers = delegate (Form f)
+			Func<string, Action<Form>> choose = table => delegate (Form f)
 			{
 				DevExpress.XtraGrid.GridControl grid = Ui.Find<DevExpress.XtraGrid.GridControl>(f).Single();
 				BusinessObjectDisplayList tables = (BusinessObjectDisplayList)grid.DataSource;
-				grid.BindingContext[tables].Position = Enumerable.Range(0, tables.Count).First(i => (string)tables[i]["TABLE_NAME"].Value == "CUSTOMERS");
+				grid.BindingContext[tables].Position = Enumerable.Range(0, tables.Count).First(i => (string)tables[i]["TABLE_NAME"].Value == table);
 				Named<Button>(f, "OKBtn").PerformClick();
 			};
-			Action<Form> conditions = delegate (Form f)
+			// Conditions on the fields; a field with no text keeps the value its picker left.
+			Func<string[], Action<Form>> conditions = values => delegate (Form f)
 			{
 				Named<Button>(f, "BrowseTableButton").PerformClick();
 				ComboBox fields = Named<ComboBox>(f, "fieldCombo");
-				fields.SelectedItem = fields.Items.Cast<FieldMaster>().Single(m => m.FieldName == "NAME");
-				Named<TextBox>(f, "valueTextBox").Text = "Gamma";
-				Named<Button>(f, "addButton").PerformClick();
+				for (int i = 0; i < values.Length; i += 2)
+				{
+					fields.SelectedItem = fields.Items.Cast<FieldMaster>().Single(m => m.FieldName == values[i]);
+					if (values[i + 1] != null)
+						Named<TextBox>(f, "valueTextBox").Text = values[i + 1];
+					Named<Button>(f, "addButton").PerformClick();
+				}
 				Named<Button>(f, "OKBtn").PerformClick();
 			};
 			Action<Form> sql = delegate (Form f)
@@ -391,10 +403,16 @@ namespace CalnoDor.Tests
 			};
 			Ui.Run(delegate
 			{
-				DMSTableEditorForm editor = Open<DMSTableEditorForm>("QueryBuilder", conditions, chooseCustomers);
+				DMSTableEditorForm editor = Open<DMSTableEditorForm>("QueryBuilder", conditions(new[] { "NAME", "Gamma" }), choose("CUSTOMERS"));
 				Assert.Equal("Gamma", editor.objectList.Cast<BusinessObject>().Single()["NAME"].Value);
 				Assert.Equal("QueryBuilderForm", Shown(() => Key(editor, Keys.F5), sql));
 				Assert.Equal("Beta", editor.objectList.Cast<BusinessObject>().Single()["NAME"].Value);
+				Quiet(editor.Close);
+
+				// An empty pick list asks for no parent, as the SQL shows it.
+				_Service.DMSService.BOFService.DALProvider.ExecuteNonQuery("INSERT INTO FOLDERS (NAME) VALUES (?)", "Loose");
+				editor = Open<DMSTableEditorForm>("QueryBuilder", conditions(new[] { "PARENT_ID", null, "NAME", "Loose" }), choose("FOLDERS"));
+				Assert.Equal("Loose", editor.objectList.Cast<BusinessObject>().Single()["NAME"].Value);
 				Quiet(editor.Close);
 			});
 		}
